@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public sealed class scriptWaitScreenButtons : MonoBehaviour
+{
+	public const int				BUTTON_NONE = -1;
+	public const int				BUTTON_BACK = 0;
+	public const int				BUTTON_PLAY = 1;
+
+	public Transform				m_manager = null;
+	public int						m_iD = BUTTON_NONE;
+
+
+	//------------------------------------------------------------------------
+	void OnClick()
+	{
+
+		scriptWaitScreenManager		mB = m_manager.GetComponent<scriptWaitScreenManager>();
+
+		if (m_iD == BUTTON_BACK) { mB.ButtonPressed(m_iD); }
+
+		if (m_iD == BUTTON_PLAY) { mB.ButtonPressed(m_iD); }
+
+	}
+
+}

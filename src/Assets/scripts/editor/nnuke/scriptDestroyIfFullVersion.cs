@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class scriptDestroyIfFullVersion : MonoBehaviour
+{
+	private void Awake()
+	{
+		Destroy(gameObject);
+	}
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public sealed class scriptPlayTypeSelectionButtons : MonoBehaviour
+{
+    public const int BUTTON_NONE = -1;          // NONE
+    public const int BUTTON_BACK = 0;           // BACK
+    public const int BUTTON_NEXT_MODE = 1;      // NEXT MODE
+    public const int BUTTON_PREV_MODE = 2;      // PREV MODE
+    public const int BUTTON_PLAY = 3;           // PLAY LOCAL
+    public const int BUTTON_HOST_A_GAME = 4;    // HOST A GAME
+    public const int BUTTON_LOOK_FOR_A_GAME = 5;// LOOK FOR A GAME
+    
+	public Transform m_manager;			        // Manager
+	public int m_iD = BUTTON_NONE;					// Button identification
+
+	void OnClick()
+	{
+		scriptPlayTypeSelectionManager manager = 
+			((Component)m_manager).GetComponent<scriptPlayTypeSelectionManager>();
+		
+        if (m_iD == BUTTON_BACK)
+		{
+			manager.ButtonPressed(m_iD);
+		}
+        if (m_iD == BUTTON_NEXT_MODE)
+		{
+			manager.ButtonPressed(m_iD);
+		}
+        if (m_iD == BUTTON_PREV_MODE)
+        {
+			manager.ButtonPressed(m_iD);
+        }
+        if (m_iD == BUTTON_PLAY)
+		{
+			manager.ButtonPressed(m_iD);
+		}
+        if (m_iD == BUTTON_HOST_A_GAME)
+        {
+            manager.ButtonPressed(m_iD);
+        }
+        if (m_iD == BUTTON_LOOK_FOR_A_GAME)
+        {
+			manager.ButtonPressed(m_iD);
+        }
+	}
+}
