@@ -25,6 +25,13 @@ public sealed class scriptNetworkManager : MonoBehaviour
 	public static int NNUKE_sm_serverPort 	= 25002;
 	public static int NNUKE_sm_gunLastAdder = 0;
 
+	// Bits of NetworkRigidbody.m_flags: the ship's effects, written by its owner, read by the copies.
+	public const int PARTICLE_MASK_THRUST			= 1;
+	public const int PARTICLE_MASK_THRUST_FUEL		= 2;
+	public const int NETWORK_RIGIDBODY_HEAL_MASK	= 4;
+	public const int NETWORK_RIGIDBODY_MG_MASK		= 8;
+	public const int NETWORK_RIGIDBODY_FLM_MASK		= 16;
+
 	public static List<scriptMatchMakingServer> sm_systemMatchMakingServers = new List<scriptMatchMakingServer>();
 	public static List<scriptMatchMakingServer> sm_personalMatchMakingServers = new List<scriptMatchMakingServer>();
 	public static bool sm_networkInit = false;

@@ -365,8 +365,8 @@ public sealed class scriptEditorController : MonoBehaviour
 				m_addObjectDelay--;
 				if (m_addObjectDelay < 0)
 				{
-					Vector2 pos = m_addObjectPos;
-					Transform t = AddNewObject(m_adding, pos, m_levelItemPrefabs, m_previousPhysicsObjectType, m_previousPhysicsObjectScale);
+					Vector2 addPos = m_addObjectPos;
+					Transform t = AddNewObject(m_adding, addPos, m_levelItemPrefabs, m_previousPhysicsObjectType, m_previousPhysicsObjectScale);
 					if (m_addObjectType == ADD_POLYGON)
 					{
 						m_adding = ADD_POLYGON_VERTEX;
@@ -377,7 +377,7 @@ public sealed class scriptEditorController : MonoBehaviour
 					{
 						if (m_selectedObject == null)
 						{
-							SelectObject(AddNewObject(ADD_POLYGON, pos, m_levelItemPrefabs, m_previousPhysicsObjectType, m_previousPhysicsObjectScale));
+							SelectObject(AddNewObject(ADD_POLYGON, addPos, m_levelItemPrefabs, m_previousPhysicsObjectType, m_previousPhysicsObjectScale));
 						}
 						scriptEditorPolygon ep = m_selectedObject.GetComponent<scriptEditorPolygon>();
 						ep.AddVertex(t, true);

@@ -228,7 +228,7 @@ public sealed class scriptRocketShip : MonoBehaviour
             return true;
         }
 
-        if (gunType == scriptBullet.TYPE_DEACTIVATE_EVERYTHING)
+        if (gunType == scriptBullet.TYPE_WARP)
         {
             //deactivate everything clears the special weapon of the other gun
             if (gunID == 0)
@@ -326,7 +326,7 @@ public sealed class scriptRocketShip : MonoBehaviour
 	{
 		float speedMax = 500.0f * MODIFIER_SPEED_MAX[m_type] * 0.01f;
 
-        if (NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_CHAMMY_PILL) >= 0)
+        if (NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_MEGATHRUST) >= 0)
         {            
             speedMax *= 2.5f;
         }
@@ -672,7 +672,7 @@ public sealed class scriptRocketShip : MonoBehaviour
         m_landed = false;
         m_landingTimer = 0;
 
-        if (NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_TURBO) >= 0)
+        if (NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_CAMOUFLAGE) >= 0)
         {
             fuelBurnMultiplier *= 2.0f;
         }
@@ -689,12 +689,12 @@ public sealed class scriptRocketShip : MonoBehaviour
             if (m_fuel <= 0)
             {
                 m_fuel = 0;
-                if (NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_TURBO) >= 0)
+                if (NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_CAMOUFLAGE) >= 0)
                 {
                     //deactivate TYPE_TURBO
                     for (int i = 0; i < scriptBullet.BULLET_TYPES; i++)
                     {
-                        if (m_specialActivated[i] == scriptBullet.TYPE_TURBO)
+                        if (m_specialActivated[i] == scriptBullet.TYPE_CAMOUFLAGE)
                         {
                             scriptGameController.SendSpecialWeaponDeactivated(i, m_localPlayer != null ? m_localPlayer.m_localPlayerIndex : -1);
                         }
@@ -727,8 +727,8 @@ public sealed class scriptRocketShip : MonoBehaviour
         m_oldVelocity = GetComponent<Rigidbody>().velocity;
 
         bool isMine = GetComponent<NetworkView>().isMine;
-        bool specialDeactivateEverything = NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_DEACTIVATE_EVERYTHING) >= 0;
-        bool specialTurbo = NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_TURBO) >= 0;
+        bool specialDeactivateEverything = NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_WARP) >= 0;
+        bool specialTurbo = NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_CAMOUFLAGE) >= 0;
 
         NetworkRigidbody nRB = transform.GetComponent<NetworkRigidbody>();
 
@@ -911,7 +911,7 @@ public sealed class scriptRocketShip : MonoBehaviour
         }
 
         //SFX: HEALING HISSING: this is needed (m_landed) because the gun bases do their own thing
-        if (m_landed || NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_REPAIR) >= 0 || (flags & scriptNetworkManager.NETWORK_RIGIDBODY_HEAL_MASK) != 0)
+        if (m_landed || NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_HEAL) >= 0 || (flags & scriptNetworkManager.NETWORK_RIGIDBODY_HEAL_MASK) != 0)
         {
             flags |= scriptNetworkManager.NETWORK_RIGIDBODY_HEAL_MASK;
 
@@ -1115,7 +1115,7 @@ public sealed class scriptRocketShip : MonoBehaviour
 
         m_playSFXCollisionSkipperS -= deltaTime;
 
-        bool specialChammyPill = NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_CHAMMY_PILL) >= 0;
+        bool specialChammyPill = NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_MEGATHRUST) >= 0;
 
         float speedMax = NNUKE_GetConfiguredSpeedMax();
         m_speedMax = NNUKE_DampSpeedChange(m_speedMax, speedMax, deltaTime);
@@ -1158,7 +1158,7 @@ public sealed class scriptRocketShip : MonoBehaviour
 
                 if (m_playSFXCollisionSkipperS <= 0)
                 {
-                    if (m_playSFXCollisionType == scriptLand.TYPE_TRAMPLINE)
+                    if (m_playSFXCollisionType == scriptLand.TYPE_RUBBER)
                     {
                         scriptSFXManager.PlayBounce(m_oldVelocity.magnitude, transform.position, 1.0f, 1.0f);
                     }
@@ -1178,7 +1178,7 @@ public sealed class scriptRocketShip : MonoBehaviour
                 //see if chammy pill was active, and if it was, make a effect
                 for (int i = 0; i < scriptBullet.BULLET_TYPES; i++)
                 {
-                    if (m_specialActivated[i] == scriptBullet.TYPE_CHAMMY_PILL)
+                    if (m_specialActivated[i] == scriptBullet.TYPE_MEGATHRUST)
                     {
                         scriptGameController.SendSpecialWeaponDeactivated(i, m_localPlayer != null ? m_localPlayer.m_localPlayerIndex : -1);
 
@@ -1188,7 +1188,7 @@ public sealed class scriptRocketShip : MonoBehaviour
                         
                         Transform effect = scriptGameController.SendCreateObject(
                             2,
-                            scriptBullet.TYPE_CHAMMY_PILL,
+                            scriptBullet.TYPE_MEGATHRUST,
                             m_collisionPosition,
                             1.0f,
                             Quaternion.identity,
@@ -1311,22 +1311,22 @@ public sealed class scriptRocketShip : MonoBehaviour
             m_gunOverheat2 = 0;
         }
 
-        if (m_specialActivated[0] == scriptBullet.TYPE_DEACTIVATE_EVERYTHING)
+        if (m_specialActivated[0] == scriptBullet.TYPE_WARP)
         {
             m_gunOverheat1 = m_gunOverheatMax1 + 1;
             m_gunOverheat2 = m_gunOverheatMax2 + 1;
         }
-        if (m_specialActivated[1] == scriptBullet.TYPE_DEACTIVATE_EVERYTHING)
+        if (m_specialActivated[1] == scriptBullet.TYPE_WARP)
         {
             m_gunOverheat1 = m_gunOverheatMax1 + 1;
             m_gunOverheat2 = m_gunOverheatMax2 + 1;
         }
 
-        if (m_specialActivated[0] == scriptBullet.TYPE_CHAMMY_PILL)
+        if (m_specialActivated[0] == scriptBullet.TYPE_MEGATHRUST)
         {
             m_gunOverheat1 = m_gunOverheatMax1 + 1;
         }
-        if (m_specialActivated[1] == scriptBullet.TYPE_CHAMMY_PILL)
+        if (m_specialActivated[1] == scriptBullet.TYPE_MEGATHRUST)
         {
             m_gunOverheat2 = m_gunOverheatMax2 + 1;
         }
@@ -1347,7 +1347,7 @@ public sealed class scriptRocketShip : MonoBehaviour
                     position.y,
                     m_explosionRadius * 2.0f,
                     true,
-                    scriptBullet.TYPE_UNIT_SUICIDE);
+                    scriptBullet.TYPE_ROCKETSHIP_SUICIDE);
             }
             else
             {
@@ -1357,7 +1357,7 @@ public sealed class scriptRocketShip : MonoBehaviour
                     position.y,
                     m_explosionRadius,
                     true,
-                    scriptBullet.TYPE_UNIT_DEATH);
+                    scriptBullet.TYPE_ROCKETSHIP_DEATH);
             }
 
             m_dead = true;
@@ -1384,7 +1384,7 @@ public sealed class scriptRocketShip : MonoBehaviour
         f.z = -100;
         Vector3 d = t - f;
 
-        if (NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_DEACTIVATE_EVERYTHING) < 0)
+        if (NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_WARP) < 0)
         {
             RaycastHit[] hit = Physics.RaycastAll(f, d.normalized, d.magnitude);
             foreach (RaycastHit raycastHit in hit)
@@ -1438,13 +1438,13 @@ public sealed class scriptRocketShip : MonoBehaviour
 
         if (senderID == Network.player.ToString() && senderLocalID == (m_localPlayer != null ? m_localPlayer.m_localPlayerIndex : -1))
         {
-            if (bulletType == scriptBullet.TYPE_CHAMMY_PILL)
+            if (bulletType == scriptBullet.TYPE_MEGATHRUST)
             {
                 return;
             }
         }
 
-        if (NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_CHAMMY_PILL) >= 0)
+        if (NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_MEGATHRUST) >= 0)
         {
             damageMultiplier *= 0.25f;
         }
@@ -1470,7 +1470,7 @@ public sealed class scriptRocketShip : MonoBehaviour
 		
 		float damage = 0.1f * scriptBullet.BULLET_DAMAGE_MULTIPLIER[scriptBullet.TYPE_ELECTRIFIER];
         
-		if(NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_CHAMMY_PILL) >= 0)
+		if(NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_MEGATHRUST) >= 0)
 		{
 			damage *= 0.25f;
 		}
@@ -1560,7 +1560,7 @@ public sealed class scriptRocketShip : MonoBehaviour
             return;
         }
 
-        bool specialChammyPill = NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_CHAMMY_PILL) >= 0;
+        bool specialChammyPill = NNUKE_IsSpecialWeaponActivated(scriptBullet.TYPE_MEGATHRUST) >= 0;
 
         float speed = relativeVelocity.magnitude;
         float force = 0.02f;
@@ -1621,7 +1621,7 @@ public sealed class scriptRocketShip : MonoBehaviour
 
             force *= multiplier;
 
-            if (type == scriptEditorPhysicsObject.TYPE_BOMB)
+            if (type == scriptEditorPhysicsObject.TYPE_MINE)
             {
                 m_health = -100;
             }

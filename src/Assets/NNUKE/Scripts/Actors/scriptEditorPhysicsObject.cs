@@ -433,7 +433,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
         float deltaTime = Time.deltaTime;
 
         float tempMaxSpeed = m_maxSpeed;
-        if (m_insideLand == scriptLand.LAND_TYPE_DEEP_WATER)
+        if (m_insideLand == scriptLand.TYPE_WATER)
         {
             tempMaxSpeed *= 0.65f;
         }
@@ -451,7 +451,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
 
         if (m_insideLandOld != m_insideLand)
         {
-            if (m_insideLandOld == scriptLand.LAND_TYPE_DEEP_WATER || m_insideLand == scriptLand.LAND_TYPE_DEEP_WATER)
+            if (m_insideLandOld == scriptLand.TYPE_WATER || m_insideLand == scriptLand.TYPE_WATER)
             {
                 scriptSFXManager.PlayWaterSplash(GetComponent<Rigidbody>().velocity.magnitude, transform.position, 1.0f, 1.0f);
             }
@@ -637,7 +637,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
                 if (o.tag == "Land")
                 {
                     scriptLand land = (scriptLand)o.GetComponent<scriptLand>();
-                    if (land.m_type == scriptLand.LAND_TYPE_DEEP_WATER)
+                    if (land.m_type == scriptLand.TYPE_WATER)
                         continue;
                 }
                 else if (o.tag == "Players")
@@ -936,7 +936,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
         if (tag == "Land")
         {
             scriptLand land = (scriptLand)gO.GetComponent<scriptLand>();
-            if (land.m_type == scriptLand.LAND_TYPE_DEEP_WATER)
+            if (land.m_type == scriptLand.TYPE_WATER)
             {
                 m_insideLand = land.m_type;
                 return;

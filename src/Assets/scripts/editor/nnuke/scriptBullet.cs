@@ -27,6 +27,7 @@ public sealed class scriptBullet : MonoBehaviour
 	public const int TYPE_GAS_TANK = 19;
 	public const int TYPE_TURRET_GUN = 20;
 	public const int TYPE_TURRET_ROCKET = 21;
+	public const int BULLET_TYPES = 22;
 	public static readonly bool[] GENERATE_IMPULSE = new bool[]{false, true, false, false, true,
 																true, true, true, false, true,
 																false, true, false, false, true,
