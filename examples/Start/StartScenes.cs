@@ -20,6 +20,9 @@ public static class StartScenes
 		sfx.m_prefabAudioSourceSinglePlayer = AudioSourcePrefab("AudioSourceSinglePlayer");
 		sfx.m_prefabAudioSourceMultiPlayer = AudioSourcePrefab("AudioSourceMultiPlayer");
 		sfx.m_sfxTable = Clips("sfx", 57, 0.5f);
+		GameObject bgm = new GameObject("BGMManager");
+		bgm.AddComponent<AudioSource>();
+		bgm.AddComponent<scriptBGMManager>().m_bgmTable = Clips("bgm", 8, 60f);
 		new GameObject("NetworkManager").AddComponent<scriptNetworkManager>();
 		new GameObject("LANSniffer").AddComponent<scriptLANSniffer>();
 		new GameObject("FPSCounter").AddComponent<scriptFSPCounter>();

@@ -39,9 +39,13 @@ namespace UnityEngine
 		// Clears everything (objects, scenes, time and the other stand-ins' state) for a fresh start.
 		public static void Reset()
 		{
-			foreach (GameObject go in s_objects)
-				foreach (Component c in go.m_components)
-					c.m_destroyed = true;
+			// Destroyed as a scene unload destroys them (OnDisable, OnDestroy), so that the game's
+			// static registries let go of them; what that teardown creates goes too.
+			s_pendingScene = null;
+			for (int round = 0; round < 3; round++)
+				foreach (GameObject go in s_objects.ToArray())
+					if (!go.m_destroyed && go.transform.m_parent == null)
+						DestroyNow(go);
 			foreach (GameObject go in s_objects)
 				go.m_destroyed = true;
 			s_objects = new List<GameObject>();
