@@ -139,19 +139,19 @@ public sealed class scriptPlayTypeSelectionManager : MonoBehaviour
 
         TwoButtonSelectorManager profilesLogic 
             = ((Component)m_profiles1Selector).GetComponent<TwoButtonSelectorManager>();
-        profilesLogic.SetSelectionItems(profilesStrings, sm_profile1);
+        profilesLogic.SetSelectionItems(profilesStrings, System.Array.IndexOf(profilesLUT, sm_profile1));
 
         profilesLogic 
             = ((Component)m_profiles2Selector).GetComponent<TwoButtonSelectorManager>();
-        profilesLogic.SetSelectionItems(profilesStrings, sm_profile2);
+        profilesLogic.SetSelectionItems(profilesStrings, System.Array.IndexOf(profilesLUT, sm_profile2));
 
         profilesLogic
             = ((Component)m_profiles3Selector).GetComponent<TwoButtonSelectorManager>();
-        profilesLogic.SetSelectionItems(profilesStrings, sm_profile3);
+        profilesLogic.SetSelectionItems(profilesStrings, System.Array.IndexOf(profilesLUT, sm_profile3));
 
         profilesLogic
             = ((Component)m_profiles4Selector).GetComponent<TwoButtonSelectorManager>();
-        profilesLogic.SetSelectionItems(profilesStrings, sm_profile4);
+        profilesLogic.SetSelectionItems(profilesStrings, System.Array.IndexOf(profilesLUT, sm_profile4));
 
         // Player count selection
         sm_localPlayerCount = sm_previousLocalPlayerCount;

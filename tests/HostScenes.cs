@@ -1,0 +1,292 @@
+using UnityEngine;
+using static StartScenes;
+
+// The objects of the play-type screen, the host screen and the loading screen (the scenes are Unity
+// assets that are not part of the source), and the level item prefabs the editor's loader needs.
+public static class HostScenes
+{
+	public const string PLAY_TYPE = "scenePlayTypeSelection", HOST = "sceneServerScreenHostAGame", LOADING = "sceneLoadingScreen";
+
+	public static void Register()
+	{
+		Engine.RegisterScene(PLAY_TYPE, BuildPlayTypeSelection);
+		Engine.RegisterScene(HOST, () => BuildHostAGame());
+		Engine.RegisterScene(LOADING, BuildLoadingScreen);
+	}
+
+	// scriptPlayTypeSelectionManager with its selectors, AI checkboxes, split sprite and buttons.
+	public static void BuildPlayTypeSelection()
+	{
+		Transform root = Child(null, "UI Root (2D)");
+		scriptPlayTypeSelectionManager m = Child(root, "PlayTypeSelectionManager").gameObject.AddComponent<scriptPlayTypeSelectionManager>();
+		m.m_modeSelector = Selector(root, "ModeSelector", "INTERNET", "LOCAL MULTIPLAYER");
+		m.m_playerCountSelector = Selector(root, "PlayerCountSelector", "1 PLAYER", "2 PLAYERS", "3 PLAYERS", "4 PLAYERS");
+		m.m_aiCountSelector = Selector(root, "AICountSelector", "NO BOTS", "1 BOT", "2 BOTS", "3 BOTS");
+		m.m_2pModeSelector = Selector(root, "2PModeSelector");
+		Transform[] profiles = new Transform[4], ai = new Transform[4];
+		for (int i = 0; i < 4; i++)
+		{
+			profiles[i] = Selector(root, "Profile" + (i + 1) + "Selector");
+			ai[i] = Checkbox(profiles[i], "CheckBoxAI", false);
+		}
+		m.m_profiles1Selector = profiles[0]; m.m_profiles2Selector = profiles[1];
+		m.m_profiles3Selector = profiles[2]; m.m_profiles4Selector = profiles[3];
+		m.m_profile1AICheckbox = ai[0]; m.m_profile2AICheckbox = ai[1];
+		m.m_profile3AICheckbox = ai[2]; m.m_profile4AICheckbox = ai[3];
+		m.m_labelMode = Label(root, "LabelMode", "");
+		m.m_labelVS = Label(root, "LabelVS", "VS");
+		m.m_spriteSplitMode = Child(m.m_2pModeSelector, "SpriteSplitMode").gameObject.AddComponent<UISprite>();
+		string[] names = { "ButtonBack", "ButtonPlay", "ButtonHostAGame", "ButtonLookForAGame" };
+		int[] ids = { 0, 3, 4, 5 };
+		for (int i = 0; i < 4; i++)
+		{
+			scriptPlayTypeSelectionButtons b = Button(root, names[i], -1).gameObject.AddComponent<scriptPlayTypeSelectionButtons>();
+			b.m_manager = m.transform;
+			b.m_iD = ids[i];
+		}
+		m.m_buttonPlay = root.Find("ButtonPlay");
+		m.m_buttonHostAGame = root.Find("ButtonHostAGame");
+		m.m_buttonLookForAGame = root.Find("ButtonLookForAGame");
+	}
+
+	// scriptServerScreenHostAGameManager with every field it reads, its windows and selection boxes.
+	public static scriptServerScreenHostAGameManager BuildHostAGame()
+	{
+		Transform root = Child(null, "UI Root (2D)");
+		scriptServerScreenHostAGameManager m = Child(root, "HostAGameManager").gameObject.AddComponent<scriptServerScreenHostAGameManager>();
+		GameObject mgo = m.gameObject;
+		m.m_buttonColorAdder = root.gameObject.AddComponent<scriptAddSelectionColorToButtons>();
+		m.m_labelHostAGame = Label(root, "LabelHostAGame", "");
+		m.m_buttonPlay = HostButton(root, "ButtonHost", 1, m);
+		m.m_labelHostButtonLabel = m.m_buttonPlay.Find("Label");
+		HostButton(root, "ButtonBack", 0, m);
+		m.m_buttonLevel1 = LevelButton(root, "ButtonLevel1", 2, m);
+		m.m_buttonLevel2 = LevelButton(root, "ButtonLevel2", 3, m);
+		m.m_buttonLevel3 = LevelButton(root, "ButtonLevel3", 4, m);
+		m.m_locationSelector = Selector(root, "LocationSelector", "LAN", "MATCH MAKING");
+		foreach (string b in new[] { "ButtonPrevious", "ButtonNext" })
+			Message(m.m_locationSelector.Find(b).gameObject, mgo, "UpdateSelectionBoxToMode");
+		m.m_matchNameInput = TextInput(root, "InputMatchName", mgo, "OnMessageDoChangeName");
+		m.m_labelMatchName = m.m_matchNameInput.label.transform;
+		m.m_matchPortInput = TextInput(root, "InputMatchPort", mgo, "OnMessageDoChangePort");
+		MsgButton(root, "ButtonRefreshName", mgo, "OnButtonMessageRefreshName");
+		MsgButton(root, "ButtonRefreshPort", mgo, "OnButtonMessageRefreshPort");
+		Transform c = m.m_matchConfiguration = Child(root, "MatchConfiguration");
+		m.m_matchTimeLimit = SliderRoot(c, "TimeLimit");
+		m.m_matchScoreTarget = SliderRoot(c, "ScoreTarget");
+		m.m_matchMaxPlayers = SliderRoot(c, "MaxPlayers");
+		m.m_matchPickUps = Checkbox(c, "CheckBoxPickUps", true);
+		m.m_matchTeams = Checkbox(c, "CheckBoxTeams", false);
+		m.m_matchOwnBullets = Checkbox(c, "CheckBoxOwnBullets", false);
+		m.m_errorBox = Child(root, "ErrorBox");
+		Label(m.m_errorBox, "text", "");
+		m.m_errorBox.gameObject.SetActive(false);
+		m.m_chooseOneWindow = Label(root, "ChooseOneWindow", "CHOOSE A LEVEL");
+		m.m_quickResultBox = QuickResultBox(root);
+
+		Transform w = m.m_levelSelectionWindow = Child(root, "LevelSelectionWindow");
+		m.m_levelSelectionLevelName = Label(w, "LevelName", "");
+		m.m_levelSelectionLevelNumber = Label(w, "LevelNumber", "");
+		m.m_levelSelectionCategoryName = Label(w, "CategoryName", "");
+		m.m_levelSelectionLevelIcon = Child(w, "LevelIcon");
+		m.m_levelSelectionLevelIcon.gameObject.AddComponent<UISprite>();
+		string[] ls = { "USE", "180", "NONE", "CANCEL", "NextLevel", "PrevLevel", "NextCategory", "PrevCategory" };
+		foreach (string s in ls)
+			MsgButton(w, "ButtonLevel-" + s, mgo, "ButtonPressedLS" + s);
+
+		Transform g = m.m_generatorSettingsWindow = Child(root, "GeneratorSettingsWindow");
+		scriptGeneratorSettings gs = g.gameObject.AddComponent<scriptGeneratorSettings>();
+		gs.m_twoButtonSelectorTheme = Selector(g, "Theme", "ALIEN WORLD", "DEEP SPACE", "DARK CAVE", "TOY LAND");
+		gs.m_twoButtonSelectorSize = Selector(g, "Size", "SMALL", "MEDIUM", "LARGE");
+		gs.m_twoButtonSelectorPlayerCount = Selector(g, "Players", "2", "3", "4", "5", "6", "7", "8");
+		string[] amounts = { "NONE", "A FEW", "SOME", "A LOT" };
+		gs.m_twoButtonSelectorGunTurrets = Selector(g, "GunTurrets", amounts);
+		gs.m_twoButtonSelectorRocketTurrets = Selector(g, "RocketTurrets", amounts);
+		gs.m_twoButtonSelectorUFOs = Selector(g, "UFOs", amounts);
+		MsgButton(g, "buttonGenerate", mgo, "OnButtonMessageGeneratorGenerate");
+		MsgButton(g, "buttonCancel", mgo, "OnButtonMessageGeneratorCancel");
+		g.gameObject.SetActive(false);
+
+		Transform f = m.m_filterWindow = Child(root, "FilterWindow");
+		scriptFilterWindow fw = f.gameObject.AddComponent<scriptFilterWindow>();
+		fw.m_checkBoxCountry = Checkbox(f, "CheckBoxCountry", false);
+		fw.m_checkBoxOS = Checkbox(f, "CheckBoxOS", false);
+		fw.m_labelCountry = Label(f, "LabelCountry", "ONLY MY COUNTRY");
+		fw.m_labelOS = Label(f, "LabelOS", "ONLY MY OS");
+		MsgButton(f, "ButtonClose", mgo, "ButtonPressedFilterClose");
+		f.gameObject.SetActive(false);
+		MsgButton(root, "ButtonFilter", mgo, "ButtonPressedFilterOpen");
+
+		SelectionBox(root, "connectionSelectionBoxSystem", mgo, "SelectMatchMakingSystem", false);
+		SelectionBox(root, "connectionSelectionBoxPersonal", mgo, "SelectAndUpdateMatchMakingPersonal", true);
+		return m;
+	}
+
+	public static void BuildLoadingScreen()
+	{
+		scriptLoadingScreenManager m = new GameObject("LoadingScreenManager").AddComponent<scriptLoadingScreenManager>();
+		m.m_desktopHelp = Child(m.transform, "DesktopHelp");
+		Label(m.m_desktopHelp, "Label", "HELP");
+		m.m_desktopHelp.gameObject.SetActive(false);
+	}
+
+	// The level item prefabs and the "Polygon Manager" that the editor's loader builds a level with.
+	public static Transform BuildLevelItems()
+	{
+		scriptPolygonManager pm = new GameObject("Polygon Manager").AddComponent<scriptPolygonManager>();
+		GameObject land = Prefab("PieceOfLand", "Land", typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(scriptLand));
+		pm.m_pieceOfLandPrefab = land.transform;
+		pm.m_materials = new Material[11];
+		pm.m_physicMaterials = new PhysicMaterial[11];
+		for (int i = 0; i < 11; i++)
+		{
+			pm.m_materials[i] = new Material("land" + i);
+			pm.m_physicMaterials[i] = new PhysicMaterial("land" + i);
+		}
+		pm.m_materialsLowQuality = pm.m_materialsLowestQuality = pm.m_materials;
+
+		scriptLevelItemPrefabs p = new GameObject("LevelItemPrefabs").AddComponent<scriptLevelItemPrefabs>();
+		p.m_polygonPrefab = Prefab("Polygon", "Polygon", typeof(scriptEditorPolygon)).transform;
+		p.m_polygonVertexPrefab = Prefab("PolygonVertex", "PolygonVertex", typeof(scriptEditorPolygonVertex)).transform;
+		p.m_baseBasePrefab = Prefab("Base", "Base", typeof(scriptBase)).transform;
+		p.m_baseRepairShopPrefab = p.m_baseBasePrefab;
+		p.m_baseBaseBuildingPrefab = p.m_baseRepairShopBuildingPrefab = Prefab("BaseBuilding", "BaseBuilding").transform;
+		p.m_spawnPointPrefabs = new Transform[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject sp = Prefab("SpawnPoint" + i, "SpawnPoint", typeof(scriptSpawnPoint));
+			sp.GetComponent<scriptSpawnPoint>().m_type = i;
+			p.m_spawnPointPrefabs[i] = sp.transform;
+		}
+		p.m_physicsObjectPrefabs = new Transform[16];
+		for (int i = 13; i < 16; i++)
+			p.m_physicsObjectPrefabs[i] = Prefab("PhysicsObject" + i, "PhysicsObject", typeof(Rigidbody), typeof(SphereCollider), typeof(scriptEditorPhysicsObject)).transform;
+		p.m_physicsObjectPrefabsLowQuality = p.m_physicsObjectPrefabsLowestQuality = p.m_physicsObjectPrefabs;
+		p.m_decorationPrefabs = new Transform[0];
+		p.m_cameras = new Transform[0];
+		return p.transform;
+	}
+
+	static GameObject Prefab(string name, string tag, params System.Type[] components)
+	{
+		GameObject go = new GameObject(name, components);
+		go.tag = tag;
+		return Engine.MakePrefab(go);
+	}
+
+	// ---- for the tests: a tap on the object at that path, its label text, whether it is shown ----
+	public static void Click(string path)
+	{
+		if (!UICamera.Click(GameObject.Find(path)))
+			throw new System.InvalidOperationException("can't tap " + path);
+	}
+	public static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
+	public static bool Shown(Transform t) { return t.gameObject.activeInHierarchy; }
+
+	// "< item >" selector: its label and the two buttons that message it.
+	public static Transform Selector(Transform parent, string name, params string[] items)
+	{
+		Transform t = Child(parent, name);
+		TwoButtonSelectorManager s = t.gameObject.AddComponent<TwoButtonSelectorManager>();
+		s.m_items = items;
+		s.m_label = Label(t, "Label", "").GetComponent<UILabel>();
+		MsgButton(t, "ButtonPrevious", t.gameObject, "OnButtonPrevious");
+		MsgButton(t, "ButtonNext", t.gameObject, "OnButtonNext");
+		return t;
+	}
+
+	public static Transform MsgButton(Transform parent, string name, GameObject target, string function)
+	{
+		Transform t = Button(parent, name, -1);
+		Message(t.gameObject, target, function);
+		return t;
+	}
+
+	static void Message(GameObject button, GameObject target, string function)
+	{
+		UIButtonMessage msg = button.AddComponent<UIButtonMessage>();
+		msg.target = target;
+		msg.functionName = function;
+	}
+
+	public static Transform Checkbox(Transform parent, string name, bool isChecked)
+	{
+		Transform t = Child(parent, name);
+		t.gameObject.AddComponent<Collider>();
+		t.gameObject.AddComponent<UICheckbox>().startsChecked = isChecked;
+		return t;
+	}
+
+	static Transform SliderRoot(Transform parent, string name)
+	{
+		Transform t = Child(parent, name);
+		Child(t, "Slider").gameObject.AddComponent<UISlider>();
+		Label(t, "Label", "");
+		return t;
+	}
+
+	// A text input whose edit ends in handler's function (scriptTextInputHelper).
+	static UIInput TextInput(Transform parent, string name, GameObject handler, string function)
+	{
+		Transform t = Child(parent, name);
+		t.gameObject.AddComponent<Collider>();
+		UIInput input = t.gameObject.AddComponent<UIInput>();
+		input.label = Label(t, "Label", "").GetComponent<UILabel>();
+		scriptTextInputHelper helper = t.gameObject.AddComponent<scriptTextInputHelper>();
+		helper.Handler = handler;
+		helper.HandlerFunction = function;
+		return input;
+	}
+
+	static Transform HostButton(Transform parent, string name, int iD, scriptServerScreenHostAGameManager m)
+	{
+		Transform t = Button(parent, name, -1);
+		scriptServerScreenHostAGameButtons b = t.gameObject.AddComponent<scriptServerScreenHostAGameButtons>();
+		b.m_manager = m.transform;
+		b.m_iD = iD;
+		return t;
+	}
+
+	static Transform LevelButton(Transform parent, string name, int iD, scriptServerScreenHostAGameManager m)
+	{
+		Transform t = HostButton(parent, name, iD, m);
+		Child(Child(t, "Sprite-Rotate180-Root"), "Sprite").gameObject.AddComponent<UISprite>();
+		t.Find("Sprite-Rotate180-Root").gameObject.SetActive(false);
+		return t;
+	}
+
+	// A selection box in one mode with 10 slots: a name, an input (editable or not), a button.
+	static void SelectionBox(Transform parent, string name, GameObject handler, string function, bool editable)
+	{
+		Transform t = Child(parent, name);
+		scriptSelectionBoxNGUI box = t.gameObject.AddComponent<scriptSelectionBoxNGUI>();
+		box.Modes = new[] { "match_making" };
+		box.ModeTitles = new[] { name };
+		box.ModeSelectionButtonLabels = new[] { "SELECT" };
+		box.ModeInputHandlers = new[] { handler };
+		box.ModeSelectionFunctions = new[] { function };
+		box.ModeInputChangedFunctions = new[] { "" };
+		box.TextInputEnabledInMode = new[] { editable };
+		box.WhenClosingHandlers = new GameObject[0];
+		box.WhenClosingFunctions = new string[0];
+		box.ElementEnabledCount = 3;
+		box.Slots = new GameObject[10];
+		for (int i = 0; i < 10; i++)
+		{
+			Transform slot = Child(t, "slot" + i), r = Child(slot, "root");
+			Label(r, "name", "");
+			Transform input = Child(r, "input");
+			input.gameObject.AddComponent<Collider>();
+			input.gameObject.AddComponent<UISlicedSprite>();
+			input.gameObject.AddComponent<UIButtonKeys>();
+			UIInput ui = input.gameObject.AddComponent<UIInput>();
+			ui.label = Label(input, "Label", "").GetComponent<UILabel>();
+			ui.eventReceiver = t.gameObject;
+			ui.functionName = "OnSubmitSelectionName_0" + i;
+			Transform button = MsgButton(slot, "button", t.gameObject, "OnButtonMessageSelection_0" + i);
+			button.Find("Label").name = "label";
+			Label(Child(slot, "selectionBoxSelectedSprite"), "Sprite", "*");
+			box.Slots[i] = slot.gameObject;
+		}
+	}
+}
