@@ -90,9 +90,8 @@ public static class HostScenes
 		m.m_levelSelectionCategoryName = Label(w, "CategoryName", "");
 		m.m_levelSelectionLevelIcon = Child(w, "LevelIcon");
 		m.m_levelSelectionLevelIcon.gameObject.AddComponent<UISprite>();
-		string[] ls = { "USE", "180", "NONE", "CANCEL", "NextLevel", "PrevLevel", "NextCategory", "PrevCategory" };
-		foreach (string s in ls)
-			MsgButton(w, "ButtonLevel-" + s, mgo, "ButtonPressedLS" + s);
+		foreach (string s in new[] { "Use", "180", "None", "Cancel", "NextLevel", "PrevLevel", "NextCategory", "PrevCategory" })
+			MsgButton(w, "ButtonLevel-" + (s.Length <= 6 ? s.ToUpper() : s), mgo, "ButtonPressedLS" + s);
 
 		Transform g = m.m_generatorSettingsWindow = Child(root, "GeneratorSettingsWindow");
 		scriptGeneratorSettings gs = g.gameObject.AddComponent<scriptGeneratorSettings>();

@@ -506,6 +506,7 @@ public sealed class scriptSaveGameManager : MonoBehaviour
 		{
 			// Needs to be created
 			mms = new scriptMatchMakingServer();
+			while( scriptNetworkManager.sm_personalMatchMakingServers.Count < index ) scriptNetworkManager.sm_personalMatchMakingServers.Add(new scriptMatchMakingServer());
 			scriptNetworkManager.sm_personalMatchMakingServers.Add(mms);
 		}
 
