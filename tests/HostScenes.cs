@@ -47,6 +47,7 @@ public static class HostScenes
 		m.m_buttonPlay = root.Find("ButtonPlay");
 		m.m_buttonHostAGame = root.Find("ButtonHostAGame");
 		m.m_buttonLookForAGame = root.Find("ButtonLookForAGame");
+		Child(root, "AssignGamepadButtons").gameObject.AddComponent<scriptAssignGamepadButtons>();
 	}
 
 	// scriptServerScreenHostAGameManager with every field it reads, its windows and selection boxes.
@@ -118,6 +119,7 @@ public static class HostScenes
 
 		SelectionBox(root, "connectionSelectionBoxSystem", mgo, "SelectMatchMakingSystem", false);
 		SelectionBox(root, "connectionSelectionBoxPersonal", mgo, "SelectAndUpdateMatchMakingPersonal", true);
+		Child(root, "AssignGamepadButtons").gameObject.AddComponent<scriptAssignGamepadButtons>();
 		return m;
 	}
 
