@@ -42,7 +42,11 @@ public static class StartScenes
 		menu.m_rocketShipRight = Child(root, "RocketShipRight");
 		menu.m_labelLite = Label(root, "LabelLite", "LITE");
 		menu.m_sendFeedbackPanel = Child(root, "SendFeedbackPanel");
-		Button(menu.m_sendFeedbackPanel, "buttonCancel", -1);
+		MessageButton(menu.m_sendFeedbackPanel, "buttonCancel", menu.gameObject, "OnButtonSendFeedbackCancel");
+		TextInput(menu.m_sendFeedbackPanel, "InputName", "NAME", menu.gameObject, "OnSendFeedbackName");
+		TextInput(menu.m_sendFeedbackPanel, "InputEMail", "E-MAIL", menu.gameObject, "OnSendFeedbackEMail");
+		TextInput(menu.m_sendFeedbackPanel, "InputMessage", "MESSAGE", menu.gameObject, "OnSendFeedbackMessage");
+		MessageButton(menu.m_sendFeedbackPanel, "buttonSend", menu.gameObject, "OnButtonSendFeedbackSend");
 		menu.m_sendFeedbackPanel.gameObject.SetActive(false);
 		menu.m_quickResultBox = QuickResultBox(root);
 		int[] ids = { 0, 1, 2, 3, 4, 5, 11, 13 };
@@ -78,6 +82,30 @@ public static class StartScenes
 		if (iD >= 0)
 			t.gameObject.AddComponent<scriptMainMenuButtons>().m_iD = iD;
 		return t;
+	}
+
+	// A button that sends function to target when tapped (UIButtonMessage).
+	public static Transform MessageButton(Transform parent, string name, GameObject target, string function)
+	{
+		Transform t = Button(parent, name, -1);
+		UIButtonMessage message = t.gameObject.AddComponent<UIButtonMessage>();
+		message.target = target;
+		message.functionName = function;
+		return t;
+	}
+
+	// A text field whose scriptTextInputHelper hands the typed text to function on handler when
+	// the field loses focus; the label's text is the hint.
+	public static UIInput TextInput(Transform parent, string name, string hint, GameObject handler, string function)
+	{
+		Transform t = Child(parent, name);
+		t.gameObject.AddComponent<Collider>();
+		UIInput input = t.gameObject.AddComponent<UIInput>();
+		input.label = Label(t, "Label", hint).GetComponent<UILabel>();
+		scriptTextInputHelper helper = t.gameObject.AddComponent<scriptTextInputHelper>();
+		helper.Handler = handler;
+		helper.HandlerFunction = function;
+		return input;
 	}
 
 	public static Transform QuickResultBox(Transform parent)

@@ -174,6 +174,7 @@ public sealed class scriptEditorNGUI : MonoBehaviour
 	void OnButtonMessageBGMPrev() {Press(scriptEditorController.GUI_BUTTON_BGM_PREV);}
 	void OnButtonMessageBGMNext() {Press(scriptEditorController.GUI_BUTTON_BGM_NEXT);}
 	void OnButtonMessageRelease() {m_controller.Release();}
+	void OnButtonMessageSubmitToContest() {m_controller.SubmitToContest();}
 
 	// checkboxes
 	void OnCheckboxUseGravity(bool isChecked) {Toggle(scriptEditorController.GUI_BUTTON_USE_GRAVITY, isChecked);}
