@@ -239,10 +239,15 @@ namespace UnityEngine
 			return list;
 		}
 
+		// A behaviour whose object is destroyed before its first frame never starts (as in Unity), so never updates.
 		private static void RunStarts()
 		{
+			HashSet<GameObject> dying = new HashSet<GameObject>();
+			foreach (KeyValuePair<Object, float> p in s_pendingDestroy)
+				if (p.Key is GameObject g && p.Value <= Time.time + 1e-4f)
+					dying.Add(g);
 			foreach (GameObject go in SceneObjects())
-				if (go.activeInHierarchy)
+				if (go.activeInHierarchy && !Dying(go, dying))
 					foreach (Component c in go.m_components.ToArray())
 						if (c is MonoBehaviour mb && mb.m_enabledState && !mb.m_started && !mb.m_destroyed)
 						{
@@ -251,6 +256,14 @@ namespace UnityEngine
 							if (r is IEnumerator e)
 								StartCoroutine(mb, e);
 						}
+		}
+
+		private static bool Dying(GameObject go, HashSet<GameObject> dying)
+		{
+			for (Transform t = go.transform; dying.Count > 0 && t != null; t = t.m_parent)
+				if (dying.Contains(t.gameObject))
+					return true;
+			return false;
 		}
 
 		private static void CallAll(string method)

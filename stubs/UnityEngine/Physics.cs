@@ -2,8 +2,8 @@
 // RaycastHit and the static Physics class. Plain, not a physics engine: each fixed step bodies
 // integrate velocity (and gravity); contacts are overlaps of the colliders' world bounds (a mesh
 // collider only where its triangles reach); a solid contact pushes the moving body out along the
-// axis of least penetration in XY and removes its velocity into the other. Queries answer from the
-// bounds, and rays test a mesh collider's triangles.
+// axis of least penetration in XY and removes its velocity into the other (or turns it back, by the
+// materials' bounciness). Queries answer from the bounds, and rays test a mesh collider's triangles.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -58,10 +58,13 @@ namespace UnityEngine
 		}
 	}
 
+	// Bounciness (0..1) is what the contacts use: a solid contact bounces by the average of both sides'.
 	public class PhysicMaterial : Object
 	{
 		public PhysicMaterial() { }
 		public PhysicMaterial(string name) { this.name = name; }
+
+		public float bounciness { get; set; }
 	}
 
 	// A collider without a shape of its own is the box of its transform (position, lossyScale).
@@ -139,13 +142,16 @@ namespace UnityEngine
 		}
 	}
 
-	// Contacts and rays use the mesh's triangles in world space (both faces); convex is state only.
+	// Contacts and rays use the mesh's triangles in world space (both faces). A convex collider is a
+	// solid hull in Unity; made from a flat mesh (the game's water) it is here the mesh's prism through
+	// the play plane, unbounded along z: contacts and queries meet it at any depth.
 	public class MeshCollider : Collider
 	{
 		[NonSerialized] private Vector3[] m_world;
 		[NonSerialized] private int[] m_triangles;
 		[NonSerialized] private Bounds m_worldBounds;
-		[NonSerialized] private (Mesh, int, Vector3, Vector3, Quaternion) m_key;
+		[NonSerialized] private bool m_prism;
+		[NonSerialized] private (Mesh, int, Vector3, Vector3, Quaternion, bool) m_key;
 
 		public Mesh sharedMesh { get; set; }
 		public bool convex { get; set; }
@@ -160,7 +166,7 @@ namespace UnityEngine
 				m_worldBounds = new Bounds(t.position, Vector3.zero);
 				return false;
 			}
-			var key = (mesh, mesh.m_version, t.position, t.lossyScale, t.rotation);
+			var key = (mesh, mesh.m_version, t.position, t.lossyScale, t.rotation, convex);
 			if (m_world != null && key.Equals(m_key))
 				return true;
 			m_key = key;
@@ -174,6 +180,9 @@ namespace UnityEngine
 			}
 			if (m_world.Length == 0)
 				m_worldBounds = new Bounds(t.position, Vector3.zero);
+			m_prism = convex && m_world.Length > 0 && m_worldBounds.size.z < 0.01f;
+			if (m_prism)
+				m_worldBounds.SetMinMax(new Vector3(m_worldBounds.min.x, m_worldBounds.min.y, -1e6f), new Vector3(m_worldBounds.max.x, m_worldBounds.max.y, 1e6f));
 			return true;
 		}
 
@@ -233,6 +242,8 @@ namespace UnityEngine
 			normal = -ray.direction;
 			if (!Refresh() || !m_worldBounds.IntersectRay(ray))
 				return false;
+			if (m_prism)
+				return PrismHit(ray, maxDistance, out distance);
 			Vector3 o = ray.origin, d = ray.direction;
 			for (int i = 0; i + 2 < m_triangles.Length; i += 3)
 			{
@@ -250,6 +261,36 @@ namespace UnityEngine
 			}
 			return distance <= maxDistance;
 		}
+
+		// Where the ray's path in XY first enters a triangle (at once when it starts inside one).
+		private bool PrismHit(Ray ray, float maxDistance, out float distance)
+		{
+			distance = float.PositiveInfinity;
+			Vector3 o = ray.origin, d = ray.direction;
+			for (int i = 0; i + 2 < m_triangles.Length; i += 3)
+			{
+				Vector3[] v = { m_world[m_triangles[i]], m_world[m_triangles[i + 1]], m_world[m_triangles[i + 2]] };
+				float s0 = Side(v[0], v[1], o), s1 = Side(v[1], v[2], o), s2 = Side(v[2], v[0], o);
+				if ((s0 >= 0f && s1 >= 0f && s2 >= 0f) || (s0 <= 0f && s1 <= 0f && s2 <= 0f))
+				{
+					distance = 0f;
+					break;
+				}
+				for (int k = 0; k < 3; k++)
+				{
+					Vector3 p = v[k], e = v[(k + 1) % 3] - p;
+					float den = d.x * e.y - d.y * e.x;
+					if (den == 0f)
+						continue;
+					float t = ((p.x - o.x) * e.y - (p.y - o.y) * e.x) / den, u = ((p.x - o.x) * d.y - (p.y - o.y) * d.x) / den;
+					if (t >= 0f && u >= 0f && u <= 1f && t < distance)
+						distance = t;
+				}
+			}
+			return distance <= maxDistance;
+		}
+
+		private static float Side(Vector3 a, Vector3 b, Vector3 p) { return (b.x - a.x) * (p.y - a.y) - (b.y - a.y) * (p.x - a.x); }
 	}
 
 	public struct ContactPoint
@@ -464,18 +505,19 @@ namespace UnityEngine
 
 			bool moveA = ba != null && ba.CanMove(axis), moveB = bb != null && bb.CanMove(axis);
 			float share = moveA && moveB ? 0.5f : 1f;
-			if (moveA) Push(ba, normal, depth * share);
-			if (moveB) Push(bb, -normal, depth * share);
+			float bounce = ((a.material != null ? a.material.bounciness : 0f) + (b.material != null ? b.material.bounciness : 0f)) * 0.5f;
+			if (moveA) Push(ba, normal, depth * share, bounce);
+			if (moveB) Push(bb, -normal, depth * share, bounce);
 		}
 
-		private static void Push(Rigidbody body, Vector3 normal, float distance)
+		private static void Push(Rigidbody body, Vector3 normal, float distance, float bounce)
 		{
 			if (distance > 0f)
 				body.transform.position += normal * distance;
 			Vector3 v = body.velocity;
 			float into = Vector3.Dot(v, normal);
 			if (into < 0f)
-				body.velocity = v - normal * into;
+				body.velocity = v - normal * into * (1f + bounce);
 		}
 
 		// To the collider's object, and to its rigidbody's object when that is another one.
