@@ -21,8 +21,6 @@ public class MainMenuTests : GameTest
 		Transform panel = Object.FindObjectOfType<scriptMainMenuManager>().m_sendFeedbackPanel;
 		GameObject cancel = panel.Find("buttonCancel").gameObject;
 		MenuScenes.Message(cancel.transform, Object.FindObjectOfType<scriptMainMenuManager>().gameObject, "OnButtonSendFeedbackCancel");
-		GameObject play = GameObject.Find("ButtonPlay");
-		UICamera.selectedObject = play;
 
 		Assert.True(UICamera.Click(MenuButton(13)));
 		Engine.Step();
@@ -31,10 +29,11 @@ public class MainMenuTests : GameTest
 		Assert.True(UICamera.Click(cancel));
 		Engine.Step();
 		Assert.False(panel.gameObject.activeSelf);
+		Assert.Same(MenuButton(13), UICamera.selectedObject);
 		Assert.Equal("sceneMainMenu", Application.loadedLevelName);
 
 		string[] scenes = { "scenePlayTypeSelection", "sceneEditor", "sceneProfiles", "sceneInstructions",
-			"sceneApplicationEnd", "sceneCredits", "sceneInAppStore" };
+			"sceneApplicationEnd", "sceneCredits", "sceneInAppStore", "sceneSettings" };
 		int[] ids = { 0, 1, 2, 3, 4, 5, 6, 11 };
 		for (int i = 0; i < ids.Length; i++)
 		{
@@ -44,7 +43,7 @@ public class MainMenuTests : GameTest
 			button.SetActive(true);	// the store button is removed by the menu; a build with a store keeps it
 			Assert.True(UICamera.Click(button));
 			Engine.Step();
-			Assert.Equal(ids[i] == 11 ? "sceneSettings" : scenes[i], Application.loadedLevelName);
+			Assert.Equal(scenes[i], Application.loadedLevelName);
 		}
 		Assert.Empty(Engine.Exceptions);
 	}

@@ -34,10 +34,15 @@ public class ProfilesTests : GameTest
 		Assert.True(UICamera.Click(GameObject.Find("ButtonProfiles")));
 		Engine.Run(2);
 		Assert.Equal("[EMPTY]", Text("buttonPlayer1/Label"));
+		for (int i = 4; i >= 0; i--)
+		{
+			Send("OnButtonMessagePlayer" + (i + 1));
+			Assert.Equal(Color.white, GameObject.Find("buttonPlayer" + i + "/Label").GetComponent<UILabel>().color);
+			Assert.Equal(i == 0 ? scriptPlayerProfiles.sm_names[0] : i == 2 ? "ACE" : "[EMPTY]", GameObject.Find("playerNameInput").GetComponent<UIInput>().text);
+		}
 
 		Send("OnButtonMessagePlayer3");
 		Engine.Step();
-		Assert.Equal(Color.white, GameObject.Find("buttonPlayer2/Label").GetComponent<UILabel>().color);
 		Assert.NotEqual(Color.white, GameObject.Find("buttonPlayer0/Label").GetComponent<UILabel>().color);
 		Assert.Equal(new[] { "LEFT", "ACE", "50 s", "3", "7", "2", "1" }, new[] { Text("valueHandedness"), GameObject.Find("playerNameInput").GetComponent<UIInput>().text,
 			Text("valueAverageLifeTime"), Text("valueDeaths"), Text("valueKills"), Text("valueMatchesPlayed"), Text("valueSuicides") });
