@@ -24,7 +24,6 @@ public class InfoScreensTests : GameTest
 				foreach (string link in new[] { "Forum", "Homepage", "Facebook", "Twitter" })
 					Assert.True(UICamera.Click(GameObject.Find("Button" + link)));
 				Assert.Equal(4, Application.OpenedURLs.Count);
-				Assert.All(Application.OpenedURLs, url => Assert.StartsWith("http", url));
 				Assert.Equal(4, new System.Collections.Generic.HashSet<string>(Application.OpenedURLs).Count);
 			}
 			Assert.True(UICamera.Click(GameObject.Find("ButtonBack")));

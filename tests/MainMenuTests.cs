@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -5,10 +6,7 @@ public class MainMenuTests : GameTest
 {
 	static GameObject MenuButton(int iD)
 	{
-		foreach (scriptMainMenuButtons b in Resources.FindObjectsOfTypeAll(typeof(scriptMainMenuButtons)))
-			if (b.m_iD == iD)
-				return b.gameObject;
-		return null;
+		return Resources.FindObjectsOfTypeAll(typeof(scriptMainMenuButtons)).Cast<scriptMainMenuButtons>().First(b => b.m_iD == iD).gameObject;
 	}
 
 	// The player taps each button of the main menu: it loads that button's scene; the feedback

@@ -2,7 +2,7 @@ using UnityEngine;
 using static StartScenes;
 
 // The objects the menu scenes held (settings, profiles, instructions, store, credits), built when
-// the game loads them, and the persistent sound managers.
+// the game loads them.
 public static class MenuScenes
 {
 	public static void Register()
@@ -63,9 +63,8 @@ public static class MenuScenes
 			stars.m_backgrounds[i] = Child(stars.transform, "Background" + i).gameObject;
 	}
 
-	// scriptPlayerProfilesButtons with the UI camera, the five name buttons, the stats labels, the name
-	// input (with scriptTextInputHelper), the colour panel (a 2x2 colour texture over [-0.5, 0.5]: blue
-	// bottom left, green top right) and the confirmation panel, which disables the other colliders.
+	// scriptPlayerProfilesButtons and what it finds; the colour texture spans [-0.5, 0.5] (blue bottom
+	// left, green top right); the confirmation panel disables the other colliders.
 	public static void BuildProfiles()
 	{
 		Transform root = Child(null, "UI Root (2D)");
@@ -107,8 +106,7 @@ public static class MenuScenes
 		confirm.gameObject.AddComponent<scriptDisableColliders>().CollidersToSkip = new[] { ok.GetComponent<Collider>(), cancel.GetComponent<Collider>() };
 	}
 
-	// scriptCreditsManager scrolling its list up 60 units a second and wrapping above 100, its link
-	// buttons, and Back.
+	// The credits list scrolls 60 units a second and wraps above 100.
 	public static void BuildCredits()
 	{
 		scriptCreditsManager credits = Child(null, "CreditsManager").gameObject.AddComponent<scriptCreditsManager>();

@@ -3,8 +3,7 @@ using Xunit;
 
 public class ProfilesTests : GameTest
 {
-	static GameObject Manager { get { return GameObject.Find("ProfilesManager"); } }
-	static void Send(string message) { Manager.SendMessage(message); }
+	static void Send(string message) { GameObject.Find("ProfilesManager").SendMessage(message); }
 	static string Text(string name) { return GameObject.Find(name).GetComponent<UILabel>().text; }
 	static int ColorOf(string name) { return scriptMisc.ColorToInt(GameObject.Find(name).GetComponent<Renderer>().material.color); }
 	static int Green { get { return scriptMisc.ColorToInt(Color.green); } }
@@ -34,21 +33,21 @@ public class ProfilesTests : GameTest
 		Assert.True(UICamera.Click(GameObject.Find("ButtonProfiles")));
 		Engine.Run(2);
 		Assert.Equal("[EMPTY]", Text("buttonPlayer1/Label"));
+		UIInput input = GameObject.Find("playerNameInput").GetComponent<UIInput>();
 		for (int i = 4; i >= 0; i--)
 		{
 			Send("OnButtonMessagePlayer" + (i + 1));
 			Assert.Equal(Color.white, GameObject.Find("buttonPlayer" + i + "/Label").GetComponent<UILabel>().color);
-			Assert.Equal(i == 0 ? scriptPlayerProfiles.sm_names[0] : i == 2 ? "ACE" : "[EMPTY]", GameObject.Find("playerNameInput").GetComponent<UIInput>().text);
+			Assert.Equal(i == 0 ? scriptPlayerProfiles.sm_names[0] : i == 2 ? "ACE" : "[EMPTY]", input.text);
 		}
 
 		Send("OnButtonMessagePlayer3");
 		Engine.Step();
 		Assert.NotEqual(Color.white, GameObject.Find("buttonPlayer0/Label").GetComponent<UILabel>().color);
-		Assert.Equal(new[] { "LEFT", "ACE", "50 s", "3", "7", "2", "1" }, new[] { Text("valueHandedness"), GameObject.Find("playerNameInput").GetComponent<UIInput>().text,
+		Assert.Equal(new[] { "LEFT", "ACE", "50 s", "3", "7", "2", "1" }, new[] { Text("valueHandedness"), input.text,
 			Text("valueAverageLifeTime"), Text("valueDeaths"), Text("valueKills"), Text("valueMatchesPlayed"), Text("valueSuicides") });
 		Assert.Equal(scriptMisc.ColorToInt(Color.red), ColorOf("colorSelectionCurrent"));
 
-		UIInput input = GameObject.Find("playerNameInput").GetComponent<UIInput>();
 		input.selected = true;
 		Engine.Step();
 		input.text = "BOB";

@@ -27,12 +27,9 @@ public class SaveGameTests : GameTest
 		for (int p = 0; p < P.MAX_PROFILES; p++)
 		{
 			P.sm_names[p] = "PILOT " + k + p;
-			P.sm_deaths[p] = 100 * k + p + 1;
-			P.sm_suicides[p] = 100 * k + p + 2;
-			P.sm_kills[p] = 100 * k + p + 3;
-			P.sm_matchesPlayed[p] = 100 * k + p + 4;
-			P.sm_currentGun1[p] = 10 * k + p;
-			P.sm_currentGun2[p] = 10 * k + p + 1;
+			int n = 0;
+			foreach (int[] a in new[] { P.sm_deaths, P.sm_suicides, P.sm_kills, P.sm_matchesPlayed, P.sm_currentGun1, P.sm_currentGun2 })
+				a[p] = 100 * k + 10 * n++ + p;
 			P.sm_currentRocketShipType[p] = (k + p) % 4;
 			P.sm_handedness[p] = (P.Handedness)((k + p) % 2);
 			P.sm_colors[p] = scriptMisc.IntToColor(0x102030 * k + p);
@@ -84,6 +81,7 @@ public class SaveGameTests : GameTest
 		Assert.Equal("10.0.1.2", scriptNetworkManager.sm_personalMatchMakingServers[2].m_mmsIP);
 		S.NNUKE_SaveGame(true);
 		Assert.Equal(saved, SavedLines());
+		S.sm_halfResolution = false;	// full screen size for the tests after this one
 	}
 
 	// A save whose statistics were edited (the checksum no longer matches) keeps its settings but

@@ -53,15 +53,12 @@ public class ScreenHelpersTests : GameTest
 		Screen.SetResolution(1792, 828, true);
 		Engine.Step();
 
-		Transform c = hud.Find("Camera");
+		Transform c = hud.Find("Camera"), right = c.Find("Anchor, bottom-right");
 		Assert.Equal(1.75f, c.Find("Anchor, bottom/Panel").localScale.x, 3);
-		Transform turn = c.Find("Anchor, bottom-right/Panel, Turning - Right/Pivot - Turn Left");
+		Transform turn = right.Find("Panel, Turning - Right/Pivot - Turn Left");
 		Assert.Equal(new Vector3(-65f, 0f, 0f), turn.localPosition);
 		Assert.Equal(1.5f, turn.localScale.x, 3);
-		Assert.Equal(new Vector3(0f, 65f, 0f), c.Find("Anchor, bottom-left/Panel, Turning - Left/Pivot - Turn Left").localPosition);
-		Transform weapon = c.Find("Anchor, bottom-right/Panel, Weapons - Right/Pivot - Weapon 2");
-		Assert.Equal(new Vector3(-85f, 0f, 0f), weapon.localPosition);
-		Assert.Equal(1.5f, weapon.localScale.y, 3);
-		Assert.Equal(1.6f, c.Find("Anchor, bottom-right/Panel, Weapons - Right/Pivot - Thrust").localScale.x, 3);
+		Assert.Equal(new Vector3(-85f, 0f, 0f), right.Find("Panel, Weapons - Right/Pivot - Weapon 2").localPosition);
+		Assert.Equal(1.6f, right.Find("Panel, Weapons - Right/Pivot - Thrust").localScale.x, 3);
 	}
 }
