@@ -18,7 +18,6 @@ public class MainMenuTests : GameTest
 		MenuScenes.StartAtMainMenu();
 		Transform panel = Object.FindObjectOfType<scriptMainMenuManager>().m_sendFeedbackPanel;
 		GameObject cancel = panel.Find("buttonCancel").gameObject;
-		MenuScenes.Message(cancel.transform, Object.FindObjectOfType<scriptMainMenuManager>().gameObject, "OnButtonSendFeedbackCancel");
 
 		Assert.True(UICamera.Click(MenuButton(13)));
 		Engine.Step();

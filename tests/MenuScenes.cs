@@ -114,7 +114,7 @@ public static class MenuScenes
 		credits.m_endY = 100f;
 		credits.m_speedMultiplier = 60f;
 		foreach (string link in new[] { "Forum", "Homepage", "Facebook", "Twitter" })
-			Message(Button(credits.transform, "Button" + link, -1), credits.gameObject, "OnButton" + link);
+			MessageButton(credits.transform, "Button" + link, credits.gameObject, "OnButton" + link);
 		Button(null, "ButtonBack", -1).gameObject.AddComponent<scriptCreditsButtons>();
 	}
 
@@ -131,13 +131,5 @@ public static class MenuScenes
 		t.gameObject.AddComponent<Collider>();
 		t.gameObject.AddComponent<UICheckbox>();
 		return t;
-	}
-
-	// A UIButtonMessage: tapping the button sends function to target.
-	public static void Message(Transform button, GameObject target, string function)
-	{
-		UIButtonMessage m = button.gameObject.AddComponent<UIButtonMessage>();
-		m.target = target;
-		m.functionName = function;
 	}
 }
