@@ -10,7 +10,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test starts as a fresh run of the game: a clean engine, the game's static fields as the
-// program starts with them, and an empty PlayerPrefs folder of its own.
+// program starts with them (LAN broadcasts pointed at this machine), and an empty PlayerPrefs folder of its own.
 public abstract class GameTest : IDisposable
 {
 	protected readonly string m_prefsFolder;
@@ -22,6 +22,7 @@ public abstract class GameTest : IDisposable
 		Directory.CreateDirectory(m_prefsFolder);
 		Engine.Reset();
 		RestoreGameStatics();
+		scriptLANSniffer.sm_broadcastAddress = System.Net.IPAddress.Loopback;	// nothing leaves this machine
 		PlayerPrefs.Folder = m_prefsFolder;
 		UnityEngine.Random.InitState(1);
 	}

@@ -107,20 +107,27 @@ public static class HostScenes
 		MsgButton(g, "buttonCancel", mgo, "OnButtonMessageGeneratorCancel");
 		g.gameObject.SetActive(false);
 
-		Transform f = m.m_filterWindow = Child(root, "FilterWindow");
-		scriptFilterWindow fw = f.gameObject.AddComponent<scriptFilterWindow>();
-		fw.m_checkBoxCountry = Checkbox(f, "CheckBoxCountry", false);
-		fw.m_checkBoxOS = Checkbox(f, "CheckBoxOS", false);
-		fw.m_labelCountry = Label(f, "LabelCountry", "ONLY MY COUNTRY");
-		fw.m_labelOS = Label(f, "LabelOS", "ONLY MY OS");
-		MsgButton(f, "ButtonClose", mgo, "ButtonPressedFilterClose");
-		f.gameObject.SetActive(false);
-		MsgButton(root, "ButtonFilter", mgo, "ButtonPressedFilterOpen");
+		m.m_filterWindow = FilterWindow(root, mgo);
 
 		SelectionBox(root, "connectionSelectionBoxSystem", mgo, "SelectMatchMakingSystem", false);
 		SelectionBox(root, "connectionSelectionBoxPersonal", mgo, "SelectAndUpdateMatchMakingPersonal", true);
 		Child(root, "AssignGamepadButtons").gameObject.AddComponent<scriptAssignGamepadButtons>();
 		return m;
+	}
+
+	// The filter window (closed) and the button that opens it, both handled by the screen's manager.
+	public static Transform FilterWindow(Transform root, GameObject manager)
+	{
+		Transform f = Child(root, "FilterWindow");
+		scriptFilterWindow fw = f.gameObject.AddComponent<scriptFilterWindow>();
+		fw.m_checkBoxCountry = Checkbox(f, "CheckBoxCountry", false);
+		fw.m_checkBoxOS = Checkbox(f, "CheckBoxOS", false);
+		fw.m_labelCountry = Label(f, "LabelCountry", "ONLY MY COUNTRY");
+		fw.m_labelOS = Label(f, "LabelOS", "ONLY MY OS");
+		MsgButton(f, "ButtonClose", manager, "ButtonPressedFilterClose");
+		f.gameObject.SetActive(false);
+		MsgButton(root, "ButtonFilter", manager, "ButtonPressedFilterOpen");
+		return f;
 	}
 
 	public static void BuildLoadingScreen()
@@ -256,21 +263,23 @@ public static class HostScenes
 		return t;
 	}
 
-	// A selection box in one mode with 10 slots: a name, an input (editable or not), a button.
-	static void SelectionBox(Transform parent, string name, GameObject handler, string function, bool editable)
+	// A selection box in one mode with 10 slots (count of them in use): a name, an input (editable or
+	// not; an edit is handed to 'changed'), a button (handed to 'function').
+	public static void SelectionBox(Transform parent, string name, GameObject handler, string function, bool editable,
+		string mode = "match_making", int count = 3, string changed = "")
 	{
 		Transform t = Child(parent, name);
 		scriptSelectionBoxNGUI box = t.gameObject.AddComponent<scriptSelectionBoxNGUI>();
-		box.Modes = new[] { "match_making" };
+		box.Modes = new[] { mode };
 		box.ModeTitles = new[] { name };
 		box.ModeSelectionButtonLabels = new[] { "SELECT" };
 		box.ModeInputHandlers = new[] { handler };
 		box.ModeSelectionFunctions = new[] { function };
-		box.ModeInputChangedFunctions = new[] { "" };
+		box.ModeInputChangedFunctions = new[] { changed };
 		box.TextInputEnabledInMode = new[] { editable };
 		box.WhenClosingHandlers = new GameObject[0];
 		box.WhenClosingFunctions = new string[0];
-		box.ElementEnabledCount = 3;
+		box.ElementEnabledCount = count;
 		box.Slots = new GameObject[10];
 		for (int i = 0; i < 10; i++)
 		{

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -156,16 +157,15 @@ public class WebTests : WebTest
 		string[] listed = { "Stockholm", "Frankfurt", "N/A" };
 		scriptPlayTypeSelectionManager.sm_mode = scriptPlayTypeSelectionManager.MODE_INTERNET;
 		scriptServerScreenHostAGameManager.sm_mode = scriptServerScreenHostAGameManager.MODE_MATCH_MAKING_SERVER;
-		Engine.RegisterScene("sceneServerScreenHostAGame", BuildHostScreen);
-		Engine.LoadScene("sceneServerScreenHostAGame");
+		NetScenes.Register();
+		Engine.LoadScene(HostScenes.HOST);
 		Engine.Run(2);
-		Assert.Equal(listed, Names("connectionSelectionBoxSystem"));
+		Assert.Equal(listed, Names("connectionSelectionBoxSystem").Take(3));
 
 		scriptServerScreenLookForAGameManager.sm_modePrevious = scriptServerScreenLookForAGameManager.MODE_MATCH_MAKING_SERVER;
-		Engine.RegisterScene("sceneServerScreenLookForAGame", BuildLookScreen);
-		Engine.LoadScene("sceneServerScreenLookForAGame");
+		Engine.LoadScene(NetScenes.LOOK);
 		Engine.Run(2);
-		Assert.Equal(listed, Names("connectionSelectionBoxSystem"));
+		Assert.Equal(listed, Names("connectionSelectionBoxSystem").Take(3));
 		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -7,6 +7,7 @@ public static class Program
 {
 	public static int Main()
 	{
+		scriptLANSniffer.sm_broadcastAddress = System.Net.IPAddress.Loopback;	// LAN broadcasts stay on this machine
 		StartScenes.Register();
 		Engine.LoadScene(StartScenes.START_UP);
 		Console.WriteLine("loaded " + StartScenes.START_UP);

@@ -108,8 +108,11 @@ namespace UnityEngine
 	public static class Network
 	{
 		private static bool s_isServer, s_connecting;
-		private static int s_connectFrame, s_port, s_nextViewID;
+		private static int s_connectFrame, s_port, s_nextViewID, s_testFrame = -1;
 		internal static bool s_useNat;
+
+		// Stand-in-only: where the connection attempts went ("ip:port"), for the host to check.
+		public static readonly List<string> ConnectAttempts = new List<string>();
 
 		static Network()
 		{
@@ -121,6 +124,8 @@ namespace UnityEngine
 		{
 			s_isServer = s_connecting = s_useNat = false;
 			s_port = s_nextViewID = 0;
+			s_testFrame = -1;
+			ConnectAttempts.Clear();
 			maxConnections = 0;
 			natFacilitatorIP = "";
 			natFacilitatorPort = 50005;
@@ -161,6 +166,7 @@ namespace UnityEngine
 		{
 			if (string.IsNullOrEmpty(IP))
 				return NetworkConnectionError.EmptyConnectTarget;
+			ConnectAttempts.Add(IP + ":" + remotePort);
 			s_connecting = true;
 			s_connectFrame = Time.frameCount;
 			return NetworkConnectionError.NoError;
@@ -193,10 +199,16 @@ namespace UnityEngine
 		public static void RemoveRPCs(NetworkPlayer playerID) { }
 		public static void RemoveRPCsInGroup(int group) { }
 
-		// No NAT facilitator or connection tester is reachable from here.
-		public static ConnectionTesterStatus TestConnection() { return ConnectionTesterStatus.Error; }
-		public static ConnectionTesterStatus TestConnection(bool forceTest) { return ConnectionTesterStatus.Error; }
-		public static ConnectionTesterStatus TestConnectionNAT() { return ConnectionTesterStatus.Error; }
+		// A test runs on: it is undetermined on the frame it starts (or is forced to start again), then,
+		// as no NAT facilitator or connection tester is reachable from here, it ends in an error.
+		public static ConnectionTesterStatus TestConnection() { return TestConnection(false); }
+		public static ConnectionTesterStatus TestConnection(bool forceTest)
+		{
+			if (forceTest || s_testFrame < 0)
+				s_testFrame = Time.frameCount;
+			return Time.frameCount == s_testFrame ? ConnectionTesterStatus.Undetermined : ConnectionTesterStatus.Error;
+		}
+		public static ConnectionTesterStatus TestConnectionNAT() { return TestConnection(false); }
 	}
 
 	public class NetworkView : Behaviour

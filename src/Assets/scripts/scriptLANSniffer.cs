@@ -23,6 +23,10 @@ public sealed class scriptLANSniffer : MonoBehaviour
 	
 	private static int SNIFFER_SERVER_PORT = 22044;
 
+	// Where the host's game data is broadcast to (tests and runs here point it at this machine)
+
+	public static IPAddress sm_broadcastAddress = IPAddress.Broadcast;
+
 	// The different modes the Sniffer can be in
 	
 	public const int MODE_IDLE   = 0;
@@ -173,9 +177,9 @@ public sealed class scriptLANSniffer : MonoBehaviour
 
 							if ( l_server.m_time < l_recvMsg.m_time )
 							{
-								// Update time
+								// Update time and what the server says
 
-								l_server.m_time = l_recvMsg.m_time;
+								l_server = l_recvMsg;
 
 								sm_lstServers[j] = l_server;
 							}
@@ -239,7 +243,7 @@ public sealed class scriptLANSniffer : MonoBehaviour
 
 			byte[] l_str = Encoding.ASCII.GetBytes( l_message );
 			
-			sm_objUDPClient.Send( l_str, l_str.Length, new IPEndPoint( IPAddress.Broadcast, SNIFFER_CLIENT_PORT ) );
+			sm_objUDPClient.Send( l_str, l_str.Length, new IPEndPoint( sm_broadcastAddress, SNIFFER_CLIENT_PORT ) );
 		}
 	}
 
@@ -371,18 +375,21 @@ public sealed class scriptLANSniffer : MonoBehaviour
 	
 	public static void NNUKE_EndSearching()
 	{
-		if ( sm_objUDPClient != null )
+		lock( sm_lock )
 		{
-			sm_objUDPClient.Close();
-			sm_objUDPClient = null;
-		}
+			if ( sm_objUDPClient != null )
+			{
+				sm_objUDPClient.Close();
+				sm_objUDPClient = null;
+			}
 		
-		sm_mode = MODE_IDLE;
+			sm_mode = MODE_IDLE;
+		}
 	}
 	
 	private static void NNUKE_BeginAsyncReceive()
 	{
-		sm_objUDPClient.BeginReceive( NNUKE_EndAsyncReceive, null );
+		sm_objUDPClient.BeginReceive( NNUKE_EndAsyncReceive, sm_objUDPClient );
 	}
 	
 	private static void NNUKE_EndAsyncReceive( System.IAsyncResult objResult )
@@ -393,6 +400,11 @@ public sealed class scriptLANSniffer : MonoBehaviour
 			
 			byte[] l_rawData = null;
 			
+			if ( objResult.AsyncState != sm_objUDPClient )
+			{
+				return; // the receive of a socket closed since
+			}
+
 			if ( sm_objUDPClient != null )
 			{
 				l_rawData = sm_objUDPClient.EndReceive( objResult, ref l_endPoint );
