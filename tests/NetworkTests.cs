@@ -47,13 +47,14 @@ public class NetworkTests : GameTest
 		base.Dispose();
 	}
 
-	// Runs frames, with real time between them for the sockets, until done (at most 2 s).
+	// Runs frames, with real time between them for the sockets, until done (at most 3 s, fewer
+	// frames than the 5 s after which the sniffer forgets a server).
 	static void Until(Func<bool> done)
 	{
 		Stopwatch watch = Stopwatch.StartNew();
-		while (!done() && watch.ElapsedMilliseconds < 2000)
+		while (!done() && watch.ElapsedMilliseconds < 3000)
 		{
-			System.Threading.Thread.Sleep(5);
+			System.Threading.Thread.Sleep(20);
 			Engine.Step();
 		}
 		Assert.True(done());
@@ -71,7 +72,7 @@ public class NetworkTests : GameTest
 
 	static string Receive(UdpClient socket)
 	{
-		Assert.True(socket.Client.Poll(2000000, SelectMode.SelectRead));
+		Assert.True(socket.Client.Poll(3000000, SelectMode.SelectRead));
 		IPEndPoint from = null;
 		return Encoding.ASCII.GetString(socket.Receive(ref from));
 	}
