@@ -205,6 +205,10 @@ public static class InGameScene
 
 	public static scriptGameController Build(Prefabs p)
 	{
+		// The seats' players start before the controller: they find their HUD labels, which the controller's Start then sets.
+		scriptPlayer[] players = new scriptPlayer[4];
+		for (int i = 0; i < 4; i++)
+			players[i] = Go("Player" + i).AddComponent<scriptPlayer>();
 		GameObject controller = Go("GameController");
 		controller.AddComponent<NetworkView>();
 		scriptGameController gc = controller.AddComponent<scriptGameController>();
@@ -236,7 +240,7 @@ public static class InGameScene
 		Transform[] lights = new Transform[4];
 		for (int i = 0; i < 4; i++)
 		{
-			gc.m_players[i] = Seat(i, p);
+			gc.m_players[i] = Seat(players[i], i, p);
 			cameras[i] = gc.m_players[i].m_camera;
 			lights[i] = gc.m_players[i].m_light;
 		}
@@ -262,9 +266,8 @@ public static class InGameScene
 	}
 
 	// One seat: the player with its input and path finder, game and background cameras, light and HUD.
-	static scriptPlayer Seat(int i, Prefabs p)
+	static scriptPlayer Seat(scriptPlayer player, int i, Prefabs p)
 	{
-		scriptPlayer player = Go("Player" + i).AddComponent<scriptPlayer>();
 		scriptPlayerInput input = player.gameObject.AddComponent<scriptPlayerInput>();
 		player.m_aStar = player.gameObject.AddComponent<scriptAStar>();
 		string joy = "Joy" + (i + 1) + " - ";
