@@ -28,6 +28,8 @@ public class scriptNavigationEngine : MonoBehaviour
 		public float m_mapDX;
 		public float m_mapDY;
 		public float[] m_expense;
+		List<Vector4> m_pendingAreas = new List<Vector4>();
+		int m_pendingFrame;
 		static readonly byte[] EXPENSE_MASK = new byte[]
 		{
 			2, 2, 2, 2, 2, 2, 
@@ -77,6 +79,12 @@ public class scriptNavigationEngine : MonoBehaviour
 			
 				case STATE_READY:
 				{
+					if(m_pendingAreas.Count > 0 && Time.frameCount > m_pendingFrame)
+					{
+						foreach(Vector4 a in m_pendingAreas)
+							TestArea_NNUKE(a.x, a.y, a.z, a.w);
+						m_pendingAreas.Clear();
+					}
 				}
 				break;
 			};
@@ -146,7 +154,7 @@ public class scriptNavigationEngine : MonoBehaviour
 						int newY = outerY - cCY;
 					
 						// Check if in the circle
-						if(newX*newX + newY*newY > pPE_CIRCULAR_RADIUS)
+						if(newX*newX + newY*newY > pPE_CIRCULAR_RADIUS * pPE_CIRCULAR_RADIUS)
 							continue;
 				
 						// Index the cell
@@ -176,8 +184,19 @@ public class scriptNavigationEngine : MonoBehaviour
 			UpdateMap_NNUKE(minX, minY, maxX, maxY);
 		}
 
+		// Land carves its hole in its next Update and drops its old pieces at the end of that frame: the cells are re-tested a frame later.
 		[Obfuscate]
 		public static void UpdateMap_NNUKE(float minX, float minY, float maxX, float maxY)
+		{
+			if(scriptGameController.sm_aiBotsN <= 0)
+				return;
+
+			sm_this.m_pendingAreas.Add(new Vector4(minX, minY, maxX, maxY));
+			sm_this.m_pendingFrame = Time.frameCount;
+		}
+
+		[Obfuscate]
+		static void TestArea_NNUKE(float minX, float minY, float maxX, float maxY)
 		{
 			if(scriptGameController.sm_aiBotsN <= 0)
 				return;
@@ -288,8 +307,6 @@ public class scriptNavigationEngine : MonoBehaviour
 			m_map[id] = mapValue;
 			if(expenseValue)
 				m_expense[id] = 15.0f;
-			else
-				m_expense[id] = 0.0f;
 		}
 
 		[Obfuscate]

@@ -951,7 +951,7 @@ public sealed class scriptGameController : MonoBehaviour
     {
         List<Transform> instances = scriptBase.sm_instances;
         
-        if (instances == null || instances.Count <= 1)
+        if (instances == null || instances.Count <= 0)
         {
             return null;
         }
@@ -1216,7 +1216,6 @@ public sealed class scriptGameController : MonoBehaviour
                     }
 
                     rS.m_turboThrustTimerS = 0.5f; // Additional stimulation.
-                    rS.m_oldAIPositionTimerS = 0f;
                 }
                 else
                 {
@@ -1478,6 +1477,7 @@ public sealed class scriptGameController : MonoBehaviour
             // Stay landed until health and fuel are full.
             if (rS.m_landed)
             {
+                rS.m_oldAIPositionTimerS = 0f; // Docked, not stuck.
                 if (rS.m_health < rS.m_healthMax || rS.m_fuel < rS.m_fuelMax)
                 {
                     return; // If landed, do nothing.
