@@ -96,4 +96,111 @@ public class InGameTests : GameTest
 		Assert.True(ship.transform.eulerAngles.z < angle - 20f);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// Fires gun 1 of seat 0 for that many frames; returns the bullets it made.
+	static System.Collections.Generic.List<scriptBullet> Fire(int frames)
+	{
+		Engine.Run(2);
+		var before = InGameScene.All<scriptBullet>();
+		InGameScene.Press(0, "buttonWeapon1", true);
+		Engine.Run(frames);
+		InGameScene.Press(0, "buttonWeapon1", false);
+		Engine.Run(1);
+		return InGameScene.All<scriptBullet>().Except(before).ToList();
+	}
+
+	// Weapons: each gun fires its bullet ahead with its launch speed, recoil and overheat, at its
+	// interval and spread, not when overheated; the electrifier zaps a ship in range; the special
+	// weapons toggle on and off, and warp times out.
+	[Fact]
+	public void EachGunFiresItsBulletAndTheSpecialWeaponsToggle()
+	{
+		InGameScene.StartLocalMatch(2, 0);
+		scriptPlayer player = InGameScene.Player(0);
+		scriptRocketShip ship = InGameScene.Ship(0), other = InGameScene.Ship(1);
+		Rigidbody body = ship.GetComponent<Rigidbody>();
+		foreach (int gun in new[] { 0, 1, 2, 3, 4, 5, 7, 9 })
+		{
+			InGameScene.Put(ship, Vector3.zero, Vector3.zero);
+			ship.m_gunOverheat1 = 0f;
+			player.SetGun1(gun);
+			scriptBullet bullet = Fire(2).Single();
+			Assert.Equal(gun, bullet.m_type);
+			Assert.Same(ship.transform, bullet.m_owner);
+			Assert.True(gun == 7 ? bullet.transform.position.y < 0f : bullet.transform.position.y > 50f);
+			Assert.InRange(bullet.GetComponent<Rigidbody>().velocity.magnitude, gun == 7 ? 0f : scriptGameController.GUN_BULLET_LAUNCH_SPEED[gun] - 5f, gun == 7 ? 0f : scriptGameController.GUN_BULLET_LAUNCH_SPEED[gun] + 5f);
+			Assert.InRange(body.velocity.y, -scriptGameController.FIRE_RECOIL[gun] * 5f - 5f, -scriptGameController.FIRE_RECOIL[gun] * 5f);
+			Assert.InRange(ship.m_gunOverheat1, scriptGameController.GUN_OVERHEAT_MULTIPLIER[gun] - 0.05f, scriptGameController.GUN_OVERHEAT_MULTIPLIER[gun]);
+		}
+		InGameScene.Put(ship, new Vector3(-450f, 0f, 0f), Vector3.zero);	// away from those bullets
+		ship.m_gunOverheat1 = 0f;
+		player.SetGun1(0);
+		Assert.InRange(Fire(60).Count, 9, 11);
+		ship.m_gunOverheat1 = ship.m_gunOverheatMax1 + 0.5f;
+		Assert.Empty(Fire(10));
+		InGameScene.Put(ship, new Vector3(450f, 0f, 0f), Vector3.zero);
+		ship.m_gunOverheat1 = 0f;
+		player.SetGun1(4);
+		var rockets = Fire(60);
+		Assert.InRange(rockets.Count, 5, 6);
+		var angles = rockets.Select(b => Vector3.Angle(Vector3.up, b.GetComponent<Rigidbody>().velocity)).ToList();
+		Assert.All(angles, a => Assert.InRange(a, 0f, 5.01f));
+		Assert.True(angles.Distinct().Count() > 1);
+
+		InGameScene.Put(ship, new Vector3(0f, -300f, 0f), Vector3.zero);
+		InGameScene.Put(other, new Vector3(200f, -300f, 0f), Vector3.zero);
+		float health = other.m_health;
+		player.SetGun1(8);
+		Fire(2);
+		Assert.Equal(health - 0.05f * 300f, other.m_health, 0);
+		Assert.Single(GameObject.FindObjectsOfType<Transform>(), t => t.name == "EffectElectrifierHit(Clone)");
+
+		player.SetGun1(10);
+		InGameScene.Put(ship, Vector3.zero, new Vector3(0f, 150f, 0f));
+		Fire(2);
+		Assert.Equal(0, ship.NNUKE_IsSpecialWeaponActivated(10));
+		Assert.Equal(9, ship.gameObject.layer);
+		Fire(2);
+		Assert.Equal(-1, ship.NNUKE_IsSpecialWeaponActivated(10));
+		Assert.Equal(8, ship.gameObject.layer);
+		Fire(2);
+		Engine.RunSeconds(7.6f);
+		Assert.Equal(-1, ship.NNUKE_IsSpecialWeaponActivated(10));
+		Assert.Equal(8, ship.gameObject.layer);
+
+		player.SetGun1(11);
+		InGameScene.Put(ship, Vector3.zero, Vector3.zero);
+		Fire(2);
+		Assert.Equal(0, ship.NNUKE_IsSpecialWeaponActivated(11));
+		InGameScene.Press(0, "buttonTurnLeft", true);
+		Engine.Run(10);
+		InGameScene.Press(0, "buttonTurnLeft", false);
+		Assert.Equal(0f, ship.transform.eulerAngles.z);
+		Assert.True(body.velocity.y > 200f);
+		Fire(2);
+		Assert.Equal(-1, ship.NNUKE_IsSpecialWeaponActivated(11));
+
+		player.SetGun1(12);
+		ship.m_gunOverheat1 = 0f;	// megathrust overheats the gun
+		Fire(2);
+		Assert.StartsWith("CamouflageOthers", ship.NNUKE_GetVisualization().GetComponent<Renderer>().material.name);
+		Fire(2);
+		Assert.StartsWith("Ship1", ship.NNUKE_GetVisualization().GetComponent<Renderer>().material.name);
+
+		player.SetGun1(13);
+		InGameScene.Put(ship, Vector3.zero, new Vector3(0f, 100f, 0f));
+		ship.m_health = 50f;
+		Fire(2);
+		Engine.RunSeconds(1f);
+		Transform heal = GameObject.FindGameObjectsWithTag("Heal").Single().transform;
+		Assert.Equal(ship.transform.position, heal.position);
+		Assert.InRange(ship.m_health - 50f, ship.m_healthMax * 0.035f, ship.m_healthMax * 0.05f);
+		Fire(2);
+		Assert.Empty(GameObject.FindGameObjectsWithTag("Heal"));
+
+		player.SetGun1(6);
+		InGameScene.Put(ship, Vector3.zero, Vector3.zero);
+		Assert.Equal(scriptBullet.TYPE_SEEKER_MISSILE, Fire(2).Single().m_type);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
