@@ -39,6 +39,7 @@ public static class InGameScene
 			GameObject rubble = Go("Rubble", null, "Rubble");
 			rubble.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ;
 			rubble.AddComponent<SphereCollider>().radius = 5f;
+			rubble.AddComponent<MeshRenderer>();
 			rubble.AddComponent<scriptLandRubble>();
 			p.m_rubble = Prefab(rubble);
 			GameObject land = Go("PieceOfLand", null, "Land");

@@ -203,4 +203,101 @@ public class InGameTests : GameTest
 		Assert.Equal(scriptBullet.TYPE_SEEKER_MISSILE, Fire(2).Single().m_type);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// Explosions: a big rocket dying on a grass bar splits it round a hole, throws rubble that fades,
+	// and damages the ship and the rock near it; a hole through a short bar leaves only slivers,
+	// which are removed; a bullet dies on the ship it hits.
+	[Fact]
+	public void ABulletDyingOnLandOrAShipExplodesCarvingTheLandAndDamaging()
+	{
+		InGameScene.StartLocalMatch(2, 0, -1, "cam;0;0;1600;scr;1;1;gra;40;bim;0;bgm;0;aA;0;-1000;2;0;4;-2000;-100;2000;-100;2000;100;-2000;100;" +
+			"aA;0;0;0;1;4;-300;-30;300;-30;300;30;-300;30;aA;-800;0;0;1;4;-100;-30;100;-30;100;30;-100;30;a1+;-1500;-800;0;a1+;1500;-800;0;a3+;100;100;0;100;0;0;");
+		scriptRocketShip ship = InGameScene.Ship(0), other = InGameScene.Ship(1);
+		scriptEditorPhysicsObject rock = InGameScene.All<scriptEditorPhysicsObject>().Single();
+		float rockHealth = rock.m_health;
+		System.Func<float, bool> landAt = x => Physics.RaycastAll(new Vector3(x, 0f, -100f), Vector3.forward, 200f).Any(h => h.transform.tag == "Land");
+		InGameScene.Put(ship, new Vector3(0f, 200f, 0f), Vector3.zero, 180f);
+		InGameScene.Put(other, new Vector3(-100f, 80f, 0f), Vector3.zero);
+		InGameScene.Player(0).SetGun1(scriptGameController.GUN_BIG_ROCKET);
+		Fire(2);
+		Engine.Run(30);
+		Assert.Equal(3, scriptLand.sm_instances.Count(t => t.GetComponent<scriptLand>().m_type == scriptLand.TYPE_GRASS));
+		Assert.False(landAt(0f));
+		Assert.True(landAt(-250f) && landAt(250f));
+		Assert.True(other.m_health < other.m_healthMax);
+		Assert.True(rock.m_health < rockHealth);
+		Assert.Equal(ship.m_healthMax, ship.m_health);
+		Assert.NotEmpty(InGameScene.All<scriptLandRubble>());
+
+		InGameScene.Put(ship, new Vector3(-800f, 200f, 0f), Vector3.zero, 180f);
+		Fire(2);
+		Engine.Run(30);
+		Assert.Equal(2, scriptLand.sm_instances.Count(t => t.GetComponent<scriptLand>().m_type == scriptLand.TYPE_GRASS));
+		Assert.False(landAt(-890f) || landAt(-710f));
+
+		InGameScene.Put(ship, new Vector3(-300f, 400f, 0f), Vector3.zero, 270f);
+		InGameScene.Put(other, new Vector3(0f, 400f, 0f), Vector3.zero);
+		float health = other.m_health;
+		InGameScene.Player(0).SetGun1(scriptGameController.GUN_MACHINE_GUN);
+		scriptBullet bullet = Fire(2).Single();
+		Engine.Run(30);
+		Assert.True(bullet == null);
+		Assert.True(other.m_health < health);
+		Engine.RunSeconds(11.5f);
+		Assert.Empty(InGameScene.All<scriptLandRubble>());
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	static string Block(int x, int type) { return "aA;" + x + ";0;" + type + ";1;4;-100;-100;100;-100;100;100;-100;100;"; }
+
+	// Whether a sound of one of these IDs is playing.
+	static bool Heard(int first, int count = 3)
+	{
+		return InGameScene.All<AudioSource>().Any(a => Enumerable.Range(first, count).Any(id => a.name == "SFX = " + id));
+	}
+
+	// Collisions: land damages a ship by its speed over the threshold; lava always; water slows it
+	// and splashes; rubber bounces it back unharmed; a reflector makes a bullet ricochet.
+	[Fact]
+	public void LandDamagesBySpeedAndLavaWaterRubberAndReflectorsActTheirWay()
+	{
+		InGameScene.StartLocalMatch(1, 0, -1, "cam;0;0;1600;scr;1;1;gra;40;bim;0;bgm;0;aA;0;-1000;2;0;4;-2000;-100;2000;-100;2000;100;-2000;100;" +
+			Block(-1200, 1) + Block(-600, 9) + "aA;0;0;6;1;4;-200;-200;200;-200;200;200;-200;200;" + Block(600, 7) + Block(1200, 5) + "a1+;-1500;-800;0;");
+		scriptRocketShip ship = InGameScene.Ship(0);
+		Rigidbody body = ship.GetComponent<Rigidbody>();
+		InGameScene.Put(ship, new Vector3(-1200f, 300f, 0f), new Vector3(0f, -600f, 0f));
+		Engine.Run(30);
+		Assert.InRange(ship.m_healthMax - ship.m_health, (600f - 200f) * 0.01f, (620f - 200f) * 0.01f);
+		Assert.True(Heard(scriptSFXManager.SFX_COLLISION_5, 1));
+		float health = ship.m_health;
+		InGameScene.Put(ship, new Vector3(-1200f, 160f, 0f), new Vector3(0f, -150f, 0f));
+		Engine.Run(30);
+		Assert.Equal(health, ship.m_health);
+
+		InGameScene.Put(ship, new Vector3(-600f, 130f, 0f), new Vector3(0f, -50f, 0f));
+		Engine.Run(30);
+		Assert.InRange(health - ship.m_health, 50f, 60f);
+
+		health = ship.m_health;
+		InGameScene.Put(ship, new Vector3(0f, 240f, 0f), new Vector3(0f, -100f, 0f));
+		Engine.Run(20);
+		Assert.True(Heard(scriptSFXManager.SFX_WATER_SPLASH_1));
+		Engine.RunSeconds(1f);
+		Assert.Equal(500f * ship.MODIFIER_SPEED_MAX[ship.m_type] * 0.01f * scriptRocketShip.SPEED_IN_WATER_MULTIPLIER, ship.m_speedMax, 0);
+		Assert.Equal(health, ship.m_health);
+
+		InGameScene.Put(ship, new Vector3(600f, 300f, 0f), new Vector3(0f, -400f, 0f));
+		Engine.Run(30);
+		Assert.True(body.velocity.y > 100f);
+		Assert.True(Heard(scriptSFXManager.SFX_BOING_1));
+		Assert.Equal(health, ship.m_health);
+
+		InGameScene.Put(ship, new Vector3(900f, 0f, 0f), Vector3.zero, 270f);
+		InGameScene.Player(0).SetGun1(scriptGameController.GUN_MACHINE_GUN);
+		scriptBullet bullet = Fire(2).Single();
+		Engine.Run(25);
+		Assert.True(bullet != null && bullet.GetComponent<Rigidbody>().velocity.x < -300f);
+		Assert.True(Heard(scriptSFXManager.SFX_RICOCHET_1));
+		Assert.Empty(Engine.Exceptions);
+	}
 }
