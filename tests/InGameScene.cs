@@ -92,10 +92,11 @@ public static class InGameScene
 
 	static Transform PhysicsObjectPrefab(int type, Transform explosion)
 	{
+		bool turret = type == 13 || type == 14;
 		GameObject go = Go("PhysicsObject" + type, null, "PhysicsObject");
 		go.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ;
-		SphereCollider c = go.AddComponent<SphereCollider>();
-		c.isTrigger = type == scriptEditorPhysicsObject.TYPE_GRAVITY_FIELD;
+		if (!turret && type != 10)	// the fireball emitter has none: its fireballs start inside it
+			go.AddComponent<SphereCollider>().isTrigger = type == scriptEditorPhysicsObject.TYPE_GRAVITY_FIELD;
 		if (scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[type])
 			go.AddComponent<NetworkView>();
 		go.AddComponent<MeshFilter>().sharedMesh = Quad();
@@ -110,13 +111,17 @@ public static class InGameScene
 			go.AddComponent<scriptFireballEmitter>();
 		if (type == 11)
 			go.AddComponent<scriptGravityField>();
-		if (type == 13 || type == 14)
+		if (turret)
 		{
-			// The turret's gun: a piece of its own whose hits the turret takes.
-			GameObject gun = Go("Weapon", go.transform, "CollisionTransmitter");
+			// The turret's foot and its gun are pieces of their own whose hits the turret takes.
+			GameObject gun = null;
+			foreach (string name in new[] { "Foot", "Weapon" })
+			{
+				gun = Go(name, go.transform, "CollisionTransmitter");
+				gun.AddComponent<SphereCollider>().radius = 0.4f;
+				gun.AddComponent<scriptCollisionTransmitter>();
+			}
 			gun.transform.localPosition = new Vector3(0f, 0.5f, 0f);
-			gun.AddComponent<SphereCollider>().radius = 0.3f;
-			gun.AddComponent<scriptCollisionTransmitter>();
 			po.m_subPieces = new Transform[] { gun.transform };
 		}
 		return Prefab(go);

@@ -300,4 +300,75 @@ public class InGameTests : GameTest
 		Assert.True(Heard(scriptSFXManager.SFX_RICOCHET_1));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	static scriptEditorPhysicsObject Object(int type)
+	{
+		return InGameScene.All<scriptEditorPhysicsObject>().FirstOrDefault(o => o.m_type == type);
+	}
+
+	static bool Bullet(int type, System.Func<Vector3, bool> where)
+	{
+		return InGameScene.All<scriptBullet>().Any(b => b.m_type == type && where(b.transform.position));
+	}
+
+	// Physics objects, run by the server: a balloon rises and pops, a turret aims and fires, a UFO
+	// moves, fires and comes back at its spawn point, a fireball emitter fires, a barrel and a gas
+	// tank explode, a breakable rock splits in three, a turret takes the hits of its pieces, a
+	// gravity field pulls and a mine kills.
+	[Fact]
+	public void PhysicsObjectsExplodeSplitRisePopPullFireAndKill()
+	{
+		InGameScene.StartLocalMatch(1, 0, -1, "cam;0;0;1600;scr;1;1;gra;40;bim;0;bgm;0;aA;0;-1000;2;0;4;-2000;-100;2000;-100;2000;100;-2000;100;" +
+			"a1+;0;-800;0;a1+;1500;-200;1;a3+;-1200;300;7;40;0;0;a3+;-600;300;8;30;0;0;a3+;-540;300;1;40;0;0;a3+;0;300;0;100;0;0;a3+;600;300;6;15;0;1;" +
+			"a3+;1200;-600;12;30;0;0;a3+;-1200;-600;11;100;0;0;a3+;1200;300;10;100;0;0;a3+;-600;-875;13;30;0;0;a3+;1000;-200;15;30;0;0;");
+		scriptRocketShip ship = InGameScene.Ship(0);
+		InGameScene.Put(ship, new Vector3(0f, -875f, 0f), Vector3.zero);
+		float balloonY = Object(6).transform.position.y;
+		Vector3 ufo = Object(15).transform.position;
+		Engine.RunSeconds(1f);
+		Assert.True(Object(6).transform.position.y > balloonY + 1f);
+		Assert.NotEqual(ufo, Object(15).transform.position);
+		Assert.True(Engine.RunUntil(() => Bullet(scriptBullet.TYPE_TURRET_GUN, p => p.x < -300f), 300));
+		Assert.True(Engine.RunUntil(() => Bullet(scriptBullet.TYPE_TURRET_GUN, p => p.x > 300f), 300));
+		Assert.True(Engine.RunUntil(() => Bullet(scriptBullet.TYPE_FIREBALL, p => p.x > 1000f), 300));
+
+		int explosions = InGameScene.All<Transform>().Count(t => t.name == "Explosion(Clone)");
+		scriptGameController.SendExplosion(0, -1200f, 300f, 100f, false, scriptBullet.TYPE_BIG_ROCKET);
+		scriptGameController.SendExplosion(0, -660f, 300f, 60f, false, scriptBullet.TYPE_BIG_ROCKET);
+		Engine.Run(3);
+		Assert.Null(Object(7));
+		Assert.Null(Object(8));
+		Assert.True(InGameScene.All<Transform>().Count(t => t.name == "Explosion(Clone)") >= explosions + 2);
+		Assert.True(Object(1).GetComponent<Rigidbody>().velocity.x > 10f);
+
+		scriptGameController.SendExplosion(0, 0f, 300f, 300f, false);
+		Engine.Run(3);
+		Assert.Equal(3, InGameScene.All<scriptEditorPhysicsObject>().Count(o => o.m_type == 0 && Mathf.Abs(o.m_scale - 46.4f) < 0.01f));
+
+		scriptGameController.SendExplosion(0, Object(6).transform.position.x, Object(6).transform.position.y, 50f, false);
+		Engine.Run(3);
+		Assert.Null(Object(6));
+		Assert.NotEmpty(InGameScene.All<scriptMeshExplosion>());
+		Engine.RunSeconds(1f);
+		Assert.Empty(InGameScene.All<scriptMeshExplosion>());
+
+		scriptGameController.SendExplosion(0, Object(15).transform.position.x, Object(15).transform.position.y, 300f, false);
+		Engine.Run(3);
+		Assert.True(Vector3.Distance(Object(15).transform.position, new Vector3(1500f, -200f, 0f)) < 50f);
+
+		float turretHealth = Object(13).m_health;
+		scriptGameController.SendExplosion(0, -600f, -875f, 30f, false);
+		Engine.Run(3);
+		Assert.True(Object(13).m_health < turretHealth);
+
+		InGameScene.Put(ship, new Vector3(-1100f, -600f, 0f), Vector3.zero);
+		Engine.Run(10);
+		Assert.True(ship.GetComponent<Rigidbody>().velocity.x < -5f);
+
+		InGameScene.Put(ship, new Vector3(1200f, -525f, 0f), new Vector3(0f, -100f, 0f));
+		Engine.Run(20);
+		Assert.True(ship == null);
+		Assert.Null(Object(12));
+		Assert.Empty(Engine.Exceptions);
+	}
 }

@@ -72,6 +72,8 @@ namespace UnityEngine
 	{
 		private static int s_nextId;
 		internal readonly int m_id = ++s_nextId;
+
+		public Collider() { Physics.s_all.Add(this); }
 		private bool m_enabled = true;
 
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
@@ -372,6 +374,7 @@ namespace UnityEngine
 			gravity = new Vector3(0f, -9.81f, 0f);
 			s_ignoredPairs.Clear();
 			s_contacts.Clear();
+			s_all.Clear();
 			Array.Clear(s_ignoredLayers, 0, s_ignoredLayers.Length);
 			// The project's collision matrix: warping ships (9) fly through land (8), not border stone (10).
 			IgnoreLayerCollision(8, 9, true);
@@ -402,11 +405,15 @@ namespace UnityEngine
 		}
 
 		// Enabled colliders on active objects.
+		// Every collider made, in creation order: the queries run often, so they walk these rather than the scene.
+		internal static readonly List<Collider> s_all = new List<Collider>();
+
 		private static List<Collider> LiveColliders()
 		{
+			s_all.RemoveAll(c => c.m_destroyed);
 			List<Collider> list = new List<Collider>();
-			foreach (Collider c in (Collider[])Engine.FindObjects(typeof(Collider), false))
-				if (c.enabled)
+			foreach (Collider c in s_all)
+				if (c.enabled && !c.m_gameObject.m_prefab && !c.m_gameObject.m_destroyed && c.m_gameObject.activeInHierarchy)
 					list.Add(c);
 			return list;
 		}
