@@ -371,4 +371,73 @@ public class InGameTests : GameTest
 		Assert.Null(Object(12));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	static string Label(string name) { return InGameScene.Hud(0, name).GetComponent<UILabel>().text; }
+
+	// Bases: a ship resting on a base for 2 s lands, is righted, refuelled and repaired; it cannot fire
+	// (fire shows the gun in the info box); the buttons and axes change both guns (0-6, 0-13 after
+	// the unlock) and the ship type, with the info box; thrust takes it off.
+	[Fact]
+	public void AShipLandsOnABaseRefuelsChangesGunsAndShipAndLeavesByThrust()
+	{
+		InGameScene.StartLocalMatch(1, 0);
+		scriptNetworkManager.NNUKE_sm_gunLastAdder = 0;
+		scriptPlayer player = InGameScene.Player(0);
+		scriptRocketShip ship = InGameScene.Ship(0);
+		InGameScene.Put(ship, new Vector3(-1600f, -1241f, 0f), Vector3.zero, 20f);
+		ship.m_fuel = 10f;
+		ship.m_health = 50f;
+		Engine.RunSeconds(1.9f);
+		Assert.False(ship.m_landed);
+		Engine.RunSeconds(0.6f);
+		Assert.True(ship.m_landed);
+		Assert.Equal(0f, ship.transform.eulerAngles.z);
+		Assert.True(ship.m_fuel > 10f && ship.m_health > 50f);
+		Assert.Equal("RETRO ROCKET", Label("infoBoxTitle"));
+		Assert.True(InGameScene.Hud(0, "buttonShip_up").activeInHierarchy);
+
+		Assert.Empty(Fire(5));
+		Assert.Equal("BIG ROCKET", Label("infoBoxTitle"));
+		for (int i = 0; i < 5; i++)
+		{
+			InGameScene.Press(0, "buttonWeapon1_up");
+			Engine.Run(3);
+		}
+		Assert.Equal(6, player.GetGun1());
+		Assert.Equal("SEEKER MISSILE", Label("infoBoxTitle"));
+		Assert.Equal("NetThrust-WeaponIcons-05-06", InGameScene.Hud(0, "iconWeapon1").GetComponent<UISprite>().spriteName);
+		InGameScene.Press(0, "buttonWeapon1_up");
+		Engine.Run(3);
+		Assert.Equal(0, player.GetGun1());
+		scriptNetworkManager.NNUKE_sm_gunLastAdder = 7;	// as the main menu's unlock leaves it
+		InGameScene.Press(0, "buttonWeapon1_down");
+		Engine.Run(3);
+		Assert.Equal(13, player.GetGun1());
+		Assert.Equal("HEAL", Label("infoBoxTitle"));
+		Input.SetAxis("Joy1 - Axis7", 1f);
+		Engine.Run(5);
+		Input.SetAxis("Joy1 - Axis7", 0f);
+		Assert.Equal(1, player.GetGun2());
+		Assert.Equal(1, scriptPlayerProfiles.sm_currentGun2[0]);
+
+		int explosions = InGameScene.All<Transform>().Count(t => t.name == "Explosion(Clone)");
+		InGameScene.Press(0, "buttonShip_up");
+		Engine.Run(3);
+		Assert.True(ship == null);
+		ship = InGameScene.Ship(0);
+		Assert.Equal(0, ship.m_type);
+		Assert.Equal(0, scriptPlayerProfiles.sm_currentRocketShipType[0]);
+		Assert.Equal(explosions, InGameScene.All<Transform>().Count(t => t.name == "Explosion(Clone)"));
+		Engine.RunSeconds(3.5f);	// it appears higher up (types differ in size), falls and lands
+		Assert.True(ship.m_landed);
+		Assert.Equal("CUTTLEFISH", Label("infoBoxTitle"));
+
+		InGameScene.Press(0, "buttonThrust", true);
+		Engine.Run(10);
+		InGameScene.Press(0, "buttonThrust", false);
+		Assert.False(ship.m_landed);
+		Assert.True(ship.GetComponent<Rigidbody>().velocity.y > 50f);
+		Assert.False(InGameScene.Hud(0, "buttonShip_up").activeInHierarchy);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
