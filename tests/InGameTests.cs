@@ -440,4 +440,41 @@ public class InGameTests : GameTest
 		Assert.False(InGameScene.Hud(0, "buttonShip_up").activeInHierarchy);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// Death and respawn: a ship with no health explodes (a suicide when nobody hit it), is removed,
+	// the health bar empties, and after 2 s a new ship appears at a spawn point away from the other
+	// ship; self-destruct kills it with a double explosion that hurts a ship next to it.
+	[Fact]
+	public void ADeadShipExplodesAndRespawnsAndSelfDestructWorks()
+	{
+		InGameScene.StartLocalMatch(2, 0);
+		scriptRocketShip ship = InGameScene.Ship(0), other = InGameScene.Ship(1);
+		scriptRemotePlayer record = scriptMatchData.GetPlayerWithID(Network.player.ToString(), 0);
+		int explosions = InGameScene.All<Transform>().Count(t => t.name == "Explosion(Clone)");
+		ship.m_health = 0f;
+		Engine.Run(5);
+		Assert.True(ship == null);
+		Assert.Null(InGameScene.Player(0).m_rocketShip);
+		Assert.True(InGameScene.All<Transform>().Count(t => t.name == "Explosion(Clone)") > explosions);
+		Assert.Equal(1, record.m_suicides);
+		Assert.Equal(-1, record.m_score);
+		Assert.Equal(0f, InGameScene.Hud(0, "healthBox").GetComponent<UISlicedSprite>().color.a);
+		Engine.RunSeconds(1.5f);
+		Assert.Null(InGameScene.Player(0).m_rocketShip);
+		Engine.RunSeconds(0.6f);
+		ship = InGameScene.Ship(0);
+		Assert.Contains(scriptSpawnPoint.sm_instancesPlayer, sp => sp.position.x == ship.transform.position.x);
+		Assert.True(Vector3.Distance(ship.transform.position, other.transform.position) > 500f);
+		Assert.Equal(ship.m_healthMax, ship.m_health);
+
+		Engine.RunSeconds(0.5f);
+		InGameScene.Put(ship, Vector3.zero, Vector3.zero);
+		InGameScene.Put(other, new Vector3(100f, 0f, 0f), Vector3.zero);
+		InGameScene.Press(0, "buttonSuicide");
+		Engine.Run(5);
+		Assert.True(ship == null);
+		Assert.Equal(2, record.m_suicides);
+		Assert.True(other.m_health < other.m_healthMax - 20f);
+		Assert.Empty(Engine.Exceptions);
+	}
 }

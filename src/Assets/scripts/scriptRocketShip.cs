@@ -1333,7 +1333,7 @@ public sealed class scriptRocketShip : MonoBehaviour
 
         NNUKE_RunSFXAndParticles(deltaTime);
         
-        if (m_health <= 0 && GetComponent<NetworkView>().isMine)
+        if (m_health <= 0 && !m_dead && GetComponent<NetworkView>().isMine)
         {
             Vector3 position = gameObject.GetComponent<Rigidbody>().position;
 
