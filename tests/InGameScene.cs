@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
+using PT = scriptPlayTypeSelectionManager;
+using MD = scriptMatchData;
 
 // The in-game scene as sceneInGame held it (the scene and its prefabs are Unity assets that are not
 // part of the source), and a local match started the way the host screen starts one. Art is blank:
@@ -13,14 +16,16 @@ public static class InGameScene
 		public Transform m_base, m_baseBuilding, m_repairShop, m_repairShopBuilding, m_polygon, m_vertex, m_landPiece, m_rubble, m_explosion;
 		public Transform[] m_physicsObjects = new Transform[16], m_decorations = new Transform[12], m_spawnPoints = new Transform[2], m_ships = new Transform[4];
 		public Dictionary<int, Transform> m_bullets = new Dictionary<int, Transform>();	// by gun ID
-		public Transform m_effectHeal, m_effectMegathrust, m_effectElectrifierHit, m_effectElectrifierZap;
+		public Dictionary<string, Transform> m_effects = new Dictionary<string, Transform>();	// Heal, Megathrust, ElectrifierHit, ElectrifierZap
 		public GameObject m_shipIndicator, m_shipLabel, m_distanceLabel;
 	}
 
-	// gun ID -> scriptBullet type, radius, lifetime, destroys land
-	static readonly int[,] BULLETS = { { 0, 0, 20, 2, 0 }, { 1, 1, 100, 5, 1 }, { 2, 2, 30, 5, 0 }, { 3, 3, 30, 1, 0 }, { 4, 4, 50, 3, 1 },
-		{ 5, 5, 60, 2, 1 }, { 91, 14, 40, 2, 1 }, { 6, 6, 50, 6, 1 }, { 7, 7, 80, 60, 1 }, { 9, 9, 150, 2, 0 }, { 11, 11, 100, 1, 0 },
-		{ 92, 17, 50, 5, 1 }, { 93, 20, 20, 3, 0 }, { 94, 21, 50, 3, 1 } };
+	// By gun ID: the controller's field, the scriptBullet type, explosion radius, lifetime and whether it destroys land.
+	static readonly (int gun, string field, int type, float radius, float life, bool land)[] BULLETS = {
+		(0, "MachineGun", 0, 20, 2, false), (1, "BigRocket", 1, 100, 5, true), (2, "RubberBall", 2, 30, 5, false), (3, "Flamer", 3, 30, 1, false),
+		(4, "MiniRocket", 4, 50, 3, true), (5, "ClusterBomb", 5, 60, 2, true), (91, "ClusterBombFragment", 14, 40, 2, true), (6, "SeekerMissile", 6, 50, 6, true),
+		(7, "Mine", 7, 80, 60, true), (9, "ImpulseGun", 9, 150, 2, false), (11, "Megathrust", 11, 100, 1, false), (92, "Fireball", 17, 50, 5, true),
+		(93, "TurretGun", 20, 20, 3, false), (94, "TurretRocket", 21, 50, 3, true) };
 
 	public static Prefabs BuildPrefabs()
 	{
@@ -28,14 +33,16 @@ public static class InGameScene
 		Engine.Build(() =>
 		{
 			p.m_explosion = Prefab(Go("Explosion", null, "Effect"));
-			p.m_base = BasePrefab("Base", 0);
-			p.m_repairShop = BasePrefab("RepairShop", 1);
+			p.m_base = Prefab(Solid(Go("Base", null, "Base"), Vector3.one));
+			p.m_base.gameObject.AddComponent<scriptBase>().m_type = scriptBase.TYPE_BASE;
+			p.m_repairShop = Prefab(Solid(Go("RepairShop", null, "Base"), Vector3.one));
+			p.m_repairShop.gameObject.AddComponent<scriptBase>().m_type = scriptBase.TYPE_REPAIR_SHOP;
 			p.m_baseBuilding = Prefab(Solid(Go("BaseBuilding", null, "BaseBuilding"), new Vector3(60f, 80f, 60f)));
 			p.m_repairShopBuilding = Prefab(Solid(Go("RepairShopBuilding", null, "BaseBuilding"), new Vector3(60f, 80f, 60f)));
-			p.m_polygon = Prefab(Go("Polygon", null, "Polygon")).gameObject.AddComponent<scriptEditorPolygon>().transform;
-			GameObject vertex = Solid(Go("Vertex", null, "PolygonVertex"), new Vector3(20f, 20f, 20f));
-			vertex.AddComponent<scriptEditorPolygonVertex>();
-			p.m_vertex = Prefab(vertex);
+			p.m_polygon = Prefab(Go("Polygon", null, "Polygon"));
+			p.m_polygon.gameObject.AddComponent<scriptEditorPolygon>();
+			p.m_vertex = Prefab(Solid(Go("Vertex", null, "PolygonVertex"), new Vector3(20f, 20f, 20f)));
+			p.m_vertex.gameObject.AddComponent<scriptEditorPolygonVertex>();
 			GameObject rubble = Go("Rubble", null, "Rubble");
 			rubble.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ;
 			rubble.AddComponent<SphereCollider>().radius = 5f;
@@ -51,10 +58,9 @@ public static class InGameScene
 			p.m_landPiece = Prefab(land);
 			for (int i = 0; i < 2; i++)
 			{
-				GameObject sp = Solid(Go("SpawnPoint" + i, null, "SpawnPoint"), Vector3.one);
-				sp.GetComponent<Collider>().isTrigger = true;
-				sp.AddComponent<scriptSpawnPoint>().m_type = i;
-				p.m_spawnPoints[i] = Prefab(sp);
+				p.m_spawnPoints[i] = Prefab(Solid(Go("SpawnPoint" + i, null, "SpawnPoint"), Vector3.one));
+				p.m_spawnPoints[i].GetComponent<Collider>().isTrigger = true;
+				p.m_spawnPoints[i].gameObject.AddComponent<scriptSpawnPoint>().m_type = i;
 			}
 			for (int i = 0; i < 12; i++)
 			{
@@ -67,27 +73,18 @@ public static class InGameScene
 				p.m_physicsObjects[i] = PhysicsObjectPrefab(i, p.m_explosion);
 			for (int i = 0; i < 4; i++)
 				p.m_ships[i] = ShipPrefab(i, p.m_explosion);
-			for (int i = 0; i < BULLETS.GetLength(0); i++)
-				p.m_bullets[BULLETS[i, 0]] = BulletPrefab(i, p.m_explosion);
-			p.m_effectHeal = Prefab(Go("EffectHeal", null, "Heal"));
-			SphereCollider heal = p.m_effectHeal.gameObject.AddComponent<SphereCollider>();
+			foreach (var b in BULLETS)
+				p.m_bullets[b.gun] = BulletPrefab(b.gun, b.type, b.radius, b.life, b.land, p.m_explosion);
+			foreach (string e in new[] { "Heal", "Megathrust", "ElectrifierHit", "ElectrifierZap" })
+				p.m_effects[e] = Prefab(Go("Effect" + e, null, e == "Heal" ? "Heal" : "Effect"));
+			SphereCollider heal = p.m_effects["Heal"].gameObject.AddComponent<SphereCollider>();	// heals whom it touches
 			heal.radius = 150f;
 			heal.isTrigger = true;
-			p.m_effectMegathrust = Prefab(Go("EffectMegathrust", null, "Effect"));
-			p.m_effectElectrifierHit = Prefab(Go("EffectElectrifierHit", null, "Effect"));
-			p.m_effectElectrifierZap = Prefab(Go("EffectElectrifierZap", null, "Effect"));
-			p.m_shipIndicator = Prefab(Widget<UISprite>(Go("ShipIndicator"), "Icon").transform.parent.gameObject).gameObject;
-			p.m_shipLabel = Prefab(Widget<UILabel>(Go("ShipLabel"), "label").transform.parent.gameObject).gameObject;
-			p.m_distanceLabel = Prefab(Widget<UILabel>(Go("DistanceLabel"), "label").transform.parent.gameObject).gameObject;
+			p.m_shipIndicator = Label<UISprite>("ShipIndicator", "Icon");
+			p.m_shipLabel = Label<UILabel>("ShipLabel", "label");
+			p.m_distanceLabel = Label<UILabel>("DistanceLabel", "label");
 		});
 		return p;
-	}
-
-	static Transform BasePrefab(string name, int type)
-	{
-		GameObject b = Solid(Go(name, null, "Base"), Vector3.one);
-		b.AddComponent<scriptBase>().m_type = type;
-		return Prefab(b);
 	}
 
 	static Transform PhysicsObjectPrefab(int type, Transform explosion)
@@ -100,7 +97,7 @@ public static class InGameScene
 		if (scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[type])
 			go.AddComponent<NetworkView>();
 		go.AddComponent<MeshFilter>().sharedMesh = Quad();
-		go.AddComponent<MeshRenderer>().sharedMaterial = new Material("PhysicsObject" + type);
+		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(go.name);
 		scriptEditorPhysicsObject po = go.AddComponent<scriptEditorPhysicsObject>();
 		po.m_type = type;
 		po.m_divideIntoThree = type == 0;
@@ -114,15 +111,15 @@ public static class InGameScene
 		if (turret)
 		{
 			// The turret's foot and its gun are pieces of their own whose hits the turret takes.
-			GameObject gun = null;
+			GameObject piece = null;
 			foreach (string name in new[] { "Foot", "Weapon" })
 			{
-				gun = Go(name, go.transform, "CollisionTransmitter");
-				gun.AddComponent<SphereCollider>().radius = 0.4f;
-				gun.AddComponent<scriptCollisionTransmitter>();
+				piece = Go(name, go.transform, "CollisionTransmitter");
+				piece.AddComponent<SphereCollider>().radius = 0.4f;
+				piece.AddComponent<scriptCollisionTransmitter>();
 			}
-			gun.transform.localPosition = new Vector3(0f, 0.5f, 0f);
-			po.m_subPieces = new Transform[] { gun.transform };
+			piece.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+			po.m_subPieces = new Transform[] { piece.transform };
 		}
 		return Prefab(go);
 	}
@@ -142,35 +139,32 @@ public static class InGameScene
 		rs.m_materialsCamouflageOthers = new[] { new Material("CamouflageOthers") };
 		rs.m_materialsWarpMyself = new[] { new Material("WarpMyself") };
 		rs.m_materialsWarpOthers = new[] { new Material("WarpOthers") };
-		rs.m_prefabParticleSystemThrust = Particles("Thrust");
-		rs.m_prefabParticleSystemThrustNoFuel = Particles("ThrustNoFuel");
+		rs.m_prefabParticleSystemThrust = Prefab(Go("Thrust", null, "Effect"));
+		rs.m_prefabParticleSystemThrust.gameObject.AddComponent<ParticleSystem>();
+		rs.m_prefabParticleSystemThrustNoFuel = Prefab(Go("ThrustNoFuel", null, "Effect"));
+		rs.m_prefabParticleSystemThrustNoFuel.gameObject.AddComponent<ParticleSystem>();
 		Go("Visualization", go.transform).AddComponent<MeshRenderer>().sharedMaterial = new Material("Ship" + type);
 		return Prefab(go);
 	}
 
-	static Transform BulletPrefab(int row, Transform explosion)
+	// Bullets fly straight (no gravity); their colliders are triggers, but the rubber ball is solid and does not explode on contact.
+	static Transform BulletPrefab(int gun, int type, float radius, float life, bool land, Transform explosion)
 	{
-		GameObject go = Go("Bullet" + BULLETS[row, 0], null, "Bullet");
-		go.AddComponent<Rigidbody>().useGravity = false;
-		go.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ;
+		GameObject go = Go("Bullet" + gun, null, "Bullet");
+		Rigidbody body = go.AddComponent<Rigidbody>();
+		body.useGravity = false;
+		body.constraints = RigidbodyConstraints.FreezePositionZ;
 		SphereCollider c = go.AddComponent<SphereCollider>();
 		c.radius = 5f;
-		c.isTrigger = BULLETS[row, 1] != scriptBullet.TYPE_RUBBER_BALL;
+		c.isTrigger = type != scriptBullet.TYPE_RUBBER_BALL;
 		go.AddComponent<NetworkView>();
 		scriptBullet b = go.AddComponent<scriptBullet>();
-		b.m_type = BULLETS[row, 1];
-		b.m_explosionRadius = BULLETS[row, 2];
-		b.m_lifeTimeS = BULLETS[row, 3];
-		b.m_destroyLand = BULLETS[row, 4] != 0;
-		b.m_explodesOnCollision = b.m_type != scriptBullet.TYPE_RUBBER_BALL;
+		b.m_type = type;
+		b.m_explosionRadius = radius;
+		b.m_lifeTimeS = life;
+		b.m_destroyLand = land;
+		b.m_explodesOnCollision = c.isTrigger;
 		b.m_explosionPrefab = explosion;
-		return Prefab(go);
-	}
-
-	static Transform Particles(string name)
-	{
-		GameObject go = Go(name, null, "Effect");
-		go.AddComponent<ParticleSystem>();
 		return Prefab(go);
 	}
 
@@ -193,6 +187,7 @@ public static class InGameScene
 		return l;
 	}
 
+	// "Polygon Manager": the land piece and a material per land type (rubber bounces).
 	public static scriptPolygonManager PolygonManager(Prefabs p)
 	{
 		scriptPolygonManager m = Go("Polygon Manager").AddComponent<scriptPolygonManager>();
@@ -209,43 +204,24 @@ public static class InGameScene
 		return m;
 	}
 
+	// The controller first (its Awake sets up the players the HUD and input initializer read), then the 4 seats.
 	public static scriptGameController Build(Prefabs p)
 	{
 		GameObject controller = Go("GameController");
 		controller.AddComponent<NetworkView>();
 		scriptGameController gc = controller.AddComponent<scriptGameController>();
-		gc.m_rocketShip1Prefab = p.m_ships[0];
-		gc.m_rocketShip2Prefab = p.m_ships[1];
-		gc.m_rocketShip3Prefab = p.m_ships[2];
-		gc.m_rocketShip4Prefab = p.m_ships[3];
-		gc.m_prefabBulletMachineGun = p.m_bullets[0];
-		gc.m_prefabBulletBigRocket = p.m_bullets[1];
-		gc.m_prefabBulletRubberBall = p.m_bullets[2];
-		gc.m_prefabBulletFlamer = p.m_bullets[3];
-		gc.m_prefabBulletMiniRocket = p.m_bullets[4];
-		gc.m_prefabBulletClusterBomb = p.m_bullets[5];
-		gc.m_prefabBulletClusterBombFragment = p.m_bullets[91];
-		gc.m_prefabBulletSeekerMissile = p.m_bullets[6];
-		gc.m_prefabBulletMine = p.m_bullets[7];
-		gc.m_prefabBulletImpulseGun = p.m_bullets[9];
-		gc.m_prefabBulletMegathrust = p.m_bullets[11];
-		gc.m_prefabBulletFireball = p.m_bullets[92];
-		gc.m_prefabBulletTurretGun = p.m_bullets[93];
-		gc.m_prefabBulletTurretRocket = p.m_bullets[94];
-		gc.m_prefabEffectHeal = p.m_effectHeal;
-		gc.m_prefabEffectMegathrust = p.m_effectMegathrust;
-		gc.m_prefabEffectElectrifierHit = p.m_effectElectrifierHit;
-		gc.m_prefabEffectElectrifierZap = p.m_effectElectrifierZap;
+		for (int i = 0; i < 4; i++)
+			Set(gc, "m_rocketShip" + (i + 1) + "Prefab", p.m_ships[i]);
+		foreach (var b in BULLETS)
+			Set(gc, "m_prefabBullet" + b.field, p.m_bullets[b.gun]);
+		foreach (KeyValuePair<string, Transform> e in p.m_effects)
+			Set(gc, "m_prefabEffect" + e.Key, e.Value);
 		gc.m_clearCamera = Go("ClearCamera").AddComponent<Camera>().gameObject;
 		gc.m_players = new scriptPlayer[4];
-		Transform[] cameras = new Transform[4];
-		Transform[] lights = new Transform[4];
 		for (int i = 0; i < 4; i++)
-		{
 			gc.m_players[i] = Seat(i, p);
-			cameras[i] = gc.m_players[i].m_camera;
-			lights[i] = gc.m_players[i].m_light;
-		}
+		Transform[] cameras = System.Array.ConvertAll(gc.m_players, pl => pl.m_camera);
+		Transform[] lights = System.Array.ConvertAll(gc.m_players, pl => pl.m_light);
 		for (int i = 0; i < 4; i++)
 		{
 			scriptCameraLightManager clm = cameras[i].GetComponent<scriptCameraLightManager>();
@@ -268,38 +244,33 @@ public static class InGameScene
 	}
 
 	// One seat: the player with its input and path finder, game and background cameras, light and HUD.
+	// Seat 0 has the keyboard's axes (scriptPlayerInputInitializer's names), the others a gamepad's.
 	static scriptPlayer Seat(int i, Prefabs p)
 	{
 		scriptPlayer player = Go("Player" + i).AddComponent<scriptPlayer>();
 		scriptPlayerInput input = player.gameObject.AddComponent<scriptPlayerInput>();
 		player.m_aStar = player.gameObject.AddComponent<scriptAStar>();
-		string joy = "Joy" + (i + 1) + " - ";
+		string joy = "Joy" + (i + 1) + " - Axis";
 		input.m_keyBasePlayer = KeyCode.Joystick1Button0 + 20 * i;
-		input.NGUIAxisNameHorizontal = "Horizontal";
-		input.NGUIAxisNameVertical = "Vertical";
-		input.AxisThrusting = joy + "Axis3";
-		input.AxisTurning = joy + "AxisX";
-		input.AxisChangingShips = joy + "Axis4";
-		input.AxisChangingWeapon1 = joy + "Axis6";
-		input.AxisChangingWeapon2 = joy + "Axis7";
-		input.AxisShooting1 = i == 0 ? "Fire" : joy + "Axis5";
-		input.AxisShooting2 = i == 0 ? "Keyboard - Vertical" : joy + "Axis5";
-		if (i == 0)
-		{
-			input.AxisThrustingAlt = "Keyboard - Vertical";
-			input.AxisTurningAlt = "Keyboard - Horizontal";
-		}
+		input.AxisThrusting = joy + "3";
+		input.AxisTurning = joy + "X";
+		input.AxisChangingShips = joy + "4";
+		input.AxisChangingWeapon1 = joy + "6";
+		input.AxisChangingWeapon2 = joy + "7";
+		input.AxisShooting1 = i == 0 ? "Fire" : joy + "5";
+		input.AxisShooting2 = i == 0 ? "Keyboard - Vertical" : joy + "5";
+		input.AxisThrustingAlt = i == 0 ? "Keyboard - Vertical" : null;
+		input.AxisTurningAlt = i == 0 ? "Keyboard - Horizontal" : null;
 		GameObject cam = Go("Camera" + i);
 		cam.transform.position = new Vector3(0f, 0f, -1100f);
 		cam.AddComponent<Camera>().orthographicSize = 1600f;
 		cam.AddComponent<scriptCameraLightManager>();
 		player.m_camera = cam.transform;
-		GameObject background = Go("BackgroundCamera" + i);
-		background.transform.position = new Vector3(0f, 0f, -1000f);
-		background.AddComponent<Camera>();
-		player.m_backgroundCamera = background.transform;
+		player.m_backgroundCamera = Go("BackgroundCamera" + i).transform;
+		player.m_backgroundCamera.position = new Vector3(0f, 0f, -1000f);
+		player.m_backgroundCamera.gameObject.AddComponent<Camera>();
 		scriptBackgroundManager bm = Go("Background Manager " + i).AddComponent<scriptBackgroundManager>();
-		bm.m_backgroundCamera = background.transform;
+		bm.m_backgroundCamera = player.m_backgroundCamera;
 		for (int b = 0; b < bm.m_backgrounds.Length; b++)
 			bm.m_backgrounds[b] = Go("Background" + b, bm.transform);
 		player.m_backgroundManager = bm.transform;
@@ -323,41 +294,41 @@ public static class InGameScene
 		Transform top = Anchor(camera, "Anchor, top", UIAnchor.Side.Top);
 		Transform center = Anchor(camera, "Anchor, center", UIAnchor.Side.Center);
 		Transform panel = Go("Panel", bottom).transform;
-		Widget<UISlicedSprite>(panel.gameObject, "healthBox").transform.localScale = new Vector3(200f, 20f, 1f);
-		Widget<UISlicedSprite>(panel.gameObject, "fuelBox").transform.localScale = new Vector3(200f, 20f, 1f);
+		Widget<UISlicedSprite>(panel, "healthBox").transform.localScale = new Vector3(200f, 20f, 1f);
+		Widget<UISlicedSprite>(panel, "fuelBox").transform.localScale = new Vector3(200f, 20f, 1f);
 		UIAtlas atlas = Go("Atlas", root).AddComponent<UIAtlas>();
 		atlas.texture = new Texture2D(1024, 1024);
-		foreach (Transform anchor in new[] { bottomRight, bottomLeft })
+		foreach (string side in new[] { "Right", "Left" })
 		{
-			string side = anchor == bottomRight ? "Right" : "Left";
-			Transform turning = Go("Panel, Turning - " + (side == "Right" ? "Left" : "Right"), anchor == bottomRight ? bottomLeft : bottomRight).transform;
-			Held(Go("Pivot - Turn Left", turning.transform), "buttonTurnLeft", "OnButtonMessageLeft");
-			Held(Go("Pivot - Turn Right", turning.transform), "buttonTurnRight", "OnButtonMessageRight");
+			// The weapons on one side, turning on the other; the profile's handedness picks a pair.
+			Transform turning = Go("Panel, Turning - " + (side == "Right" ? "Left" : "Right"), side == "Right" ? bottomLeft : bottomRight).transform;
+			Held(Go("Pivot - Turn Left", turning).transform, "buttonTurnLeft", "OnButtonMessageLeft");
+			Held(Go("Pivot - Turn Right", turning).transform, "buttonTurnRight", "OnButtonMessageRight");
 			Button(turning, "buttonSuicide", "OnButtonMessageSuicide");
-			Transform weapons = Go("Panel, Weapons - " + side, anchor).transform;
-			Held(Go("Pivot - Thrust", weapons), "buttonThrust", "OnButtonMessageThrust");
+			Transform weapons = Go("Panel, Weapons - " + side, side == "Right" ? bottomRight : bottomLeft).transform;
+			Held(Go("Pivot - Thrust", weapons).transform, "buttonThrust", "OnButtonMessageThrust");
 			for (int w = 1; w <= 2; w++)
 			{
 				Transform pivot = Go("Pivot - Weapon " + w, weapons).transform;
-				Held(pivot.gameObject, "buttonWeapon" + w, "OnButtonMessageWeapon" + w);
+				Held(pivot, "buttonWeapon" + w, "OnButtonMessageWeapon" + w);
 				Button(pivot, "buttonWeapon" + w + "_down", "OnButtonMessageWeapon" + w + "Down");
 				Button(pivot, "buttonWeapon" + w + "_up", "OnButtonMessageWeapon" + w + "Up");
-				Widget<UISlicedSprite>(pivot.gameObject, "gunOverheatBox" + w).transform.localScale = new Vector3(40f, 40f, 1f);
-				Widget<UISprite>(pivot.gameObject, "iconWeapon" + w).atlas = atlas;
+				Widget<UISlicedSprite>(pivot, "gunOverheatBox" + w).transform.localScale = new Vector3(40f, 40f, 1f);
+				Widget<UISprite>(pivot, "iconWeapon" + w).atlas = atlas;
 			}
 		}
 		Transform scoreBox = Go("scoreBoxPanel", top).transform;
 		Go("scoreBoxBox", scoreBox);
-		Widget<UILabel>(scoreBox.gameObject, "scoreBoxPlayers");
-		Widget<UILabel>(scoreBox.gameObject, "scoreBoxScores");
+		foreach (string name in new[] { "scoreBoxPlayers", "scoreBoxScores" })
+			Widget<UILabel>(scoreBox, name);
 		foreach (string name in new[] { "LabelMatchTimeLeft", "LabelMatchRules", "LabelLevelAofB" })
-			Widget<UILabel>(top.gameObject, name);
+			Widget<UILabel>(top, name);
 		foreach (string name in new[] { "SpriteRound1", "SpriteRound2", "SpriteRound3", "SpriteRoundOver", "SpriteMatchOver", "SpriteWarningHealthLow", "SpriteWarningFuelLow" })
-			Widget<UISprite>(top.gameObject, name);
+			Widget<UISprite>(top, name);
 		Button(top, "buttonExit", "OnButtonMessageExit");
 		Transform infoBox = Go("infoBoxPanel", center).transform;
-		Widget<UILabel>(infoBox.gameObject, "infoBoxTitle");
-		Widget<UILabel>(infoBox.gameObject, "infoBoxText");
+		Widget<UILabel>(infoBox, "infoBoxTitle");
+		Widget<UILabel>(infoBox, "infoBoxText");
 		Button(center, "buttonShip_down", "OnButtonMessageShipDown");
 		Button(center, "buttonShip_up", "OnButtonMessageShipUp");
 		GameObject controls = Go("Controls", root);
@@ -389,9 +360,10 @@ public static class InGameScene
 		return go.transform;
 	}
 
-	static void Held(GameObject parent, string name, string message)
+	// A button held down (its message on press, "...Release" on release) or tapped.
+	static void Held(Transform parent, string name, string message)
 	{
-		GameObject b = Go(name, parent.transform);
+		GameObject b = Go(name, parent);
 		Message(b, UIButtonMessage.Trigger.OnPress, message);
 		Message(b, UIButtonMessage.Trigger.OnRelease, message + "Release");
 	}
@@ -440,19 +412,23 @@ public static class InGameScene
 	// A local match as the host screen starts one: profiles 0.. for the humans, bots after them, the
 	// level (built-in ID, a home-made text for ID -1..-10, or generator parameters for ID <= -100),
 	// a local server, the players registered, then the loading screen; runs until the ships can fire (0.5 s).
+	// The 2-player split (sm_verticalSplit, sm_rotateOtherScreen180) is the caller's; for other counts
+	// both are cleared, as the play-type screen leaves them.
 	public static scriptGameController StartLocalMatch(int humans, int bots, int levelID = 1, string custom = null)
 	{
 		Managers();
 		Register();
-		scriptPlayTypeSelectionManager.sm_mode = scriptPlayTypeSelectionManager.MODE_LOCAL_MULTIPLAYER;
-		scriptPlayTypeSelectionManager.sm_localPlayerCount = humans;
-		scriptPlayTypeSelectionManager.sm_aiBotsCount = bots;
-		scriptPlayTypeSelectionManager.sm_profileID1 = 0;
-		scriptPlayTypeSelectionManager.sm_profileID2 = 1;
-		scriptPlayTypeSelectionManager.sm_profileID3 = 2;
-		scriptPlayTypeSelectionManager.sm_profileID4 = 3;
-		scriptPlayTypeSelectionManager.sm_profile1AI = scriptPlayTypeSelectionManager.sm_profile2AI = false;
-		scriptPlayTypeSelectionManager.sm_profile3AI = scriptPlayTypeSelectionManager.sm_profile4AI = false;
+		if (humans != 2)
+			PT.sm_verticalSplit = PT.sm_rotateOtherScreen180 = false;
+		PT.sm_mode = PT.MODE_LOCAL_MULTIPLAYER;
+		PT.sm_localPlayerCount = humans;
+		PT.sm_aiBotsCount = bots;
+		PT.sm_profileID1 = 0;
+		PT.sm_profileID2 = 1;
+		PT.sm_profileID3 = 2;
+		PT.sm_profileID4 = 3;
+		PT.sm_profile1AI = PT.sm_profile2AI = false;
+		PT.sm_profile3AI = PT.sm_profile4AI = false;
 		for (int i = 0; i < 4; i++)
 		{
 			scriptPlayerProfiles.InitializeProfile(i, true);
@@ -460,26 +436,26 @@ public static class InGameScene
 			scriptPlayerProfiles.sm_colors[i] = new Color(i == 0 ? 1f : 0f, i == 1 ? 1f : 0f, i >= 2 ? 1f : 0f);
 		}
 		scriptGameController.sm_testLevel = null;
-		scriptMatchData.sm_levels = new[] { levelID, 0, 0 };
-		scriptMatchData.sm_levelNames[0] = "LEVEL";
-		scriptMatchData.sm_levelGeneratorParameters[0] = levelID <= -100 ? custom : string.Empty;
+		MD.sm_levels = new[] { levelID, 0, 0 };
+		MD.sm_levelNames[0] = "LEVEL";
+		MD.sm_levelGeneratorParameters[0] = levelID <= -100 ? custom : string.Empty;
 		if (levelID < 0 && levelID > -100)
 			scriptPlayerProfiles.sm_levels[-levelID - 1] = custom;
-		scriptMatchData.InitMatch(true);
+		MD.InitMatch(true);
 		for (int i = 0; i < 3; i++)
-			scriptMatchData.sm_levelData[i] = scriptPlayerProfiles.GetLevelDataForDistribution(scriptMatchData.sm_levels[i], scriptMatchData.sm_levelGeneratorParameters[i]);
+			MD.sm_levelData[i] = scriptPlayerProfiles.GetLevelDataForDistribution(MD.sm_levels[i], MD.sm_levelGeneratorParameters[i]);
 		Network.InitializeServer(0, 25000, false);
-		scriptMatchData.ResetPlayerList();
+		MD.ResetPlayerList();
 		for (int i = 0; i < humans + bots; i++)
 		{
-			int profileID = scriptPlayTypeSelectionManager.GetProfileIndexForLocalPlayer(i);
+			int profileID = PT.GetProfileIndexForLocalPlayer(i);
 			int deaths, suicides, kills, color;
 			float playTimeS;
 			scriptPlayerProfiles.GetPlayerDSKPC(profileID, out deaths, out suicides, out kills, out playTimeS, out color);
-			scriptMatchData.AddRemotePlayer(scriptPlayerProfiles.GetPlayerName(profileID), scriptNetworkManager.NNUKE_sm_countryCode, Network.player.ToString(), i, deaths, suicides, kills, playTimeS, color);
+			MD.AddRemotePlayer(scriptPlayerProfiles.GetPlayerName(profileID), scriptNetworkManager.NNUKE_sm_countryCode, Network.player.ToString(), i, deaths, suicides, kills, playTimeS, color);
 		}
-		scriptMatchData.sm_networkPlayerToString = Network.player.ToString();
-		scriptMatchData.ClearRemotePlayersStatistics();
+		MD.sm_networkPlayerToString = Network.player.ToString();
+		MD.ClearRemotePlayersStatistics();
 		scriptWaitScreenManager.sm_mode = scriptWaitScreenManager.MODE_SERVER;
 		scriptLoadingScreenManager.sm_loadNextSceneName = "sceneInGame";
 		Engine.LoadScene("sceneLoadingScreen");
@@ -487,7 +463,7 @@ public static class InGameScene
 		return scriptGameController.sm_this;
 	}
 
-	// ---- what tests look at ----
+	// ---- what tests look at and do ----
 
 	public static scriptPlayer Player(int seat) { return scriptGameController.sm_this.m_players[seat]; }
 
@@ -517,7 +493,7 @@ public static class InGameScene
 			UICamera.Click(b);
 	}
 
-	// Places the ship (and its idea of where it was) at pos with a velocity.
+	// Places the ship (and its idea of where it was) at pos with a velocity and heading.
 	public static void Put(scriptRocketShip ship, Vector3 pos, Vector3 velocity, float angle = 0f)
 	{
 		ship.transform.position = ship.m_oldPosition = pos;
@@ -538,8 +514,6 @@ public static class InGameScene
 		return go;
 	}
 
-	public static GameObject Go(string name, GameObject parent) { return Go(name, parent.transform); }
-
 	static Transform Prefab(GameObject go) { return Engine.MakePrefab(go.transform); }
 
 	// A box collider of that size (the transform's scale) with a renderer, as editor-selectable objects have.
@@ -551,7 +525,16 @@ public static class InGameScene
 		return go;
 	}
 
-	static T Widget<T>(GameObject parent, string name) where T : Component { return Go(name, parent.transform).AddComponent<T>(); }
+	static T Widget<T>(Transform parent, string name) where T : Component { return Go(name, parent).AddComponent<T>(); }
+
+	// A HUD label prefab: a root with the named widget under it.
+	static GameObject Label<T>(string name, string child) where T : Component
+	{
+		Transform root = Prefab(Go(name));
+		Widget<T>(root, child);
+		Engine.MakePrefab(root);
+		return root.gameObject;
+	}
 
 	public static Mesh Quad()
 	{
@@ -564,6 +547,6 @@ public static class InGameScene
 
 	static void Set(object target, string field, object value)
 	{
-		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 }
