@@ -2,7 +2,7 @@ using UnityEngine;
 using static StartScenes;
 
 // The objects of the play-type screen, the host screen and the loading screen (the scenes are Unity
-// assets that are not part of the source), and the level item prefabs the editor's loader needs.
+// assets that are not part of the source).
 public static class HostScenes
 {
 	public const string PLAY_TYPE = "scenePlayTypeSelection", HOST = "sceneServerScreenHostAGame", LOADING = "sceneLoadingScreen";
@@ -129,50 +129,6 @@ public static class HostScenes
 		m.m_desktopHelp = Child(m.transform, "DesktopHelp");
 		Label(m.m_desktopHelp, "Label", "HELP");
 		m.m_desktopHelp.gameObject.SetActive(false);
-	}
-
-	// The level item prefabs and the "Polygon Manager" that the editor's loader builds a level with.
-	public static Transform BuildLevelItems()
-	{
-		scriptPolygonManager pm = new GameObject("Polygon Manager").AddComponent<scriptPolygonManager>();
-		GameObject land = Prefab("PieceOfLand", "Land", typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(scriptLand));
-		pm.m_pieceOfLandPrefab = land.transform;
-		pm.m_materials = new Material[11];
-		pm.m_physicMaterials = new PhysicMaterial[11];
-		for (int i = 0; i < 11; i++)
-		{
-			pm.m_materials[i] = new Material("land" + i);
-			pm.m_physicMaterials[i] = new PhysicMaterial("land" + i);
-		}
-		pm.m_materialsLowQuality = pm.m_materialsLowestQuality = pm.m_materials;
-
-		scriptLevelItemPrefabs p = new GameObject("LevelItemPrefabs").AddComponent<scriptLevelItemPrefabs>();
-		p.m_polygonPrefab = Prefab("Polygon", "Polygon", typeof(scriptEditorPolygon)).transform;
-		p.m_polygonVertexPrefab = Prefab("PolygonVertex", "PolygonVertex", typeof(scriptEditorPolygonVertex)).transform;
-		p.m_baseBasePrefab = Prefab("Base", "Base", typeof(scriptBase)).transform;
-		p.m_baseRepairShopPrefab = p.m_baseBasePrefab;
-		p.m_baseBaseBuildingPrefab = p.m_baseRepairShopBuildingPrefab = Prefab("BaseBuilding", "BaseBuilding").transform;
-		p.m_spawnPointPrefabs = new Transform[2];
-		for (int i = 0; i < 2; i++)
-		{
-			GameObject sp = Prefab("SpawnPoint" + i, "SpawnPoint", typeof(scriptSpawnPoint));
-			sp.GetComponent<scriptSpawnPoint>().m_type = i;
-			p.m_spawnPointPrefabs[i] = sp.transform;
-		}
-		p.m_physicsObjectPrefabs = new Transform[16];
-		for (int i = 13; i < 16; i++)
-			p.m_physicsObjectPrefabs[i] = Prefab("PhysicsObject" + i, "PhysicsObject", typeof(Rigidbody), typeof(SphereCollider), typeof(scriptEditorPhysicsObject)).transform;
-		p.m_physicsObjectPrefabsLowQuality = p.m_physicsObjectPrefabsLowestQuality = p.m_physicsObjectPrefabs;
-		p.m_decorationPrefabs = new Transform[0];
-		p.m_cameras = new Transform[0];
-		return p.transform;
-	}
-
-	static GameObject Prefab(string name, string tag, params System.Type[] components)
-	{
-		GameObject go = new GameObject(name, components);
-		go.tag = tag;
-		return Engine.MakePrefab(go);
 	}
 
 	// ---- for the tests: a tap on the object at that path, its label text, whether it is shown ----

@@ -93,6 +93,7 @@ public static class InGameScene
 	{
 		GameObject go = Go("PhysicsObject" + type, null, "PhysicsObject");
 		go.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ;
+		go.GetComponent<Rigidbody>().isKinematic = true;	// still in the editor; the game sets it when it creates one
 		SphereCollider c = go.AddComponent<SphereCollider>();
 		c.isTrigger = type == scriptEditorPhysicsObject.TYPE_GRAVITY_FIELD;
 		if (scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[type])

@@ -67,7 +67,8 @@ public class LocalMatchStartTests : GameTest
 
 		Network.Disconnect();
 		Transform items = null;
-		Engine.Build(() => items = BuildLevelItems());
+		InGameScene.Prefabs prefabs = InGameScene.BuildPrefabs();
+		Engine.Build(() => items = EditorScenes.LevelItems(prefabs));
 		scriptEditorController.LoadLevelFromString(level, items);
 		string[] words = level.Split(';');
 		int[] types = words.Select((w, i) => w == "aA" ? int.Parse(words[i + 3]) : -1).Where(t => t >= 0).OrderBy(t => t).ToArray();

@@ -35,7 +35,8 @@ public abstract class WebTest : GameTest
 	}
 }
 
-// The objects the editor, host and look-for screens held, as far as the web jobs need them.
+// The objects the host and look-for screens held, as far as the web jobs need them (the editor:
+// EditorScenes).
 public static class WebScenes
 {
 	// Types into a field as a player does: focus it, type, leave it (its helper hands the text on).
@@ -49,49 +50,6 @@ public static class WebScenes
 	}
 
 	public static UILabel LabelOf(Transform t) { return t.GetComponent<UILabel>(); }
-
-	// The editor: controller with camera and level item prefabs, its NGUI front-end, the contest
-	// panel (three inputs and the submit button) and the quick result box.
-	public static void BuildEditor()
-	{
-		new GameObject("Polygon Manager").AddComponent<scriptPolygonManager>();
-		Camera cam = new GameObject("Main Camera").AddComponent<Camera>();
-		cam.tag = "MainCamera";
-		cam.orthographicSize = 1000f;
-		scriptLevelItemPrefabs prefabs = new GameObject("LevelItemPrefabs").AddComponent<scriptLevelItemPrefabs>();
-		prefabs.m_cameras = new[] { cam.transform };
-
-		scriptEditorController editor = new GameObject("EditorController").AddComponent<scriptEditorController>();
-		editor.m_camera = cam.transform;
-		editor.m_cameraBackground = new GameObject("Background Camera").AddComponent<Camera>().transform;
-		editor.m_light = new GameObject("Light").transform;
-		editor.m_levelItemPrefabs = prefabs.transform;
-
-		Transform root = Child(null, "UI Root (2D)");
-		editor.m_quickResultBox = QuickResultBox(root);
-		scriptEditorNGUI gui = Child(root, "EditorNGUI").gameObject.AddComponent<scriptEditorNGUI>();
-		gui.m_guiCamera = Child(root, "Camera").gameObject.AddComponent<Camera>();
-		gui.m_labelNoteTitle = LabelOf(Label(root, "LabelNoteTitle", ""));
-		gui.m_labelNoteText = LabelOf(Label(root, "LabelNoteText", ""));
-		gui.m_labelType = LabelOf(Label(root, "LabelType", ""));
-		gui.m_labelBackground = LabelOf(Label(root, "LabelBackground", ""));
-		gui.m_labelBGM = LabelOf(Label(root, "LabelBGM", ""));
-		gui.m_controlsScale = Child(root, "ControlsScale").gameObject;
-		gui.m_controlsRotate = Child(root, "ControlsRotate").gameObject;
-		gui.m_controlsType = Child(root, "ControlsType").gameObject;
-		gui.m_controlsFlip = Child(root, "ControlsFlip").gameObject;
-		gui.m_controlsDepth = Child(root, "ControlsDepth").gameObject;
-		gui.m_controlsPhysics = Child(root, "ControlsPhysics").gameObject;
-		gui.m_sliderDepth = Child(root, "SliderDepth").gameObject.AddComponent<UISlider>();
-		gui.m_checkboxUseGravity = Child(root, "CheckboxUseGravity").gameObject.AddComponent<UICheckbox>();
-		gui.m_checkboxIsStatic = Child(root, "CheckboxIsStatic").gameObject.AddComponent<UICheckbox>();
-
-		Transform contest = Child(root, "SubmitToContestPanel");
-		TextInput(contest, "InputContestName", "NAME", editor.gameObject, "OnSubmitToContestName");
-		TextInput(contest, "InputContestEMail", "E-MAIL", editor.gameObject, "OnSubmitToContestEMail");
-		TextInput(contest, "InputContestLevelName", "LEVEL NAME", editor.gameObject, "OnSubmitToContestLevelName");
-		editor.m_submitToContestButton = MessageButton(contest, "ButtonSubmitToContest", gui.gameObject, "OnButtonMessageSubmitToContest");
-	}
 
 	// A selection box of 'slots' slots, each "root/name", "root/input", "button", "button/label",
 	// opened in one of 'modes'.

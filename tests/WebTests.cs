@@ -32,9 +32,8 @@ public class WebTests : WebTest
 	static scriptEditorController OpenEditor()
 	{
 		scriptEditorController.sm_levelBackup = null;
-		Engine.RegisterScene("sceneEditor", () =>
+		EditorScenes.Register(() =>
 		{
-			BuildEditor();
 			GameObject spawn = new GameObject("SpawnPoint") { tag = "SpawnPoint" };
 			spawn.AddComponent<scriptSpawnPoint>();
 			spawn.transform.position = new Vector3(120f, -40f, 0f);

@@ -366,7 +366,7 @@ public sealed class scriptEditorController : MonoBehaviour
 				if (m_addObjectDelay < 0)
 				{
 					Vector2 addPos = m_addObjectPos;
-					Transform t = AddNewObject(m_adding, addPos, m_levelItemPrefabs, m_previousPhysicsObjectType, m_previousPhysicsObjectScale);
+					Transform t = AddNewObject(m_adding, addPos, m_levelItemPrefabs, m_adding == ADD_PHYSICS_OBJECT ? m_previousPhysicsObjectType : 0, m_previousPhysicsObjectScale);
 					if (m_addObjectType == ADD_POLYGON)
 					{
 						m_adding = ADD_POLYGON_VERTEX;
@@ -546,6 +546,7 @@ public sealed class scriptEditorController : MonoBehaviour
 					sm_backgroundID = BACKGROUND_NAMES.Length - 1;
 				}
 				
+				m_guiButtonPressed = GUI_BUTTON_NONE;
 			}
 			else if (m_guiButtonPressed == GUI_BUTTON_BACKGROUND_NEXT)
 			{
@@ -554,6 +555,7 @@ public sealed class scriptEditorController : MonoBehaviour
 				{
 					sm_backgroundID = 0;
 				}			
+				m_guiButtonPressed = GUI_BUTTON_NONE;
 			}
 			else if (m_guiButtonPressed == GUI_BUTTON_BGM_PREV)
 			{
@@ -563,6 +565,7 @@ public sealed class scriptEditorController : MonoBehaviour
 					sm_bgmID = BGM_NAMES.Length - 1;
 				}
 				scriptBGMManager.Play(sm_bgmID);
+				m_guiButtonPressed = GUI_BUTTON_NONE;
 			}
 			else if (m_guiButtonPressed == GUI_BUTTON_BGM_NEXT)
 			{
@@ -572,6 +575,7 @@ public sealed class scriptEditorController : MonoBehaviour
 					sm_bgmID = 0;
 				}
 				scriptBGMManager.Play(sm_bgmID);
+				m_guiButtonPressed = GUI_BUTTON_NONE;
 			}	
 			else if (m_guiButtonPressed == GUI_BUTTON_USE_GRAVITY)
 			{				

@@ -36,8 +36,6 @@ public sealed class scriptEditorNGUI : MonoBehaviour
 	private string m_selectedTag = null;
 	private float m_depthSliderValue = -1f;
 	private bool m_pushing = false;
-	private int m_pressedBackgroundID = 0;
-	private int m_pressedBGMID = 0;
 
 	void Awake()
 	{
@@ -72,19 +70,6 @@ public sealed class scriptEditorNGUI : MonoBehaviour
 		}
 		SetLabel(m_labelBackground, m_controller.BACKGROUND_NAMES[scriptEditorController.sm_backgroundID]);
 		SetLabel(m_labelBGM, m_controller.BGM_NAMES[scriptEditorController.sm_bgmID]);
-	}
-
-	void LateUpdate()
-	{
-		// background and music buttons step once per press, not once per frame
-		int pressed = m_controller.m_guiButtonPressed;
-		if (((pressed == scriptEditorController.GUI_BUTTON_BACKGROUND_PREV || pressed == scriptEditorController.GUI_BUTTON_BACKGROUND_NEXT) &&
-			 scriptEditorController.sm_backgroundID != m_pressedBackgroundID) ||
-			((pressed == scriptEditorController.GUI_BUTTON_BGM_PREV || pressed == scriptEditorController.GUI_BUTTON_BGM_NEXT) &&
-			 scriptEditorController.sm_bgmID != m_pressedBGMID))
-		{
-			m_controller.m_guiButtonPressed = scriptEditorController.GUI_BUTTON_NONE;
-		}
 	}
 
 	public void UpdateSelectedObject(Transform selected, string noteText, string noteTitle)
@@ -193,8 +178,6 @@ public sealed class scriptEditorNGUI : MonoBehaviour
 
 	private void Press(int button)
 	{
-		m_pressedBackgroundID = scriptEditorController.sm_backgroundID;
-		m_pressedBGMID = scriptEditorController.sm_bgmID;
 		m_controller.m_guiButtonPressed = button;
 		m_controller.m_mouseInsideGUIButton = true;
 	}
