@@ -92,6 +92,7 @@ public static class InGameScene
 		bool turret = type == 13 || type == 14;
 		GameObject go = Go("PhysicsObject" + type, null, "PhysicsObject");
 		go.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ;
+		go.GetComponent<Rigidbody>().isKinematic = true;	// still in the editor; the game sets it when it creates one
 		if (!turret && type != 10)	// the fireball emitter has none: its fireballs start inside it
 			go.AddComponent<SphereCollider>().isTrigger = type == scriptEditorPhysicsObject.TYPE_GRAVITY_FIELD;
 		if (scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[type])
@@ -204,9 +205,13 @@ public static class InGameScene
 		return m;
 	}
 
-	// The controller first (its Awake sets up the players the HUD and input initializer read), then the 4 seats.
+	// The controller first (its Awake sets up the players the HUD and input initializer read), then the 4 seats;
+	// but the seats' players start before the controller: they find their HUD labels, which the controller's Start then sets.
 	public static scriptGameController Build(Prefabs p)
 	{
+		scriptPlayer[] players = new scriptPlayer[4];
+		for (int i = 0; i < 4; i++)
+			players[i] = Go("Player" + i).AddComponent<scriptPlayer>();
 		GameObject controller = Go("GameController");
 		controller.AddComponent<NetworkView>();
 		scriptGameController gc = controller.AddComponent<scriptGameController>();
@@ -219,7 +224,7 @@ public static class InGameScene
 		gc.m_clearCamera = Go("ClearCamera").AddComponent<Camera>().gameObject;
 		gc.m_players = new scriptPlayer[4];
 		for (int i = 0; i < 4; i++)
-			gc.m_players[i] = Seat(i, p);
+			gc.m_players[i] = Seat(players[i], i, p);
 		Transform[] cameras = System.Array.ConvertAll(gc.m_players, pl => pl.m_camera);
 		Transform[] lights = System.Array.ConvertAll(gc.m_players, pl => pl.m_light);
 		for (int i = 0; i < 4; i++)
@@ -245,9 +250,8 @@ public static class InGameScene
 
 	// One seat: the player with its input and path finder, game and background cameras, light and HUD.
 	// Seat 0 has the keyboard's axes (scriptPlayerInputInitializer's names), the others a gamepad's.
-	static scriptPlayer Seat(int i, Prefabs p)
+	static scriptPlayer Seat(scriptPlayer player, int i, Prefabs p)
 	{
-		scriptPlayer player = Go("Player" + i).AddComponent<scriptPlayer>();
 		scriptPlayerInput input = player.gameObject.AddComponent<scriptPlayerInput>();
 		player.m_aStar = player.gameObject.AddComponent<scriptAStar>();
 		string joy = "Joy" + (i + 1) + " - Axis";
