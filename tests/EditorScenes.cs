@@ -40,10 +40,7 @@ public static class EditorScenes
 		editor.m_cameraBackground = Child(null, "BackgroundCamera");
 		editor.m_light = Child(null, "Light");
 		editor.m_levelItemPrefabs = LevelItems(p, cam.transform);
-		scriptBackgroundManager bm = Child(null, "Background Manager").gameObject.AddComponent<scriptBackgroundManager>();
-		bm.m_backgroundCamera = editor.m_cameraBackground;
-		for (int i = 0; i < bm.m_backgrounds.Length; i++)
-			bm.m_backgrounds[i] = Child(bm.transform, "Background" + i).gameObject;
+		InGameScene.BackgroundManager("Background Manager", editor.m_cameraBackground);
 
 		Transform root = Child(null, "UI Root (2D)");
 		editor.m_quickResultBox = QuickResultBox(root);

@@ -67,11 +67,11 @@ public static class HostScenes
 		m.m_locationSelector = Selector(root, "LocationSelector", "LAN", "MATCH MAKING");
 		foreach (string b in new[] { "ButtonPrevious", "ButtonNext" })
 			Message(m.m_locationSelector.Find(b).gameObject, mgo, "UpdateSelectionBoxToMode");
-		m.m_matchNameInput = TextInput(root, "InputMatchName", mgo, "OnMessageDoChangeName");
+		m.m_matchNameInput = TextInput(root, "InputMatchName", "", mgo, "OnMessageDoChangeName");
 		m.m_labelMatchName = m.m_matchNameInput.label.transform;
-		m.m_matchPortInput = TextInput(root, "InputMatchPort", mgo, "OnMessageDoChangePort");
-		MsgButton(root, "ButtonRefreshName", mgo, "OnButtonMessageRefreshName");
-		MsgButton(root, "ButtonRefreshPort", mgo, "OnButtonMessageRefreshPort");
+		m.m_matchPortInput = TextInput(root, "InputMatchPort", "", mgo, "OnMessageDoChangePort");
+		MessageButton(root, "ButtonRefreshName", mgo, "OnButtonMessageRefreshName");
+		MessageButton(root, "ButtonRefreshPort", mgo, "OnButtonMessageRefreshPort");
 		Transform c = m.m_matchConfiguration = Child(root, "MatchConfiguration");
 		m.m_matchTimeLimit = SliderRoot(c, "TimeLimit");
 		m.m_matchScoreTarget = SliderRoot(c, "ScoreTarget");
@@ -92,7 +92,7 @@ public static class HostScenes
 		m.m_levelSelectionLevelIcon = Child(w, "LevelIcon");
 		m.m_levelSelectionLevelIcon.gameObject.AddComponent<UISprite>();
 		foreach (string s in new[] { "Use", "180", "None", "Cancel", "NextLevel", "PrevLevel", "NextCategory", "PrevCategory" })
-			MsgButton(w, "ButtonLevel-" + (s.Length <= 6 ? s.ToUpper() : s), mgo, "ButtonPressedLS" + s);
+			MessageButton(w, "ButtonLevel-" + (s.Length <= 6 ? s.ToUpper() : s), mgo, "ButtonPressedLS" + s);
 
 		Transform g = m.m_generatorSettingsWindow = Child(root, "GeneratorSettingsWindow");
 		scriptGeneratorSettings gs = g.gameObject.AddComponent<scriptGeneratorSettings>();
@@ -103,8 +103,8 @@ public static class HostScenes
 		gs.m_twoButtonSelectorGunTurrets = Selector(g, "GunTurrets", amounts);
 		gs.m_twoButtonSelectorRocketTurrets = Selector(g, "RocketTurrets", amounts);
 		gs.m_twoButtonSelectorUFOs = Selector(g, "UFOs", amounts);
-		MsgButton(g, "buttonGenerate", mgo, "OnButtonMessageGeneratorGenerate");
-		MsgButton(g, "buttonCancel", mgo, "OnButtonMessageGeneratorCancel");
+		MessageButton(g, "buttonGenerate", mgo, "OnButtonMessageGeneratorGenerate");
+		MessageButton(g, "buttonCancel", mgo, "OnButtonMessageGeneratorCancel");
 		g.gameObject.SetActive(false);
 
 		m.m_filterWindow = FilterWindow(root, mgo);
@@ -124,9 +124,9 @@ public static class HostScenes
 		fw.m_checkBoxOS = Checkbox(f, "CheckBoxOS", false);
 		fw.m_labelCountry = Label(f, "LabelCountry", "ONLY MY COUNTRY");
 		fw.m_labelOS = Label(f, "LabelOS", "ONLY MY OS");
-		MsgButton(f, "ButtonClose", manager, "ButtonPressedFilterClose");
+		MessageButton(f, "ButtonClose", manager, "ButtonPressedFilterClose");
 		f.gameObject.SetActive(false);
-		MsgButton(root, "ButtonFilter", manager, "ButtonPressedFilterOpen");
+		MessageButton(root, "ButtonFilter", manager, "ButtonPressedFilterOpen");
 		return f;
 	}
 
@@ -138,14 +138,13 @@ public static class HostScenes
 		m.m_desktopHelp.gameObject.SetActive(false);
 	}
 
-	// ---- for the tests: a tap on the object at that path, its label text, whether it is shown ----
+	// ---- for the tests: a tap on the object at that path, its label text ----
 	public static void Click(string path)
 	{
 		if (!UICamera.Click(GameObject.Find(path)))
 			throw new System.InvalidOperationException("can't tap " + path);
 	}
 	public static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
-	public static bool Shown(Transform t) { return t.gameObject.activeInHierarchy; }
 
 	// "< item >" selector: its label and the two buttons that message it.
 	public static Transform Selector(Transform parent, string name, params string[] items)
@@ -154,15 +153,8 @@ public static class HostScenes
 		TwoButtonSelectorManager s = t.gameObject.AddComponent<TwoButtonSelectorManager>();
 		s.m_items = items;
 		s.m_label = Label(t, "Label", "").GetComponent<UILabel>();
-		MsgButton(t, "ButtonPrevious", t.gameObject, "OnButtonPrevious");
-		MsgButton(t, "ButtonNext", t.gameObject, "OnButtonNext");
-		return t;
-	}
-
-	public static Transform MsgButton(Transform parent, string name, GameObject target, string function)
-	{
-		Transform t = Button(parent, name, -1);
-		Message(t.gameObject, target, function);
+		MessageButton(t, "ButtonPrevious", t.gameObject, "OnButtonPrevious");
+		MessageButton(t, "ButtonNext", t.gameObject, "OnButtonNext");
 		return t;
 	}
 
@@ -187,19 +179,6 @@ public static class HostScenes
 		Child(t, "Slider").gameObject.AddComponent<UISlider>();
 		Label(t, "Label", "");
 		return t;
-	}
-
-	// A text input whose edit ends in handler's function (scriptTextInputHelper).
-	static UIInput TextInput(Transform parent, string name, GameObject handler, string function)
-	{
-		Transform t = Child(parent, name);
-		t.gameObject.AddComponent<Collider>();
-		UIInput input = t.gameObject.AddComponent<UIInput>();
-		input.label = Label(t, "Label", "").GetComponent<UILabel>();
-		scriptTextInputHelper helper = t.gameObject.AddComponent<scriptTextInputHelper>();
-		helper.Handler = handler;
-		helper.HandlerFunction = function;
-		return input;
 	}
 
 	static Transform HostButton(Transform parent, string name, int iD, scriptServerScreenHostAGameManager m)
@@ -249,7 +228,7 @@ public static class HostScenes
 			ui.label = Label(input, "Label", "").GetComponent<UILabel>();
 			ui.eventReceiver = t.gameObject;
 			ui.functionName = "OnSubmitSelectionName_0" + i;
-			Transform button = MsgButton(slot, "button", t.gameObject, "OnButtonMessageSelection_0" + i);
+			Transform button = MessageButton(slot, "button", t.gameObject, "OnButtonMessageSelection_0" + i);
 			button.Find("Label").name = "label";
 			Label(Child(slot, "selectionBoxSelectedSprite"), "Sprite", "*");
 			box.Slots[i] = slot.gameObject;

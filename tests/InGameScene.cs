@@ -273,11 +273,7 @@ public static class InGameScene
 		player.m_backgroundCamera = Go("BackgroundCamera" + i).transform;
 		player.m_backgroundCamera.position = new Vector3(0f, 0f, -1000f);
 		player.m_backgroundCamera.gameObject.AddComponent<Camera>();
-		scriptBackgroundManager bm = Go("Background Manager " + i).AddComponent<scriptBackgroundManager>();
-		bm.m_backgroundCamera = player.m_backgroundCamera;
-		for (int b = 0; b < bm.m_backgrounds.Length; b++)
-			bm.m_backgrounds[b] = Go("Background" + b, bm.transform);
-		player.m_backgroundManager = bm.transform;
+		player.m_backgroundManager = BackgroundManager("Background Manager " + i, player.m_backgroundCamera).transform;
 		player.m_light = Go("Light" + i).transform;
 		BuildHud(i, player, p);
 		return player;
@@ -389,26 +385,15 @@ public static class InGameScene
 	// The start-up scene's persistent managers that the match uses (sound), when not there yet.
 	public static void Managers()
 	{
-		if (scriptSFXManager.sm_this != null)
-			return;
-		Engine.Build(() =>
-		{
-			scriptSFXManager sfx = Go("SFXManager").AddComponent<scriptSFXManager>();
-			sfx.m_prefabAudioSourceSinglePlayer = StartScenes.AudioSourcePrefab("AudioSourceSinglePlayer");
-			sfx.m_prefabAudioSourceMultiPlayer = StartScenes.AudioSourcePrefab("AudioSourceMultiPlayer");
-			sfx.m_sfxTable = StartScenes.Clips("sfx", 57, 0.5f);
-			GameObject bgm = Go("BGMManager");
-			bgm.AddComponent<AudioSource>();
-			bgm.AddComponent<scriptBGMManager>().m_bgmTable = StartScenes.Clips("bgm", 8, 60f);
-		});
+		if (scriptSFXManager.sm_this == null)
+			Engine.Build(StartScenes.BuildSoundManagers);
 	}
 
 	// The loading screen and the in-game scene, built when the game loads them.
 	public static Prefabs Register()
 	{
 		Prefabs p = BuildPrefabs();
-		Engine.RegisterScene("sceneLoadingScreen", () =>
-			Go("LoadingScreenManager").AddComponent<scriptLoadingScreenManager>().m_desktopHelp = Go("DesktopHelp").transform);
+		Engine.RegisterScene(HostScenes.LOADING, HostScenes.BuildLoadingScreen);
 		Engine.RegisterScene("sceneInGame", () => Build(p));
 		return p;
 	}
@@ -518,6 +503,16 @@ public static class InGameScene
 		return go;
 	}
 
+	// scriptBackgroundManager (stars and backgrounds) on a background camera, with the backgrounds it switches between.
+	public static scriptBackgroundManager BackgroundManager(string name, Transform camera)
+	{
+		scriptBackgroundManager bm = Go(name).AddComponent<scriptBackgroundManager>();
+		bm.m_backgroundCamera = camera;
+		for (int b = 0; b < bm.m_backgrounds.Length; b++)
+			bm.m_backgrounds[b] = Go("Background" + b, bm.transform);
+		return bm;
+	}
+
 	static Transform Prefab(GameObject go) { return Engine.MakePrefab(go.transform); }
 
 	// A box collider of that size (the transform's scale) with a renderer, as editor-selectable objects have.
@@ -534,13 +529,12 @@ public static class InGameScene
 	// A HUD label prefab: a root with the named widget under it.
 	static GameObject Label<T>(string name, string child) where T : Component
 	{
-		Transform root = Prefab(Go(name));
-		Widget<T>(root, child);
-		Engine.MakePrefab(root);
-		return root.gameObject;
+		GameObject root = Go(name);
+		Widget<T>(root.transform, child);
+		return Prefab(root).gameObject;
 	}
 
-	public static Mesh Quad()
+	static Mesh Quad()
 	{
 		Mesh m = new Mesh();
 		m.vertices = new[] { new Vector3(-0.5f, -0.5f, 0f), new Vector3(0.5f, -0.5f, 0f), new Vector3(0.5f, 0.5f, 0f), new Vector3(-0.5f, 0.5f, 0f) };

@@ -1,4 +1,5 @@
 using UnityEngine;
+using static HostScenes;
 using static StartScenes;
 
 // The objects the menu scenes held (settings, profiles, instructions, store, credits), built when
@@ -40,13 +41,13 @@ public static class MenuScenes
 		s.m_labelSFXVolume = Label(root, "LabelSFX", "");
 		s.m_labelGFXQuality = Label(root, "LabelGFX", "");
 		s.m_labelFPS = Label(root, "LabelFPS", "");
-		s.m_checkBoxBackgroundStars = CheckBox(root, "CheckBoxStars");
-		s.m_checkBoxShowNetStatus = CheckBox(root, "CheckBoxNetStatus");
-		s.m_checkBoxShowPlayersNames = CheckBox(root, "CheckBoxNames");
-		s.m_checkBoxHalveResolution = CheckBox(root, "CheckBoxHalfResolution");
-		s.m_checkBoxVSync = CheckBox(root, "CheckBoxVSync");
-		s.m_checkBoxOverscan = CheckBox(root, "CheckBoxOverscan");
-		s.m_checkBoxForceUseNAT = CheckBox(root, "CheckBoxForceNAT");
+		s.m_checkBoxBackgroundStars = Checkbox(root, "CheckBoxStars", false);
+		s.m_checkBoxShowNetStatus = Checkbox(root, "CheckBoxNetStatus", false);
+		s.m_checkBoxShowPlayersNames = Checkbox(root, "CheckBoxNames", false);
+		s.m_checkBoxHalveResolution = Checkbox(root, "CheckBoxHalfResolution", false);
+		s.m_checkBoxVSync = Checkbox(root, "CheckBoxVSync", false);
+		s.m_checkBoxOverscan = Checkbox(root, "CheckBoxOverscan", false);
+		s.m_checkBoxForceUseNAT = Checkbox(root, "CheckBoxForceNAT", false);
 		s.m_materialsHighQuality = new[] { new Material("High") };
 		s.m_materialsMediumQuality = new[] { new Material("Medium") };
 		s.m_materialsLowQuality = new[] { new Material("Low") };
@@ -57,10 +58,7 @@ public static class MenuScenes
 		s.m_3DObject3.gameObject.AddComponent<MeshRenderer>();
 		Button(root, "ButtonBack", -1).gameObject.AddComponent<scriptSettingsButtons>().m_iD = 0;
 
-		scriptBackgroundManager stars = Child(null, "Background Manager").gameObject.AddComponent<scriptBackgroundManager>();
-		stars.m_backgroundCamera = Child(null, "BackgroundCamera");
-		for (int i = 0; i < stars.m_backgrounds.Length; i++)
-			stars.m_backgrounds[i] = Child(stars.transform, "Background" + i).gameObject;
+		InGameScene.BackgroundManager("Background Manager", Child(null, "BackgroundCamera"));
 	}
 
 	// scriptPlayerProfilesButtons and what it finds; the colour texture spans [-0.5, 0.5] (blue bottom
@@ -122,14 +120,6 @@ public static class MenuScenes
 	{
 		Transform t = Child(parent, name);
 		t.gameObject.AddComponent<UISlider>();
-		return t;
-	}
-
-	static Transform CheckBox(Transform parent, string name)
-	{
-		Transform t = Child(parent, name);
-		t.gameObject.AddComponent<Collider>();
-		t.gameObject.AddComponent<UICheckbox>();
 		return t;
 	}
 }

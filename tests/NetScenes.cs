@@ -3,8 +3,8 @@ using UnityEngine;
 using static HostScenes;
 using static StartScenes;
 
-// The objects of the look-for screen and the wait screen (lobby), and the persistent network
-// services of the start-up scene (the scenes are Unity assets that are not part of the source).
+// The objects of the look-for screen and of the wait screen, the lobby (the scenes are Unity assets
+// that are not part of the source).
 public static class NetScenes
 {
 	public const string LOOK = "sceneServerScreenLookForAGame", WAIT = "sceneWaitScreen";
@@ -14,16 +14,6 @@ public static class NetScenes
 		HostScenes.Register();
 		Engine.RegisterScene(LOOK, BuildLookForAGame);
 		Engine.RegisterScene(WAIT, BuildWaitScreen);
-	}
-
-	// The network manager, the LAN sniffer and the music manager, kept through the scene loads.
-	public static void BuildServices()
-	{
-		new GameObject("NetworkManager").AddComponent<scriptNetworkManager>();
-		new GameObject("LANSniffer").AddComponent<scriptLANSniffer>();
-		GameObject bgm = new GameObject("BGMManager");
-		bgm.AddComponent<AudioSource>();
-		bgm.AddComponent<scriptBGMManager>().m_bgmTable = Clips("bgm", 8, 60f);
 	}
 
 	// scriptServerScreenLookForAGameManager: the location selector (LAN / match making / direct), the
@@ -38,9 +28,9 @@ public static class NetScenes
 		LookButton(root, "ButtonBack", 0, m);
 		m.m_buttonJoin = LookButton(root, "ButtonJoin", 3, m);
 		m.m_labelMatchListSelector = Label(root, "LabelMatchListSelector", "");
-		MsgButton(root, "ButtonRefresh", mgo, "ButtonPressedMatchListRefresh");
-		MsgButton(root, "ButtonNextMatches", mgo, "ButtonPressedNextMatchBatch");
-		MsgButton(root, "ButtonPrevMatches", mgo, "ButtonPressedPrevMatchBatch");
+		MessageButton(root, "ButtonRefresh", mgo, "ButtonPressedMatchListRefresh");
+		MessageButton(root, "ButtonNextMatches", mgo, "ButtonPressedNextMatchBatch");
+		MessageButton(root, "ButtonPrevMatches", mgo, "ButtonPressedPrevMatchBatch");
 		m.m_errorBox = Child(root, "ErrorBox");
 		Label(m.m_errorBox, "text", "");
 		m.m_errorBox.gameObject.SetActive(false);
@@ -70,10 +60,7 @@ public static class NetScenes
 	{
 		Camera main = new GameObject("Main Camera").AddComponent<Camera>();
 		Camera background = new GameObject("Background Camera").AddComponent<Camera>();
-		scriptBackgroundManager bm = new GameObject("Background Manager").AddComponent<scriptBackgroundManager>();
-		bm.m_backgroundCamera = background.transform;
-		for (int i = 0; i < 4; i++)
-			bm.m_backgrounds[i] = Child(bm.transform, "Background" + i).gameObject;
+		InGameScene.BackgroundManager("Background Manager", background.transform);
 
 		Transform root = Child(null, "UI Root (2D)");
 		Camera gui = Child(root, "Camera").gameObject.AddComponent<Camera>();

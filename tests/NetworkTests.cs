@@ -38,7 +38,11 @@ public class NetworkTests : GameTest
 		NM.NNUKE_sm_serverPort = 25010;
 		scriptMatchData.sm_levels = new[] { 2, 0, 0 };
 		scriptMatchData.BackupMatchData();
-		Engine.Build(BuildServices);
+		Engine.Build(() =>	// the start-up scene's persistent managers
+		{
+			StartScenes.BuildNetworkManagers();
+			StartScenes.BuildSoundManagers();
+		});
 	}
 
 	public override void Dispose()

@@ -5,7 +5,7 @@ using static StartScenes;
 // not part of the source).
 public static class RoundScenes
 {
-	public const string RESULTS = "sceneResultsScreen", TEST_LEVEL = "sceneTestLevel", EDITOR = "sceneEditor";
+	public const string RESULTS = "sceneResultsScreen", TEST_LEVEL = "sceneTestLevel";
 
 	// scriptResultsScreenManager (with its network view) with its table labels, chat, "you won"
 	// decorations, the pirate panel and the Continue button.

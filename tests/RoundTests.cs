@@ -206,8 +206,8 @@ public class RoundTests : GameTest
 		Assert.Equal(0f, scriptPlayerProfiles.sm_matchRocketShipUsageTimeS[InGameScene.Player(0).m_usedPlayerProfileID, InGameScene.Ship(0).m_type]);
 
 		InGameScene.Press(0, "buttonExit");
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == RoundScenes.EDITOR, 10));
-		Assert.Equal(new[] { "sceneLoadingScreen", RoundScenes.TEST_LEVEL, "sceneLoadingScreen", RoundScenes.EDITOR }, Engine.LoadedScenes);
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == EditorScenes.EDITOR, 10));
+		Assert.Equal(new[] { "sceneLoadingScreen", RoundScenes.TEST_LEVEL, "sceneLoadingScreen", EditorScenes.EDITOR }, Engine.LoadedScenes);
 		Assert.Equal(level, scriptEditorController.sm_levelBackup);
 		Assert.False(Network.isServer);
 		Assert.Empty(Engine.Exceptions);

@@ -81,7 +81,6 @@ public class SaveGameTests : GameTest
 		Assert.Equal("10.0.1.2", scriptNetworkManager.sm_personalMatchMakingServers[2].m_mmsIP);
 		S.NNUKE_SaveGame(true);
 		Assert.Equal(saved, SavedLines());
-		S.sm_halfResolution = false;	// full screen size for the tests after this one
 	}
 
 	// A save whose statistics were edited (the checksum no longer matches) keeps its settings but

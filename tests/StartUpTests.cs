@@ -43,6 +43,5 @@ public class StartUpTests : GameTest
 		Object.FindObjectOfType<scriptSplashManager>().m_skipSplash = true;
 		Engine.Step();
 		Assert.Equal("sceneMainMenu", Application.loadedLevelName);
-		scriptSaveGameManager.sm_halfResolution = false;	// full screen size for the tests after this one
 	}
 }

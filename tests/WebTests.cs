@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
-using static WebScenes;
 
 public class WebTests : WebTest
 {
@@ -14,10 +13,8 @@ public class WebTests : WebTest
 	static scriptMainMenuManager OpenMainMenu()
 	{
 		StartScenes.Register();
-		Engine.Build(StartScenes.BuildStartUp);
-		Engine.LoadScene("sceneMainMenu");
-		Engine.Run(2);
-		return (scriptMainMenuManager)Object.FindObjectOfType(typeof(scriptMainMenuManager));
+		MenuScenes.StartAtMainMenu();
+		return Object.FindObjectOfType<scriptMainMenuManager>();
 	}
 
 	static void SendFeedback(string name, string eMail, string message)
@@ -53,7 +50,8 @@ public class WebTests : WebTest
 		Answered();
 	}
 
-	static string ResultText(Transform box) { return LabelOf(box.GetComponent<scriptQuickResultBox>().m_labelText).text; }
+	static string Text(Transform label) { return label.GetComponent<UILabel>().text; }
+	static string ResultText(Transform box) { return Text(box.GetComponent<scriptQuickResultBox>().m_labelText); }
 
 	// Main menu, button 13: the feedback panel's inputs take name, e-mail and message, Send posts
 	// them and the server's OK shows as success.
@@ -69,8 +67,8 @@ public class WebTests : WebTest
 		Assert.Equal("Ann", request.Fields["name"]);
 		Assert.Equal("ann@mail.invalid", request.Fields["eMail"]);
 		Assert.Equal("More levels, please!", request.Fields["message"]);
-		Assert.Equal("FEEDBACK", LabelOf(box.m_labelTitle).text);
-		Assert.Equal("RESULT - SUCCESS", LabelOf(box.m_labelText).text);
+		Assert.Equal("FEEDBACK", Text(box.m_labelTitle));
+		Assert.Equal("RESULT - SUCCESS", Text(box.m_labelText));
 		Assert.False(menu.m_sendFeedbackPanel.gameObject.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 	}

@@ -16,6 +16,16 @@ public static class StartScenes
 	public static void BuildStartUp()
 	{
 		new GameObject("SaveGameManager").AddComponent<scriptSaveGameManager>();
+		BuildSoundManagers();
+		BuildNetworkManagers();
+		new GameObject("FPSCounter").AddComponent<scriptFSPCounter>();
+		scriptSplashManager splash = new GameObject("SplashManager").AddComponent<scriptSplashManager>();
+		splash.m_objects = new Transform[] { Logo("LogoNNUKE"), Logo("LogoMultispace") };
+	}
+
+	// The persistent sound managers: effects with their audio source prefabs, and music; blank clips.
+	public static void BuildSoundManagers()
+	{
 		scriptSFXManager sfx = new GameObject("SFXManager").AddComponent<scriptSFXManager>();
 		sfx.m_prefabAudioSourceSinglePlayer = AudioSourcePrefab("AudioSourceSinglePlayer");
 		sfx.m_prefabAudioSourceMultiPlayer = AudioSourcePrefab("AudioSourceMultiPlayer");
@@ -23,11 +33,13 @@ public static class StartScenes
 		GameObject bgm = new GameObject("BGMManager");
 		bgm.AddComponent<AudioSource>();
 		bgm.AddComponent<scriptBGMManager>().m_bgmTable = Clips("bgm", 8, 60f);
+	}
+
+	// The persistent network managers: the network manager and the LAN sniffer.
+	public static void BuildNetworkManagers()
+	{
 		new GameObject("NetworkManager").AddComponent<scriptNetworkManager>();
 		new GameObject("LANSniffer").AddComponent<scriptLANSniffer>();
-		new GameObject("FPSCounter").AddComponent<scriptFSPCounter>();
-		scriptSplashManager splash = new GameObject("SplashManager").AddComponent<scriptSplashManager>();
-		splash.m_objects = new Transform[] { Logo("LogoNNUKE"), Logo("LogoMultispace") };
 	}
 
 	// scriptMainMenuManager with its fields, the network label, and the buttons with their ids.
@@ -128,14 +140,14 @@ public static class StartScenes
 		return t;
 	}
 
-	public static Transform AudioSourcePrefab(string name)
+	static Transform AudioSourcePrefab(string name)
 	{
 		GameObject go = new GameObject(name);
 		go.AddComponent<AudioSource>();
 		return Engine.MakePrefab(go.transform);
 	}
 
-	public static AudioClip[] Clips(string prefix, int count, float length)
+	static AudioClip[] Clips(string prefix, int count, float length)
 	{
 		AudioClip[] clips = new AudioClip[count];
 		for (int i = 0; i < count; i++)

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
-using static StartScenes;
 
 // Tests of the game's web requests: the stand-in web server (stubs/WebServer) runs in-process on a
 // free loopback port with a server-list file, and HTTP_PROXY points WWW at it for the test.
@@ -33,14 +32,9 @@ public abstract class WebTest : GameTest
 		Assert.True(WWW.WaitForAll(10000));
 		Engine.Run(2);
 	}
-}
 
-// What the web tests do on the screens (the editor is built by EditorScenes, the host and
-// look-for screens by HostScenes and NetScenes).
-public static class WebScenes
-{
 	// Types into a field as a player does: focus it, type, leave it (its helper hands the text on).
-	public static void Type(UIInput input, string text)
+	protected static void Type(UIInput input, string text)
 	{
 		input.selected = true;
 		Engine.Step();
@@ -49,10 +43,8 @@ public static class WebScenes
 		Engine.Step();
 	}
 
-	public static UILabel LabelOf(Transform t) { return t.GetComponent<UILabel>(); }
-
-	// The names the box shows, slot by slot.
-	public static string[] Names(string boxName)
+	// The names the selection box shows, slot by slot.
+	protected static string[] Names(string boxName)
 	{
 		scriptSelectionBoxNGUI box = GameObject.Find(boxName).GetComponent<scriptSelectionBoxNGUI>();
 		string[] names = new string[box.Slots.Length];
