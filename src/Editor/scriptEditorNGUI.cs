@@ -41,11 +41,6 @@ public sealed class scriptEditorNGUI : MonoBehaviour
 	{
 		sm_this = this;
 		m_controller = (scriptEditorController)FindObjectOfType(typeof(scriptEditorController));
-		if (!scriptEditorController.sm_handledExternally.Contains(scriptEditorController.GUI_BUTTON_LOAD))
-		{
-			scriptEditorController.sm_handledExternally.Add(scriptEditorController.GUI_BUTTON_LOAD);
-			scriptEditorController.sm_handledExternally.Add(scriptEditorController.GUI_BUTTON_SAVE);
-		}
 	}
 
 	void Start()
@@ -228,15 +223,7 @@ public sealed class scriptEditorNGUI : MonoBehaviour
 
 	private static void ShowControls(GameObject root, bool show)
 	{
-		if (show)
-		{
-			NGUITools.SetActive(root, true);
-			NGUITools.SetActiveChildren(root, true);
-		}
-		else
-		{
-			NGUITools.SetActiveChildren(root, false);
-			NGUITools.SetActive(root, false);
-		}
+		NGUITools.SetActive(root, show);
+		NGUITools.SetActiveChildren(root, show);
 	}
 }

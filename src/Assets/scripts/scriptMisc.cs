@@ -135,17 +135,7 @@ public static class scriptMisc
 		{
 			return;
 		}
-		SetRendererEnabled(t, visible);
-		foreach (Transform d in Descendants(t))
-		{
-			SetRendererEnabled(d, visible);
-		}
-	}
-
-	private static void SetRendererEnabled(Transform t, bool visible)
-	{
-		Renderer r = t.GetComponent<Renderer>();
-		if (r != null)
+		foreach (Renderer r in t.GetComponentsInChildren<Renderer>(true))
 		{
 			r.enabled = visible;
 		}
@@ -181,22 +171,12 @@ public static class scriptMisc
 		float alpha = Mathf.Clamp01((value - min) / (max - min));
 		if (t != null)
 		{
-			SetWidgetAlpha(t, alpha);
-			foreach (Transform d in Descendants(t))
+			foreach (UIWidget w in t.GetComponentsInChildren<UIWidget>(true))
 			{
-				SetWidgetAlpha(d, alpha);
+				w.alpha = alpha;
 			}
 		}
 		return alpha;
-	}
-
-	private static void SetWidgetAlpha(Transform t, float alpha)
-	{
-		UIWidget w = t.GetComponent<UIWidget>();
-		if (w != null)
-		{
-			w.alpha = alpha;
-		}
 	}
 
 	//-----------------------------------------------------------------------
@@ -312,7 +292,7 @@ public static class scriptMisc
 	public static void NNUKE_AddExplosionForce(Transform t, float force, Vector3 center, float radius)
 	{
 		Rigidbody body = t.GetComponent<Rigidbody>();
-		if (body == null || body.isKinematic || radius <= 0.0f)
+		if (body == null || body.isKinematic)
 		{
 			return;
 		}
@@ -331,7 +311,7 @@ public static class scriptMisc
 	{
 		damage = 0.0f;
 		float distance = DistanceToSurfaceXY(target, x, y);
-		if (radius <= 0.0f || distance >= radius)
+		if (distance >= radius)
 		{
 			return false;
 		}
