@@ -3,32 +3,18 @@
 // OnSelect, OnKey) and send the messages the game's scripts receive.
 using UnityEngine;
 
+// The game finds its buttons by this type; taps reach them through UICamera.
 public class UIButton : MonoBehaviour
 {
-	// A button takes taps while its collider is enabled.
-	public bool isEnabled
-	{
-		get { Collider c = GetComponent<Collider>(); return c != null && c.enabled; }
-		set { Collider c = GetComponent<Collider>(); if (c != null) c.enabled = value; }
-	}
 }
 
 // Keyboard/gamepad navigation: the arrow keys move the focus to the linked buttons.
 public class UIButtonKeys : MonoBehaviour
 {
-	public bool startsSelected;
-	public UIButtonKeys selectOnClick;
 	public UIButtonKeys selectOnUp;
 	public UIButtonKeys selectOnDown;
 	public UIButtonKeys selectOnLeft;
 	public UIButtonKeys selectOnRight;
-
-	void OnEnable()
-	{
-		GameObject sel = UICamera.selectedObject;
-		if (startsSelected && (sel == null || !sel.activeInHierarchy))
-			UICamera.selectedObject = gameObject;
-	}
 
 	void OnKey(KeyCode key)
 	{
@@ -44,12 +30,6 @@ public class UIButtonKeys : MonoBehaviour
 		}
 	}
 
-	void OnClick()
-	{
-		if (enabled)
-			Select(selectOnClick);
-	}
-
 	static void Select(UIButtonKeys target)
 	{
 		if (target != null)
@@ -60,17 +40,14 @@ public class UIButtonKeys : MonoBehaviour
 // Sends functionName (with this button's GameObject as argument) to target on its trigger event.
 public class UIButtonMessage : MonoBehaviour
 {
-	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick }
+	public enum Trigger { OnClick, OnPress, OnRelease }
 
 	public GameObject target;
 	public string functionName;
 	public Trigger trigger = Trigger.OnClick;
-	public bool includeChildren;
 
 	void OnClick() { if (trigger == Trigger.OnClick) Send(); }
-	void OnDoubleClick() { if (trigger == Trigger.OnDoubleClick) Send(); }
 	void OnPress(bool isPressed) { if (trigger == (isPressed ? Trigger.OnPress : Trigger.OnRelease)) Send(); }
-	void OnHover(bool isOver) { if (trigger == (isOver ? Trigger.OnMouseOver : Trigger.OnMouseOut)) Send(); }
 
 	void Send()
 	{
@@ -78,13 +55,7 @@ public class UIButtonMessage : MonoBehaviour
 			return;
 		if (target == null)
 			target = gameObject;
-		if (!includeChildren)
-		{
-			target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-			return;
-		}
-		foreach (Transform t in target.GetComponentsInChildren<Transform>())
-			t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+		target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 	}
 }
 
@@ -187,14 +158,13 @@ public class UIInput : MonoBehaviour
 // eventReceiver (default: this object).
 public class UICheckbox : MonoBehaviour
 {
-	public UISprite checkSprite;
 	public bool startsChecked = true;
 	public GameObject eventReceiver;
 	public string functionName = "OnActivate";
 
-	bool m_checked = true;
-	bool m_started;
+	bool m_checked;
 
+	// (m_started is the engine's flag, set as Start is called.)
 	public bool isChecked
 	{
 		get { return m_started ? m_checked : startsChecked; }
@@ -206,7 +176,6 @@ public class UICheckbox : MonoBehaviour
 		if (eventReceiver == null)
 			eventReceiver = gameObject;
 		m_checked = !startsChecked;
-		m_started = true;
 		Set(startsChecked);
 	}
 
@@ -218,8 +187,6 @@ public class UICheckbox : MonoBehaviour
 
 	void Set(bool state)
 	{
-		if (checkSprite != null)
-			checkSprite.alpha = state ? 1f : 0f;
 		if (!m_started)
 		{
 			startsChecked = state;

@@ -119,7 +119,7 @@ public class UICamera : MonoBehaviour
 	// ---- stand-in-only host API ----
 
 	// Whether a tap could hit the object: it is active and its collider (if it has one) is enabled.
-	public static bool IsHittable(GameObject go)
+	static bool IsHittable(GameObject go)
 	{
 		if (go == null || !go.activeInHierarchy)
 			return false;

@@ -1,5 +1,5 @@
 // Stand-in for NGUI 2.x's widgets and layout helpers: UIWidget, UILabel, UISprite, UISlicedSprite,
-// UITexture, UIAtlas, UIRoot, UIAnchor, UITweener/TweenColor. They hold the state the game sets
+// UITexture, UIAtlas, UIRoot, UIAnchor, TweenColor. They hold the state the game sets
 // and reads; nothing is drawn or laid out.
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,12 +10,10 @@ public class UIWidget : MonoBehaviour
 
 	[SerializeField] Color m_color = Color.white;
 	[SerializeField] Pivot m_pivot = Pivot.Center;
-	[SerializeField] int m_depth;
 
 	public Color color { get { return m_color; } set { m_color = value; } }
 	public float alpha { get { return m_color.a; } set { m_color.a = value; } }
 	public Pivot pivot { get { return m_pivot; } set { m_pivot = value; } }
-	public int depth { get { return m_depth; } set { m_depth = value; } }
 }
 
 public class UILabel : UIWidget
@@ -54,7 +52,6 @@ public class UIAtlas : MonoBehaviour
 	public class Sprite
 	{
 		public string name = "";
-		public Rect outer = new Rect(0f, 0f, 1f, 1f);	// in pixels in NGUI; unused here
 		public Rect inner = new Rect(0f, 0f, 0.125f, 0.125f);	// normalized texture coordinates
 	}
 
@@ -84,18 +81,11 @@ public class UIAnchor : MonoBehaviour
 {
 	public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom, Center }
 
-	public Camera uiCamera;
 	public Side side = Side.Center;
 }
 
 // Tweens are not run: nothing is drawn, and the game only sets their targets.
-public class UITweener : MonoBehaviour
+public class TweenColor : MonoBehaviour
 {
-	public float duration = 1f;
-}
-
-public class TweenColor : UITweener
-{
-	public Color from = Color.white;
 	public Color to = Color.white;
 }

@@ -24,11 +24,9 @@ namespace UnityEngine
 		[Obsolete] public static void LoadLevel(string name) { Engine.RequestScene(name); }
 		[Obsolete] public static string loadedLevelName { get { return s_loadedLevelName; } }
 		public static void OpenURL(string url) { OpenedURLs.Add(url); }
-		public static void Quit() { }
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool genuine { get { return false; } }
 		public static bool genuineCheckAvailable { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		// Settable by the host (stand-in-only setters); the defaults are this machine's.
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
@@ -36,13 +34,13 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		internal static float s_time, s_frameDeltaTime = 1f / 60f, s_fixedAccumulator, s_levelLoadTime;
+		internal static float s_time, s_frameDeltaTime = 1f / 60f, s_fixedAccumulator;
 		internal static bool s_inFixed;
 		internal static int s_frameCount;
 
 		internal static void Reset()
 		{
-			s_time = s_fixedAccumulator = s_levelLoadTime = 0f;
+			s_time = s_fixedAccumulator = 0f;
 			s_frameDeltaTime = 1f / 60f;
 			s_frameCount = 0;
 			s_inFixed = false;
@@ -52,7 +50,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return s_inFixed ? fixedDeltaTime : s_frameDeltaTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float realtimeSinceStartup { get { return s_time; } }
-		public static float timeSinceLevelLoad { get { return s_time - s_levelLoadTime; } }
 		public static int frameCount { get { return s_frameCount; } }
 	}
 
@@ -74,7 +71,6 @@ namespace UnityEngine
 			Write("Exception: ", exception);
 		}
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}
 
 	public static class Resources

@@ -47,24 +47,19 @@ namespace UnityEngine
 		public void Stop() { m_playing = false; }
 	}
 
+	// Plays from the start (play on awake) and nothing stops it: it plays while its object is active.
 	public class ParticleSystem : Component
 	{
-		// 0: as set up (playing when playOnAwake), 1: played, 2: stopped.
-		[NonSerialized] private int m_state;
-
-		public bool playOnAwake { get; set; } = true;
 		public bool enableEmission { get; set; } = true;
 		public Color startColor { get; set; } = Color.white;
-		public bool isPlaying { get { return gameObject.activeInHierarchy && (m_state == 1 || m_state == 0 && playOnAwake); } }
+		public bool isPlaying { get { return gameObject.activeInHierarchy; } }
 
-		public void Play() { m_state = 1; }
-		public void Stop() { m_state = 2; }
+		public void Play() { }
 	}
 
 	public class ParticleEmitter : Component
 	{
 		public float minSize { get; set; }
 		public float maxSize { get; set; }
-		public bool emit { get; set; } = true;
 	}
 }

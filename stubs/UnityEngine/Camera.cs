@@ -7,11 +7,8 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		// The game's cameras are orthographic; the math below is orthographic only.
-		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		// The viewport within the screen, 0..1.
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -44,8 +41,6 @@ namespace UnityEngine
 				return new Rect(x0 * w, y0 * h, (x1 - x0) * w, (y1 - y0) * h);
 			}
 		}
-		public int pixelWidth { get { return (int)pixelRect.width; } }
-		public int pixelHeight { get { return (int)pixelRect.height; } }
 		public float aspect
 		{
 			get

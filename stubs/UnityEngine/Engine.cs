@@ -20,7 +20,7 @@ namespace UnityEngine
 		private static readonly List<Action> s_frameHooks = new List<Action>();
 		private static List<MonoBehaviour> s_deferred;
 		private static string s_pendingScene;
-		private static bool s_dirty;
+		private static bool s_dirty, s_startsPending;
 
 		// What the game did, for the host to show or check.
 		public static readonly List<string> LoadedScenes = new List<string>();
@@ -41,7 +41,6 @@ namespace UnityEngine
 		{
 			// Destroyed as a scene unload destroys them (OnDisable, OnDestroy), so that the game's
 			// static registries let go of them; what that teardown creates goes too.
-			s_pendingScene = null;
 			for (int round = 0; round < 3; round++)
 				foreach (GameObject go in s_objects.ToArray())
 					if (!go.m_destroyed && go.transform.m_parent == null)
@@ -71,7 +70,6 @@ namespace UnityEngine
 					DestroyNow(go);
 			Application.s_loadedLevelName = name;
 			LoadedScenes.Add(name);
-			Time.s_levelLoadTime = Time.time;
 			Action builder;
 			if (s_builders.TryGetValue(name, out builder))
 				Build(builder);
@@ -152,7 +150,7 @@ namespace UnityEngine
 		public static void Broadcast(string message, object value = null)
 		{
 			foreach (GameObject go in SceneObjects())
-				if (!go.m_destroyed && go.activeInHierarchy)
+				if (go.activeInHierarchy)
 					Send(go, message, value, true);
 		}
 
@@ -169,15 +167,17 @@ namespace UnityEngine
 		internal static Object[] FindObjects(Type type, bool includeInactive)
 		{
 			List<Object> found = new List<Object>();
+			// The type first: walking up to test activeInHierarchy costs more, and few objects match.
 			foreach (GameObject go in SceneObjects())
 			{
-				if (!includeInactive && !go.activeInHierarchy)
-					continue;
 				if (type.IsInstanceOfType(go))
-					found.Add(go);
+				{
+					if (includeInactive || go.activeInHierarchy)
+						found.Add(go);
+				}
 				else
 					foreach (Component c in go.m_components)
-						if (type.IsInstanceOfType(c) && !c.m_destroyed)
+						if (type.IsInstanceOfType(c) && !c.m_destroyed && (includeInactive || go.activeInHierarchy))
 							found.Add(c);
 			}
 			Array result = Array.CreateInstance(type, found.Count);
@@ -209,7 +209,12 @@ namespace UnityEngine
 			if (mb.m_enabled && !mb.m_enabledState && !mb.m_destroyed && mb.m_gameObject.activeInHierarchy)
 				CallEnable(mb);
 		}
-		internal static void CallEnable(MonoBehaviour mb) { mb.m_enabledState = true; Call(mb, "OnEnable"); }
+		internal static void CallEnable(MonoBehaviour mb)
+		{
+			mb.m_enabledState = true;
+			s_startsPending |= !mb.m_started;
+			Call(mb, "OnEnable");
+		}
 		internal static void CallDisable(MonoBehaviour mb) { mb.m_enabledState = false; Call(mb, "OnDisable"); }
 
 		// Called when a GameObject's activeInHierarchy changed: Awake/OnEnable or OnDisable down its subtree.
@@ -240,22 +245,33 @@ namespace UnityEngine
 		}
 
 		// A behaviour whose object is destroyed before its first frame never starts (as in Unity), so never updates.
+		// The scene is walked only when a behaviour was enabled before its first frame (or its object was dying).
 		private static void RunStarts()
 		{
+			if (!s_startsPending)
+				return;
+			s_startsPending = false;
 			HashSet<GameObject> dying = new HashSet<GameObject>();
 			foreach (KeyValuePair<Object, float> p in s_pendingDestroy)
 				if (p.Key is GameObject g && p.Value <= Time.time + 1e-4f)
 					dying.Add(g);
 			foreach (GameObject go in SceneObjects())
-				if (go.activeInHierarchy && !Dying(go, dying))
-					foreach (Component c in go.m_components.ToArray())
-						if (c is MonoBehaviour mb && mb.m_enabledState && !mb.m_started && !mb.m_destroyed)
-						{
-							mb.m_started = true;
-							object r = Call(mb, "Start");
-							if (r is IEnumerator e)
-								StartCoroutine(mb, e);
-						}
+			{
+				if (!go.activeInHierarchy)
+					continue;
+				if (Dying(go, dying))
+				{
+					s_startsPending = true;
+					continue;
+				}
+				foreach (Component c in go.m_components.ToArray())
+					if (c is MonoBehaviour mb && mb.m_enabledState && !mb.m_started && !mb.m_destroyed)
+					{
+						mb.m_started = true;
+						if (Call(mb, "Start") is IEnumerator e)
+							StartCoroutine(mb, e);
+					}
+			}
 		}
 
 		private static bool Dying(GameObject go, HashSet<GameObject> dying)
@@ -277,24 +293,19 @@ namespace UnityEngine
 
 		// ---- messages ----
 
-		private static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> s_methods = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
+		private static readonly Dictionary<(Type, string), MethodInfo[]> s_methods = new Dictionary<(Type, string), MethodInfo[]>();
 
 		private static MethodInfo[] Methods(Type type, string name)
 		{
-			Dictionary<string, MethodInfo[]> byName;
-			if (!s_methods.TryGetValue(type, out byName))
-				s_methods[type] = byName = new Dictionary<string, MethodInfo[]>();
 			MethodInfo[] found;
-			if (!byName.TryGetValue(name, out found))
-			{
-				List<MethodInfo> list = new List<MethodInfo>();
-				for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-					foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethod)
-							list.Add(m);
-				byName[name] = found = list.ToArray();
-			}
-			return found;
+			if (s_methods.TryGetValue((type, name), out found))
+				return found;
+			List<MethodInfo> list = new List<MethodInfo>();
+			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethod)
+						list.Add(m);
+			return s_methods[(type, name)] = list.ToArray();
 		}
 
 		private static object Call(MonoBehaviour mb, string method)
@@ -338,7 +349,8 @@ namespace UnityEngine
 			return found;
 		}
 
-		private static object Invoke(MethodInfo m, object target, object[] args)
+		// Exceptions thrown by the game are logged, as Unity logs them, and the frame goes on.
+		internal static object Invoke(MethodInfo m, object target, object[] args)
 		{
 			try { return m.Invoke(target, args); }
 			catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
@@ -362,13 +374,6 @@ namespace UnityEngine
 			s_coroutines.Add(co);
 			Advance(co);
 			return co;
-		}
-
-		internal static void StopCoroutines(MonoBehaviour owner)
-		{
-			foreach (Coroutine co in s_coroutines)
-				if (co.m_owner == (object)owner)
-					co.m_done = true;
 		}
 
 		private static void Advance(Coroutine co)
@@ -493,7 +498,6 @@ namespace UnityEngine
 			if (srcRoot == null)
 				return original.CloneAsset();
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-			bool wasPrefab = srcRoot.m_prefab;
 			List<MonoBehaviour> created = new List<MonoBehaviour>();
 			GameObject clone = CloneTree(srcRoot.transform, null, map, created);
 			clone.name = srcRoot.name + "(Clone)";
@@ -506,12 +510,7 @@ namespace UnityEngine
 				clone.transform.localRotation = rotation.Value;
 			}
 			foreach (MonoBehaviour mb in created)
-			{
-				if (s_deferred != null)
-					s_deferred.Add(mb);
-				else if (!mb.m_destroyed && mb.m_gameObject.activeInHierarchy)
-					Wake(mb);
-			}
+				ComponentAdded(mb);
 			return map[original];
 		}
 

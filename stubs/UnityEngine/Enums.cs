@@ -102,12 +102,4 @@ namespace UnityEngine
 		FreezeRotation = 112,
 		FreezeAll = 126,
 	}
-
-	public enum ForceMode
-	{
-		Force = 0,
-		Acceleration = 5,
-		Impulse = 1,
-		VelocityChange = 2,
-	}
 }

@@ -2,7 +2,6 @@
 // scene queries by name and tag.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -24,17 +23,11 @@ namespace UnityEngine
 			m_components.Add(m_transform);
 			Engine.Register(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components)
-				AddComponent(t);
-		}
 
 		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return m_transform; } }
 		public string tag { get { return m_tag; } set { m_tag = value; } }
 		public int layer { get; set; }
-		public bool CompareTag(string tag) { return m_tag == tag; }
 
 		public bool activeSelf { get { return m_activeSelf; } }
 		public bool activeInHierarchy
@@ -121,7 +114,6 @@ namespace UnityEngine
 		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -136,7 +128,7 @@ namespace UnityEngine
 			string[] path = name.Trim('/').Split('/');
 			foreach (GameObject go in Engine.SceneObjects())
 			{
-				if (!go.activeInHierarchy || go.name != path[path.Length - 1])
+				if (go.name != path[path.Length - 1] || !go.activeInHierarchy)
 					continue;
 				Transform t = go.transform;
 				bool match = true;
@@ -157,11 +149,6 @@ namespace UnityEngine
 				if (go.tag == tag && go.activeInHierarchy)
 					list.Add(go);
 			return list.ToArray();
-		}
-		public static GameObject FindWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
 		}
 	}
 }

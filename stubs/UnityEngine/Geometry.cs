@@ -10,7 +10,6 @@ namespace UnityEngine
 		float m_x, m_y, m_width, m_height;
 
 		public Rect(float x, float y, float width, float height) { m_x = x; m_y = y; m_width = width; m_height = height; }
-		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
 		public float x { get => m_x; set => m_x = value; }
 		public float y { get => m_y; set => m_y = value; }
@@ -23,21 +22,8 @@ namespace UnityEngine
 		public float xMax { get => m_x + m_width; set => m_width = value - m_x; }
 		public float yMax { get => m_y + m_height; set => m_height = value - m_y; }
 
-		public Vector2 position { get => new Vector2(m_x, m_y); set { m_x = value.x; m_y = value.y; } }
-		public Vector2 size { get => new Vector2(m_width, m_height); set { m_width = value.x; m_height = value.y; } }
-		public Vector2 center
-		{
-			get => new Vector2(m_x + m_width / 2f, m_y + m_height / 2f);
-			set { m_x = value.x - m_width / 2f; m_y = value.y - m_height / 2f; }
-		}
-
-		public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-		public bool Contains(Vector3 p) => Contains((Vector2)p);
-
-		public static bool operator ==(Rect a, Rect b) => a.m_x == b.m_x && a.m_y == b.m_y && a.m_width == b.m_width && a.m_height == b.m_height;
-		public static bool operator !=(Rect a, Rect b) => !(a == b);
-		public bool Equals(Rect o) => this == o;
-		public override bool Equals(object o) => o is Rect r && this == r;
+		public bool Equals(Rect o) => m_x == o.m_x && m_y == o.m_y && m_width == o.m_width && m_height == o.m_height;
+		public override bool Equals(object o) => o is Rect r && Equals(r);
 		public override int GetHashCode() => HashCode.Combine(m_x, m_y, m_width, m_height);
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture,
 			"(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_x, m_y, m_width, m_height);
@@ -62,18 +48,7 @@ namespace UnityEngine
 		}
 
 		public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-		public void Encapsulate(Bounds b)
-		{
-			Encapsulate(b.m_center - b.m_extents);
-			Encapsulate(b.m_center + b.m_extents);
-		}
 		public void Expand(float amount) => m_extents += new Vector3(amount, amount, amount) * 0.5f;
-
-		public bool Intersects(Bounds b)
-		{
-			Vector3 amin = min, amax = max, bmin = b.min, bmax = b.max;
-			return amin.x <= bmax.x && amax.x >= bmin.x && amin.y <= bmax.y && amax.y >= bmin.y && amin.z <= bmax.z && amax.z >= bmin.z;
-		}
 
 		public bool Contains(Vector3 p)
 		{
@@ -117,8 +92,6 @@ namespace UnityEngine
 		}
 		public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
 
-		public static bool operator ==(Bounds a, Bounds b) => a.m_center == b.m_center && a.m_extents == b.m_extents;
-		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
 		public bool Equals(Bounds o) => m_center.Equals(o.m_center) && m_extents.Equals(o.m_extents);
 		public override bool Equals(object o) => o is Bounds b && Equals(b);
 		public override int GetHashCode() => HashCode.Combine(m_center, m_extents);
@@ -149,13 +122,6 @@ namespace UnityEngine
 			m_normal = inNormal.normalized;
 			m_distance = -Vector3.Dot(m_normal, inPoint);
 		}
-		public Plane(Vector3 inNormal, float d) { m_normal = inNormal.normalized; m_distance = d; }
-
-		public Vector3 normal { get => m_normal; set => m_normal = value; }
-		public float distance { get => m_distance; set => m_distance = value; }
-
-		public float GetDistanceToPoint(Vector3 p) => Vector3.Dot(m_normal, p) + m_distance;
-		public bool GetSide(Vector3 p) => GetDistanceToPoint(p) > 0f;
 
 		// enter is the distance along the ray; false (enter 0) when parallel, false with a
 		// negative enter when the plane is behind the ray

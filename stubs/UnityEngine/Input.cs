@@ -5,17 +5,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	// The game reads a touch's phase only.
 	public struct Touch
 	{
-		public Touch(int fingerId, Vector2 position, TouchPhase phase)
-		{
-			this.fingerId = fingerId;
-			this.position = position;
-			this.phase = phase;
-		}
-
-		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 

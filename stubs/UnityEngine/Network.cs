@@ -68,8 +68,6 @@ namespace UnityEngine
 		public override string ToString() { return m_index.ToString(); }
 		public override bool Equals(object other) { return other is NetworkPlayer p && p.m_index == m_index; }
 		public override int GetHashCode() { return m_index; }
-		public static bool operator ==(NetworkPlayer a, NetworkPlayer b) { return a.m_index == b.m_index; }
-		public static bool operator !=(NetworkPlayer a, NetworkPlayer b) { return a.m_index != b.m_index; }
 	}
 
 	public struct NetworkViewID
@@ -214,7 +212,7 @@ namespace UnityEngine
 	public class NetworkView : Behaviour
 	{
 		private NetworkViewID m_viewID;
-		private static readonly Dictionary<string, MethodInfo> s_rpcs = new Dictionary<string, MethodInfo>();
+		private static readonly Dictionary<(Type, string, int), MethodInfo> s_rpcs = new Dictionary<(Type, string, int), MethodInfo>();
 
 		public NetworkViewID viewID { get { return m_viewID; } set { m_viewID = value; } }
 		// With one peer every view (allocated here or never assigned) belongs to this process.
@@ -261,13 +259,8 @@ namespace UnityEngine
 				if (m == null)
 					continue;
 				found = true;
-				try
-				{
-					if (m.Invoke(mb, args) is IEnumerator e)
-						Engine.StartCoroutine(mb, e);
-				}
-				catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
-				catch (ArgumentException ex) { Debug.LogException(ex); }
+				if (Engine.Invoke(m, mb, args) is IEnumerator e)
+					Engine.StartCoroutine(mb, e);
 			}
 			if (!found)
 				Debug.LogError("RPC call failed because the function '" + name + "' does not exist in any script attached to'" + m_gameObject.name + "'");
@@ -275,9 +268,8 @@ namespace UnityEngine
 
 		private static MethodInfo FindRPC(Type type, string name, int argCount)
 		{
-			string key = type.AssemblyQualifiedName + ":" + name + ":" + argCount;
 			MethodInfo found;
-			if (s_rpcs.TryGetValue(key, out found))
+			if (s_rpcs.TryGetValue((type, name, argCount), out found))
 				return found;
 			for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -286,8 +278,7 @@ namespace UnityEngine
 						found = m;
 						break;
 					}
-			s_rpcs[key] = found;
-			return found;
+			return s_rpcs[(type, name, argCount)] = found;
 		}
 	}
 

@@ -5,15 +5,14 @@
 // axis of least penetration in XY and removes its velocity into the other (or turns it back, by the
 // materials' bounciness). Queries answer from the bounds, and rays test a mesh collider's triangles.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class Rigidbody : Component
 	{
-		// Pending AddForce results: per second (Force, Acceleration) and at once (Impulse, VelocityChange).
-		[NonSerialized] private Vector3 m_acceleration, m_velocityChange;
+		// The acceleration that AddForce asked for, applied in the next step.
+		[NonSerialized] private Vector3 m_acceleration;
 
 		public Vector3 velocity { get; set; }
 		public float mass { get; set; } = 1f;
@@ -23,19 +22,8 @@ namespace UnityEngine
 		public CollisionDetectionMode collisionDetectionMode { get; set; }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
-		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			float m = mass > 0f ? mass : 1f;
-			switch (mode)
-			{
-				case ForceMode.Force: m_acceleration += force / m; break;
-				case ForceMode.Acceleration: m_acceleration += force; break;
-				case ForceMode.Impulse: m_velocityChange += force / m; break;
-				default: m_velocityChange += force; break;
-			}
-		}
+		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
+		public void AddForce(Vector3 force) { m_acceleration += force / (mass > 0f ? mass : 1f); }
 
 		internal bool Frozen(int axis) { return ((int)constraints & (2 << axis)) != 0; }
 		internal bool CanMove(int axis) { return !isKinematic && !Frozen(axis); }
@@ -44,7 +32,7 @@ namespace UnityEngine
 		{
 			if (!isKinematic)
 			{
-				Vector3 v = velocity + m_acceleration * dt + m_velocityChange;
+				Vector3 v = velocity + m_acceleration * dt;
 				if (useGravity)
 					v += Physics.gravity * dt;
 				if (Frozen(0)) v.x = 0f;
@@ -54,14 +42,13 @@ namespace UnityEngine
 				if (v != Vector3.zero)
 					transform.position += v * dt;
 			}
-			m_acceleration = m_velocityChange = Vector3.zero;
+			m_acceleration = Vector3.zero;
 		}
 	}
 
 	// Bounciness (0..1) is what the contacts use: a solid contact bounces by the average of both sides'.
 	public class PhysicMaterial : Object
 	{
-		public PhysicMaterial() { }
 		public PhysicMaterial(string name) { this.name = name; }
 
 		public float bounciness { get; set; }
@@ -109,11 +96,10 @@ namespace UnityEngine
 			return Physics.Overlap(region, box);
 		}
 
-		// The nearest entry of the ray within maxDistance (normal: rough); a ray starting inside does not hit (as in Unity).
-		internal virtual bool RayHit(Ray ray, float maxDistance, out float distance, out Vector3 normal)
+		// The nearest entry of the ray within maxDistance; a ray starting inside does not hit (as in Unity).
+		internal virtual bool RayHit(Ray ray, float maxDistance, out float distance)
 		{
 			Bounds b = WorldBounds();
-			normal = -ray.direction;
 			return b.IntersectRay(ray, out distance) && distance <= maxDistance && !b.Contains(ray.origin);
 		}
 
@@ -134,13 +120,12 @@ namespace UnityEngine
 	public class SphereCollider : Collider
 	{
 		public float radius { get; set; } = 0.5f;
-		public Vector3 center { get; set; }
 
 		internal override Bounds WorldBounds()
 		{
 			Vector3 s = transform.lossyScale;
 			float r = 2f * radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-			return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r));
+			return new Bounds(transform.position, new Vector3(r, r, r));
 		}
 	}
 
@@ -238,10 +223,9 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal override bool RayHit(Ray ray, float maxDistance, out float distance, out Vector3 normal)
+		internal override bool RayHit(Ray ray, float maxDistance, out float distance)
 		{
 			distance = float.PositiveInfinity;
-			normal = -ray.direction;
 			if (!Refresh() || !m_worldBounds.IntersectRay(ray))
 				return false;
 			if (m_prism)
@@ -258,8 +242,6 @@ namespace UnityEngine
 				if (u < 0f || v < 0f || u + v > 1f || t < 0f || t > maxDistance || t >= distance)
 					continue;
 				distance = t;
-				Vector3 n = Vector3.Cross(e1, e2).normalized;
-				normal = Vector3.Dot(n, d) > 0f ? -n : n;
 			}
 			return distance <= maxDistance;
 		}
@@ -298,17 +280,14 @@ namespace UnityEngine
 	public struct ContactPoint
 	{
 		internal Vector3 m_point, m_normal;
-		internal Collider m_this, m_other;
 
 		public Vector3 point { get { return m_point; } }
 		// Points from the other collider toward this one.
 		public Vector3 normal { get { return m_normal; } }
-		public Collider thisCollider { get { return m_this; } }
-		public Collider otherCollider { get { return m_other; } }
 	}
 
 	// What one side of a contact is told about the other.
-	public class Collision : IEnumerable
+	public class Collision
 	{
 		internal Collider m_collider;
 		internal Rigidbody m_rigidbody;
@@ -316,35 +295,36 @@ namespace UnityEngine
 		internal ContactPoint[] m_contacts;
 
 		public Collider collider { get { return m_collider; } }
-		public Rigidbody rigidbody { get { return m_rigidbody; } }
-		public Transform transform { get { return m_rigidbody != null ? m_rigidbody.transform : m_collider.transform; } }
 		public GameObject gameObject { get { return m_rigidbody != null ? m_rigidbody.gameObject : m_collider.gameObject; } }
 		// This body's velocity minus the other's, at the moment of contact.
 		public Vector3 relativeVelocity { get { return m_relativeVelocity; } }
 		public ContactPoint[] contacts { get { return m_contacts; } }
-		public IEnumerator GetEnumerator() { return m_contacts.GetEnumerator(); }
 	}
 
 	public struct RaycastHit
 	{
-		internal Vector3 m_point, m_normal;
+		internal Vector3 m_point;
 		internal float m_distance;
 		internal Collider m_collider;
 
 		public Vector3 point { get { return m_point; } }
-		public Vector3 normal { get { return m_normal; } }
 		public float distance { get { return m_distance; } }
 		public Collider collider { get { return m_collider; } }
-		public Rigidbody rigidbody { get { return m_collider != null ? m_collider.attachedRigidbody : null; } }
 		// The rigidbody's transform when the collider belongs to one, else the collider's.
-		public Transform transform { get { Rigidbody rb = rigidbody; return rb != null ? rb.transform : m_collider != null ? m_collider.transform : null; } }
+		public Transform transform
+		{
+			get
+			{
+				Rigidbody rb = m_collider != null ? m_collider.attachedRigidbody : null;
+				return rb != null ? rb.transform : m_collider != null ? m_collider.transform : null;
+			}
+		}
 	}
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 1 << 2;
-		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
+		// Colliders on this layer are not found by the queries.
+		private const int IgnoreRaycastLayer = 2;
 		// Bounds this close count as touching, so a resting body keeps its contact.
 		internal const float Skin = 0.001f;
 
@@ -386,11 +366,10 @@ namespace UnityEngine
 			return ((long)lo << 32) | (uint)hi;
 		}
 
-		public static void IgnoreCollision(Collider collider1, Collider collider2) { IgnoreCollision(collider1, collider2, true); }
-		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
+		public static void IgnoreCollision(Collider collider1, Collider collider2)
 		{
-			if (collider1 != null && collider2 != null && ignore) s_ignoredPairs.Add(Key(collider1, collider2));
-			else if (collider1 != null && collider2 != null) s_ignoredPairs.Remove(Key(collider1, collider2));
+			if (collider1 != null && collider2 != null)
+				s_ignoredPairs.Add(Key(collider1, collider2));
 		}
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
 		{
@@ -404,10 +383,10 @@ namespace UnityEngine
 				&& amin.z <= bmax.z + Skin && bmin.z <= amax.z + Skin;
 		}
 
-		// Enabled colliders on active objects.
 		// Every collider made, in creation order: the queries run often, so they walk these rather than the scene.
 		internal static readonly List<Collider> s_all = new List<Collider>();
 
+		// Enabled colliders on active objects.
 		private static List<Collider> LiveColliders()
 		{
 			s_all.RemoveAll(c => c.m_destroyed);
@@ -507,8 +486,8 @@ namespace UnityEngine
 			float side = axis == 0 ? ra.center.x - rb.center.x : ra.center.y - rb.center.y;
 			Vector3 normal = axis == 0 ? new Vector3(side < 0f ? -1f : 1f, 0f, 0f) : new Vector3(0f, side < 0f ? -1f : 1f, 0f);
 			Vector3 point = (min + max) * 0.5f;
-			ca = MakeCollision(ba, b, bb, new[] { new ContactPoint { m_point = point, m_normal = normal, m_this = a, m_other = b } });
-			cb = MakeCollision(bb, a, ba, new[] { new ContactPoint { m_point = point, m_normal = -normal, m_this = b, m_other = a } });
+			ca = MakeCollision(ba, b, bb, new[] { new ContactPoint { m_point = point, m_normal = normal } });
+			cb = MakeCollision(bb, a, ba, new[] { new ContactPoint { m_point = point, m_normal = -normal } });
 
 			bool moveA = ba != null && ba.CanMove(axis), moveB = bb != null && bb.CanMove(axis);
 			float share = moveA && moveB ? 0.5f : 1f;
@@ -541,30 +520,27 @@ namespace UnityEngine
 
 		// ---- queries ----
 
-		private static RaycastHit[] Cast(Ray ray, float radius, float maxDistance, int layerMask, bool nearestOnly)
+		private static RaycastHit[] Cast(Ray ray, float radius, float maxDistance, bool nearestOnly)
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (Collider c in LiveColliders())
 			{
-				if ((layerMask & (1 << (c.gameObject.layer & 31))) == 0)
+				if ((c.gameObject.layer & 31) == IgnoreRaycastLayer)
 					continue;
 				float distance;
-				Vector3 point, normal;
+				Vector3 point;
 				if (radius > 0f)
 				{
 					if (!c.SphereHit(ray, radius, maxDistance, out distance, out point))
 						continue;
-					normal = (ray.GetPoint(distance) - point).normalized;
-					if (normal == Vector3.zero)
-						normal = -ray.direction;
 				}
 				else
 				{
-					if (!c.RayHit(ray, maxDistance, out distance, out normal))
+					if (!c.RayHit(ray, maxDistance, out distance))
 						continue;
 					point = ray.GetPoint(distance);
 				}
-				hits.Add(new RaycastHit { m_point = point, m_normal = normal, m_distance = distance, m_collider = c });
+				hits.Add(new RaycastHit { m_point = point, m_distance = distance, m_collider = c });
 			}
 			hits.Sort((x, y) => x.m_distance.CompareTo(y.m_distance));
 			if (nearestOnly && hits.Count > 1)
@@ -572,20 +548,17 @@ namespace UnityEngine
 			return hits.ToArray();
 		}
 
-		// (The layer-mask overloads are for the NGUI stand-in's UICamera.)
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
-			RaycastHit[] hits = Cast(ray, 0f, maxDistance, layerMask, true);
+			RaycastHit[] hits = Cast(ray, 0f, float.PositiveInfinity, true);
 			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
 			return hits.Length > 0;
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray) { return Cast(ray, 0f, float.PositiveInfinity, DefaultRaycastLayers, false); }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return Cast(ray, 0f, maxDistance, layerMask, false); }
+		public static RaycastHit[] RaycastAll(Ray ray) { return Cast(ray, 0f, float.PositiveInfinity, false); }
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
 		{
-			return Cast(new Ray(origin, direction), 0f, maxDistance, DefaultRaycastLayers, false);
+			return Cast(new Ray(origin, direction), 0f, maxDistance, false);
 		}
 
 		// Colliders the sphere already touches at the start are hit at distance 0.
@@ -595,7 +568,7 @@ namespace UnityEngine
 		}
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance)
 		{
-			return Cast(new Ray(origin, direction), Math.Max(radius, 1e-6f), maxDistance, DefaultRaycastLayers, false);
+			return Cast(new Ray(origin, direction), Math.Max(radius, 1e-6f), maxDistance, false);
 		}
 
 		// Every collider (triggers too) whose bounds come within radius of position.
@@ -603,7 +576,7 @@ namespace UnityEngine
 		{
 			List<Collider> found = new List<Collider>();
 			foreach (Collider c in LiveColliders())
-				if ((DefaultRaycastLayers & (1 << (c.gameObject.layer & 31))) != 0 && c.WorldBounds().SqrDistance(position) <= radius * radius)
+				if ((c.gameObject.layer & 31) != IgnoreRaycastLayer && c.WorldBounds().SqrDistance(position) <= radius * radius)
 					found.Add(c);
 			return found.ToArray();
 		}

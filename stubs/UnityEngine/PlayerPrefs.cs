@@ -45,7 +45,6 @@ namespace UnityEngine
 		public static float GetFloat(string key) { return Get(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key) { return Get(key, ""); }
-		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 
 		public static bool HasKey(string key) { lock (s_lock) return Values().ContainsKey(key); }
 		public static void DeleteKey(string key) { lock (s_lock) Values().Remove(key); }

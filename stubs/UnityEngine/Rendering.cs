@@ -105,11 +105,6 @@ namespace UnityEngine
 		public bool receiveShadows { get; set; } = true;
 
 		public Material sharedMaterial { get { return m_materials.Length > 0 ? m_materials[0] : null; } set { Set(0, value); } }
-		public Material[] sharedMaterials
-		{
-			get { return (Material[])m_materials.Clone(); }
-			set { m_materials = value == null ? new Material[0] : (Material[])value.Clone(); m_own = null; }
-		}
 		public Material material { get { return m_materials.Length > 0 ? Instance(0) : null; } set { Set(0, value); } }
 		public Material[] materials
 		{
@@ -119,7 +114,7 @@ namespace UnityEngine
 					Instance(i);
 				return (Material[])m_materials.Clone();
 			}
-			set { sharedMaterials = value; }
+			set { m_materials = value == null ? new Material[0] : (Material[])value.Clone(); m_own = null; }
 		}
 
 		private Material Instance(int i)
@@ -168,19 +163,12 @@ namespace UnityEngine
 		public Texture mainTexture { get; set; }
 	}
 
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1,
-	}
-
 	public class Texture : Object
 	{
 		internal int m_width, m_height;
 
 		public int width { get { return m_width; } }
 		public int height { get { return m_height; } }
-		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	public class Texture2D : Texture
@@ -201,10 +189,8 @@ namespace UnityEngine
 			return copy;
 		}
 
-		private int Wrap(int i, int size)
-		{
-			return wrapMode == TextureWrapMode.Clamp ? Math.Clamp(i, 0, size - 1) : ((i % size) + size) % size;
-		}
+		// Coordinates outside the texture wrap around (Unity's default wrap mode, Repeat).
+		private static int Wrap(int i, int size) { return ((i % size) + size) % size; }
 
 		public Color GetPixel(int x, int y) { return m_pixels[Wrap(y, m_height) * m_width + Wrap(x, m_width)]; }
 		public void SetPixel(int x, int y, Color color)
@@ -212,8 +198,6 @@ namespace UnityEngine
 			if (x >= 0 && x < m_width && y >= 0 && y < m_height)
 				m_pixels[y * m_width + x] = color;
 		}
-		// Row by row from the bottom left, as Unity's.
-		public void SetPixels(Color[] colors) { Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length)); }
 		public void Apply() { }
 
 		// u, v in 0..1 across the texture; pixel centres at (i + 0.5) / size.

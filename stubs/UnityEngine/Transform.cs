@@ -16,7 +16,7 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
 		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } }
 
 		public Vector3 position
 		{
@@ -31,9 +31,7 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale); } }
 
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -46,38 +44,35 @@ namespace UnityEngine
 				p = m_parent.InverseTransformPoint(p);
 			return Vector3.Scale(Inverse(m_localScale), Quaternion.Inverse(m_localRotation) * (p - m_localPosition));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 		private static Vector3 Inverse(Vector3 s)
 		{
 			return new Vector3(s.x == 0f ? 0f : 1f / s.x, s.y == 0f ? 0f : 1f / s.y, s.z == 0f ? 0f : 1f / s.z);
 		}
 
-		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-		public void SetParent(Transform newParent) { SetParent(newParent, true); }
-		public void SetParent(Transform newParent, bool worldPositionStays)
+		public Transform parent
 		{
-			Vector3 pos = position, scale = lossyScale;
-			Quaternion rot = rotation;
-			bool wasActive = gameObject.activeInHierarchy;
-			if (m_parent != null)
-				m_parent.m_children.Remove(this);
-			m_parent = newParent;
-			if (newParent != null)
-				newParent.m_children.Add(this);
-			if (worldPositionStays)
+			get { return m_parent; }
+			set
 			{
+				Vector3 pos = position, scale = lossyScale;
+				Quaternion rot = rotation;
+				bool wasActive = gameObject.activeInHierarchy;
+				if (m_parent != null)
+					m_parent.m_children.Remove(this);
+				m_parent = value;
+				if (value != null)
+					value.m_children.Add(this);
 				position = pos;
 				rotation = rot;
-				m_localScale = newParent == null ? scale : Vector3.Scale(scale, Inverse(newParent.lossyScale));
+				m_localScale = value == null ? scale : Vector3.Scale(scale, Inverse(value.lossyScale));
+				if (wasActive != gameObject.activeInHierarchy)
+					Engine.ActiveChanged(gameObject, !wasActive);
 			}
-			if (wasActive != gameObject.activeInHierarchy)
-				Engine.ActiveChanged(gameObject, !wasActive);
 		}
 		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
 
 		public Transform Find(string n)
@@ -94,18 +89,9 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string n) { return Find(n); }
 
-		public void Translate(Vector3 v) { m_localPosition += m_localRotation * v; }
-		public void Rotate(Vector3 euler) { Rotate(euler.x, euler.y, euler.z); }
 		public void Rotate(float x, float y, float z) { m_localRotation = m_localRotation * Quaternion.Euler(x, y, z); }
 		// Unity's old overload: an angle in radians about a world axis through the object's own position.
 		[System.Obsolete] public void RotateAround(Vector3 axis, float angle) { rotation = Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis) * rotation; }
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
 	}
 }
