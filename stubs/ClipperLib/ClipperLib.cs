@@ -1,7 +1,7 @@
 // Stand-in for ClipperLib (Angus Johnson's Clipper, C# 4.x API with ExPolygon) as the game calls it.
 // The polygon clipping itself is handed to the Clipper2 package (namespace Clipper2Lib).
 // Orientation convention (as in Clipper 4): positive signed area = counter-clockwise with Y up =
-// Orientation true; outer contours of a result are positive, holes negative.
+// Orientation true; outer contours of a result are positive.
 using System.Collections.Generic;
 using C2 = Clipper2Lib;
 
@@ -19,39 +19,33 @@ namespace ClipperLib
 		}
 	}
 
+	// The game reads a result's outer contours only, so the holes are not kept.
 	public class ExPolygon
 	{
 		public List<IntPoint> outer;
-		public List<List<IntPoint>> holes;
 	}
 
 	public enum PolyType { ptSubject, ptClip }
 
-	public enum ClipType { ctIntersection, ctUnion, ctDifference, ctXor }
+	public enum ClipType { ctIntersection, ctDifference }
 
 	public class Clipper
 	{
 		readonly C2.Paths64 m_subjects = new C2.Paths64();
 		readonly C2.Paths64 m_clips = new C2.Paths64();
 
-		// Polygons with fewer than 3 points enclose nothing and are skipped; true if any was added.
-		public bool AddPolygons(List<List<IntPoint>> ppg, PolyType polyType)
+		// Polygons with fewer than 3 points enclose nothing and are skipped.
+		public void AddPolygons(List<List<IntPoint>> ppg, PolyType polyType)
 		{
-			bool added = false;
 			foreach (List<IntPoint> poly in ppg)
-			{
-				if (poly == null || poly.Count < 3)
-					continue;
-				(polyType == PolyType.ptSubject ? m_subjects : m_clips).Add(ToPath(poly));
-				added = true;
-			}
-			return added;
+				if (poly != null && poly.Count >= 3)
+					(polyType == PolyType.ptSubject ? m_subjects : m_clips).Add(ToPath(poly));
 		}
 
-		// Clears solution, then fills it with the result's outer contours (Orientation true), each with
-		// its holes (Orientation false). Islands inside holes become ExPolygons of their own. Subject and
-		// clip are filled even-odd (the Clipper 4 default). An empty solution means nothing is left.
-		public bool Execute(ClipType clipType, List<ExPolygon> solution)
+		// Clears solution, then fills it with the result's outer contours (Orientation true); islands
+		// inside holes become ExPolygons of their own. Subject and clip are filled even-odd (the Clipper 4
+		// default). An empty solution means nothing is left.
+		public void Execute(ClipType clipType, List<ExPolygon> solution)
 		{
 			solution.Clear();
 			C2.Clipper64 clipper = new C2.Clipper64();
@@ -59,10 +53,9 @@ namespace ClipperLib
 			clipper.AddSubject(m_subjects);
 			clipper.AddClip(m_clips);
 			C2.PolyTree64 tree = new C2.PolyTree64();
-			if (!clipper.Execute(ToClipper2(clipType), C2.FillRule.EvenOdd, tree))
-				return false;
-			AddOuters(tree, solution);
-			return true;
+			C2.ClipType type = clipType == ClipType.ctDifference ? C2.ClipType.Difference : C2.ClipType.Intersection;
+			if (clipper.Execute(type, C2.FillRule.EvenOdd, tree))
+				AddOuters(tree, solution);
 		}
 
 		// Children of the tree root and of holes are outer contours.
@@ -71,21 +64,12 @@ namespace ClipperLib
 			for (int i = 0; i < parent.Count; i++)
 			{
 				C2.PolyPath64 outerNode = parent[i];
-				ExPolygon ex = new ExPolygon();
-				ex.outer = FromPath(outerNode.Polygon);
-				if (!Orientation(ex.outer))
-					ReversePolygon(ex.outer);
-				ex.holes = new List<List<IntPoint>>(outerNode.Count);
-				solution.Add(ex);
+				List<IntPoint> outer = FromPath(outerNode.Polygon);
+				if (!Orientation(outer))
+					ReversePolygon(outer);
+				solution.Add(new ExPolygon { outer = outer });
 				for (int j = 0; j < outerNode.Count; j++)
-				{
-					C2.PolyPath64 holeNode = outerNode[j];
-					List<IntPoint> hole = FromPath(holeNode.Polygon);
-					if (Orientation(hole))
-						ReversePolygon(hole);
-					ex.holes.Add(hole);
-					AddOuters(holeNode, solution);
-				}
+					AddOuters(outerNode[j], solution);
 			}
 		}
 
@@ -104,17 +88,6 @@ namespace ClipperLib
 		public static void ReversePolygon(List<IntPoint> poly)
 		{
 			poly.Reverse();
-		}
-
-		static C2.ClipType ToClipper2(ClipType clipType)
-		{
-			switch (clipType)
-			{
-				case ClipType.ctIntersection: return C2.ClipType.Intersection;
-				case ClipType.ctUnion: return C2.ClipType.Union;
-				case ClipType.ctDifference: return C2.ClipType.Difference;
-				default: return C2.ClipType.Xor;
-			}
 		}
 
 		static C2.Path64 ToPath(List<IntPoint> poly)
