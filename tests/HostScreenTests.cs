@@ -164,12 +164,12 @@ public class HostScreenTests : GameTest
 		Assert.Equal((1, -1), (HAG.sm_selectedMatchMakingSystem, HAG.sm_selectedMatchMakingUser));
 		Assert.NotNull(GameObject.Find("connectionSelectionBoxSystem/slot1/selectionBoxSelectedSprite/Sprite"));
 		Click("connectionSelectionBoxPersonal/slot2/root/input");
-		Find("connectionSelectionBoxPersonal/slot2/root/input").GetComponent<UIInput>().text = "10.0.0.7";
+		Find("connectionSelectionBoxPersonal/slot2/root/input").GetComponent<UIInput>().text = "127.0.0.7";
 		Click("connectionSelectionBoxPersonal/slot2/button");
 		Engine.Step();
 		Assert.Equal((-1, 2), (HAG.sm_selectedMatchMakingSystem, HAG.sm_selectedMatchMakingUser));
-		Assert.Equal("10.0.0.7", scriptSaveGameManager.sm_myMatchMakingServerList[2]);
-		Assert.Equal("10.0.0.7", scriptNetworkManager.sm_personalMatchMakingServers[2].m_mmsIP);
+		Assert.Equal("127.0.0.7", scriptSaveGameManager.sm_myMatchMakingServerList[2]);
+		Assert.Equal("127.0.0.7", scriptNetworkManager.sm_personalMatchMakingServers[2].m_mmsIP);
 
 		Click("LocationSelector/ButtonPrevious");
 		Engine.Step();

@@ -46,9 +46,9 @@ public class SaveGameTests : GameTest
 		for (int i = 0; i < 4; i++)
 			P.sm_selectedPlayerProfile[i] = (k + i) % 5;
 		for (int i = 0; i < S.sm_myMatchMakingServerList.Length; i++)
-			S.sm_myMatchMakingServerList[i] = "10.0." + k + "." + i;
+			S.sm_myMatchMakingServerList[i] = "127.0." + k + "." + i;
 		for (int i = 0; i < S.sm_myDirectConnectServerList.Length; i++)
-			S.sm_myDirectConnectServerList[i] = "192.168." + k + "." + i;
+			S.sm_myDirectConnectServerList[i] = "127.1." + k + "." + i;
 		scriptServerScreenHostAGameManager.sm_matchName = "MATCH " + k;
 		scriptNetworkManager.NNUKE_sm_serverPort = 25000 + k;
 		scriptMatchData.sm_timeLimitM = 3 + k;
@@ -78,7 +78,7 @@ public class SaveGameTests : GameTest
 		Assert.Equal(0.6f, NGUITools.soundVolume);
 		Assert.Equal(S.GFX_QUALITY_BEST, QualitySettings.GetQualityLevel());
 		Assert.Equal(1, QualitySettings.vSyncCount);
-		Assert.Equal("10.0.1.2", scriptNetworkManager.sm_personalMatchMakingServers[2].m_mmsIP);
+		Assert.Equal("127.0.1.2", scriptNetworkManager.sm_personalMatchMakingServers[2].m_mmsIP);
 		S.NNUKE_SaveGame(true);
 		Assert.Equal(saved, SavedLines());
 	}
