@@ -21,7 +21,6 @@ public class FpsCounterTests : GameTest
 		Engine.RegisterScene("sceneWaitScreen", () => new GameObject("FPSCounter").AddComponent<scriptFSPCounter>());
 		Engine.LoadScene(StartScenes.START_UP);
 		scriptFSPCounter counter = scriptFSPCounter.sm_this;
-		counter.m_warningInfoBoxPrefab = Engine.MakePrefab(StartScenes.QuickResultBox(null));
 		Engine.LoadScene("sceneWaitScreen");
 		Engine.Step();
 		Assert.Same(counter, scriptFSPCounter.sm_this);

@@ -12,13 +12,14 @@ public static class StartScenes
 		Engine.RegisterScene("sceneMainMenu", BuildMainMenu);
 	}
 
-	// The persistent managers and the splash screen with its two logos.
+	// The persistent managers (the FPS counter with its warning box prefab) and the splash screen
+	// with its two logos.
 	public static void BuildStartUp()
 	{
 		new GameObject("SaveGameManager").AddComponent<scriptSaveGameManager>();
 		BuildSoundManagers();
 		BuildNetworkManagers();
-		new GameObject("FPSCounter").AddComponent<scriptFSPCounter>();
+		new GameObject("FPSCounter").AddComponent<scriptFSPCounter>().m_warningInfoBoxPrefab = Engine.MakePrefab(QuickResultBox(null));
 		scriptSplashManager splash = new GameObject("SplashManager").AddComponent<scriptSplashManager>();
 		splash.m_objects = new Transform[] { Logo("LogoNNUKE"), Logo("LogoMultispace") };
 	}
