@@ -142,9 +142,10 @@ public sealed class scriptServerScreenHostAGameManager : MonoBehaviour
 
 	public void OnMessageDoChangePort(string input)
 	{
-		if (String.IsNullOrEmpty (input))
+		int port;
+		if (String.IsNullOrEmpty (input) || !Int32.TryParse(input, out port))
 			return;
-		scriptNetworkManager.NNUKE_sm_serverPort = Int32.Parse(input);
+		scriptNetworkManager.NNUKE_sm_serverPort = port;
 		m_matchPortInput.text = input;
 	}
 

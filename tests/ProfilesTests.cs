@@ -22,14 +22,13 @@ public class ProfilesTests : GameTest
 	[Fact]
 	public void ProfileSlotIsSelectedRenamedColouredClearedAndSaved()
 	{
-		scriptPlayerProfiles.InitProfiles();
+		MenuScenes.Register();
+		MenuScenes.StartAtMainMenu();
 		scriptPlayerProfiles.sm_names[2] = "ACE";
 		scriptPlayerProfiles.sm_handedness[2] = scriptPlayerProfiles.Handedness.Left;
 		scriptPlayerProfiles.sm_colors[2] = Color.red;
 		scriptPlayerProfiles.AddMatchResults(2, 3, 1, 7, 100f);
 		scriptPlayerProfiles.AddMatchResults(2, 0, 0, 0, 0f);
-		MenuScenes.Register();
-		MenuScenes.StartAtMainMenu();
 		Assert.True(UICamera.Click(GameObject.Find("ButtonProfiles")));
 		Engine.Run(2);
 		Assert.Equal("[EMPTY]", Text("buttonPlayer1/Label"));

@@ -84,7 +84,8 @@ public class SaveGameTests : GameTest
 	}
 
 	// A save whose statistics were edited (the checksum no longer matches) keeps its settings but
-	// resets the profiles and home-made levels; a first run (no game ID) wipes what is there.
+	// resets the profiles and home-made levels; a first run (no game ID) wipes what is there,
+	// makes the default profile and applies the settings.
 	[Fact]
 	public void WrongChecksumResetsProfilesAndFirstRunStartsClean()
 	{
@@ -109,6 +110,7 @@ public class SaveGameTests : GameTest
 		Assert.False(PlayerPrefs.HasKey("sfxVolume"));
 		Assert.False(PlayerPrefs.HasKey("name-0"));
 		Assert.Equal(0.1f, scriptSFXManager.sm_sfxVolume);
-		Assert.Equal("PILOT 00", P.sm_names[0]);
+		Assert.StartsWith("PLAYER ", P.sm_names[0]);
+		Assert.Equal(0, QualitySettings.vSyncCount);
 	}
 }

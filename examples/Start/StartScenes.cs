@@ -49,7 +49,7 @@ public static class StartScenes
 		Transform root = Child(null, "UI Root (2D)");
 		scriptMainMenuManager menu = Child(root, "MainMenuManager").gameObject.AddComponent<scriptMainMenuManager>();
 		menu.m_labelNetworkInfo = Label(root, "LabelNetworkInfo", "");
-		menu.m_buttonColorAdder = Child(root, "ButtonColorAdder").gameObject.AddComponent<scriptAddSelectionColorToButtons>();
+		menu.m_buttonColorAdder = root.gameObject.AddComponent<scriptAddSelectionColorToButtons>();
 		menu.m_centerButtons = Child(root, "CenterButtons");
 		menu.m_rocketShipLeft = Child(root, "RocketShipLeft");
 		menu.m_rocketShipRight = Child(root, "RocketShipRight");

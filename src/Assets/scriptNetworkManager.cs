@@ -104,7 +104,7 @@ public sealed class scriptNetworkManager : MonoBehaviour
 			string[] options			= www.text.Split('!');
 			NNUKE_sm_countryCode	= options[0];
 			
-			string[] matchMakingServers	= options[1].Split(',');
+			string[] matchMakingServers	= options.Length > 1 ? options[1].Split(',') : new string[0];
 			
 			sm_systemMatchMakingServers.Clear();
 			try

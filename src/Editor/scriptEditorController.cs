@@ -723,7 +723,7 @@ public sealed class scriptEditorController : MonoBehaviour
 			{				
 				if (pressPressed)
 				{
-					Transform t = GetObjectUnderMouse(m_addObjectType != ADD_POLYGON_VERTEX);
+					Transform t = GetObjectUnderMouse(m_adding != ADD_POLYGON_VERTEX);
 					if (t != null)
 					{
 						SelectObject(t);
@@ -771,7 +771,7 @@ public sealed class scriptEditorController : MonoBehaviour
 			}
 		}
 		
-		if (Input.GetKey(KeyCode.Delete))
+		if (Input.GetKeyDown(KeyCode.Delete))
 		{
 			DeleteObjectAtMousePosition();
 		}

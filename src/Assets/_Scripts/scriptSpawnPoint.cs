@@ -46,7 +46,7 @@ public sealed class scriptSpawnPoint : MonoBehaviour
 	}
 
 	//----------------------------------------------------------------------------
-	void Awake()
+	void OnEnable()
 	{
 
 		sm_instances.Add(transform);

@@ -47,7 +47,7 @@ public sealed class ScrollableListManager : MonoBehaviour
 		{
 			Destroy(((Transform)item).gameObject);
 		}
-		m_items = new List<object>();
+		m_items.Clear();
 		m_scrollableListData = null;
 		SetScroll(0f);
 	}

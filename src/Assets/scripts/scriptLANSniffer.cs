@@ -104,6 +104,10 @@ public sealed class scriptLANSniffer : MonoBehaviour
 	
 	void OnDestroy()
 	{
+		if ( sm_this != this )
+		{
+			return;
+		}
 		if ( sm_mode == MODE_HOST )
 		{
 			NNUKE_EndBroadcasting();

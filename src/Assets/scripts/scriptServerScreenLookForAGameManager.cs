@@ -5,10 +5,10 @@ public sealed class scriptServerScreenLookForAGameManager : MonoBehaviour
 {
 	public static int sm_mode = MODE_NONE;
 	public static int sm_modePrevious = MODE_LOCAL;
-	public static readonly int MODE_NONE = -1;
-	public static readonly int MODE_LOCAL = 0;
-	public static readonly int MODE_MATCH_MAKING_SERVER = 1;
-	public static readonly int MODE_DIRECT_CONNECTION = 2;
+	public const int MODE_NONE = -1;
+	public const int MODE_LOCAL = 0;
+	public const int MODE_MATCH_MAKING_SERVER = 1;
+	public const int MODE_DIRECT_CONNECTION = 2;
 	
 	public Transform m_buttonJoin = null;
 	public Transform m_scrollableListMatches = null;
@@ -246,7 +246,7 @@ public sealed class scriptServerScreenLookForAGameManager : MonoBehaviour
 		
 		
 		TwoButtonSelectorManager tbsm = m_locationSelector.GetComponent<TwoButtonSelectorManager>();
-		tbsm.SetSelection( sm_mode );
+		tbsm.SetSelection( sm_modePrevious );
 		scriptMatchData.ResetPlayerList();
 		
 		sm_mode = sm_modePrevious;

@@ -309,7 +309,6 @@ public sealed class scriptSaveGameManager : MonoBehaviour
 		{
 			// First time playing this game, create a default profile
 			PlayerPrefs.DeleteAll();
-			return;
 		}
 
 		// SFX
@@ -456,11 +455,11 @@ public sealed class scriptSaveGameManager : MonoBehaviour
 		scriptServerScreenHostAGameManager.sm_matchName = PlayerPrefs.GetString("matchName");
 		scriptNetworkManager.NNUKE_sm_serverPort = PlayerPrefs.GetInt("matchPort", 25002);
 
-		scriptMatchData.sm_timeLimitM = PlayerPrefs.GetInt("matchTimeLimit");
-		scriptMatchData.sm_scoreTarget = PlayerPrefs.GetInt("matchScoreTarget");
-		scriptMatchData.sm_maxPlayers = PlayerPrefs.GetInt("matchMaxPlayers");
-		scriptMatchData.sm_pickUps = scriptMisc.IntToBool(PlayerPrefs.GetInt("matchPickUps"));
-		scriptMatchData.sm_teams = scriptMisc.IntToBool(PlayerPrefs.GetInt("matchTeams"));
+		scriptMatchData.sm_timeLimitM = PlayerPrefs.GetInt("matchTimeLimit", scriptMatchData.sm_timeLimitM);
+		scriptMatchData.sm_scoreTarget = PlayerPrefs.GetInt("matchScoreTarget", scriptMatchData.sm_scoreTarget);
+		scriptMatchData.sm_maxPlayers = PlayerPrefs.GetInt("matchMaxPlayers", scriptMatchData.sm_maxPlayers);
+		scriptMatchData.sm_pickUps = scriptMisc.IntToBool(PlayerPrefs.GetInt("matchPickUps", scriptMisc.BoolToInt(scriptMatchData.sm_pickUps)));
+		scriptMatchData.sm_teams = scriptMisc.IntToBool(PlayerPrefs.GetInt("matchTeams", scriptMisc.BoolToInt(scriptMatchData.sm_teams)));
 		scriptMatchData.BackupMatchData();
 
 		// Update the game as needed

@@ -129,6 +129,10 @@ public sealed class scriptPolygonManager : MonoBehaviour
 		mesh.RecalculateBounds();
 		
 		MeshFilter meshFilter = gO.GetComponent<MeshFilter>();
+		if(meshFilter.sharedMesh != m_pieceOfLandPrefab.GetComponent<MeshFilter>().sharedMesh)
+		{ // the piece's mesh made by an earlier call (a new piece still has the prefab's)
+			Destroy(meshFilter.sharedMesh);
+		}
 		meshFilter.mesh = mesh;
 		
 		MeshCollider meshCollider = gO.GetComponent<MeshCollider>();

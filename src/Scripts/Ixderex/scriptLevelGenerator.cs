@@ -556,7 +556,7 @@ public class scriptLevelGenerator
 			while(true)
 			{
 				where = m_random.Next(0, freeTop);
-				if (freeTopX[where] >= 0)
+				if (where < freeTop && freeTopX[where] >= 0)
 				{
 					float x = (freeTopX[where] - halfX) * step;
 					float y = -(freeTopY[where] - halfY) * step - offset; 

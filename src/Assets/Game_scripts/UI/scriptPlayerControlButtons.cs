@@ -235,8 +235,8 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		m_gunOverheatBox1 = scriptMisc.FindChildRecursive(activePanel, "gunOverheatBox1", false);
 		m_gunOverheatBox2 = scriptMisc.FindChildRecursive(activePanel, "gunOverheatBox2", false);
 		m_originalScale = m_fuelBox.transform.localScale.x;
-		m_originalScaleGunOverheat1 = m_gunOverheatBox1.transform.localScale.x;
-		m_originalScaleGunOverheat2 = m_gunOverheatBox2.transform.localScale.y;
+		m_originalScaleGunOverheat1 = m_gunOverheatBox1.transform.localScale.y;
+		m_originalScaleGunOverheat2 = m_gunOverheatBox2.transform.localScale.x;
 		m_spriteWarningFuelLow = scriptMisc.FindChildRecursive(gameObject, "SpriteWarningFuelLow", true);
 		m_spriteWarningHealthLow = scriptMisc.FindChildRecursive(gameObject, "SpriteWarningHealthLow", true);
 		m_scoreBoxPanel = scriptMisc.FindChildRecursive(gameObject, "scoreBoxPanel", true);

@@ -1174,7 +1174,7 @@ public sealed class scriptGameController : MonoBehaviour
             GameObject go = hit.transform.gameObject;
             string goTag = go.tag;
             
-            if (goTag == "PhysicsObjects")
+            if (goTag == "PhysicsObject")
             {
                 scriptEditorPhysicsObject script = go.GetComponent<scriptEditorPhysicsObject>();
 
@@ -1257,6 +1257,7 @@ public sealed class scriptGameController : MonoBehaviour
         hits = Physics.SphereCastAll(p1, scriptMisc.ClampMul((rocketShipT.GetComponent<Rigidbody>().velocity * 0.3f).magnitude, 130f, 600f, 50f, 100f, false), normal, 1000f);
         
         p1 = rocketShipT.GetComponent<Rigidbody>().velocity * 0.6f + pos;        
+        p1 += new Vector3(0f, 0f, -500f);
         RaycastHit[] hits60 = Physics.SphereCastAll(p1, scriptMisc.ClampMul((rocketShipT.GetComponent<Rigidbody>().velocity * 0.6f).magnitude, 120f, 600f, 50f, 100f, false), normal, 1000f);
 
         p1 = rocketShipT.GetComponent<Rigidbody>().velocity * 0.9f + pos;
@@ -2601,13 +2602,17 @@ public sealed class scriptGameController : MonoBehaviour
 
         bool locallyActivated = (player != null ? (player.m_rocketShip == masterT) : false);
 
-        if (gunID == 0)
+        // The fire routine has added the overheat of a gun that is not special (the electrifier).
+        if (GUN_IS_SPECIAL_WEAPON[gunType])
         {
-            master.m_gunOverheat1 += GUN_OVERHEAT_MULTIPLIER[gunType];
-        }
-        else
-        {
-            master.m_gunOverheat2 += GUN_OVERHEAT_MULTIPLIER[gunType];
+            if (gunID == 0)
+            {
+                master.m_gunOverheat1 += GUN_OVERHEAT_MULTIPLIER[gunType];
+            }
+            else
+            {
+                master.m_gunOverheat2 += GUN_OVERHEAT_MULTIPLIER[gunType];
+            }
         }
 
         float zOffset = SPECIAL_WEAPON_VISUALIZATION_OFFSET_Z[gunType];
@@ -3048,8 +3053,6 @@ public sealed class scriptGameController : MonoBehaviour
                     
         Transform found = null;
         
-        bool mainMenueNecessary = (scriptPlayTypeSelectionManager.sm_mode != scriptPlayTypeSelectionManager.MODE_LOCAL_MULTIPLAYER);
-        
         foreach (Transform t in instances)
         {                
             string playerIDOther;
@@ -3060,7 +3063,7 @@ public sealed class scriptGameController : MonoBehaviour
 
             if (playerIDOther == playerID)
             {
-                if (mainMenueNecessary || localPlayerIndex == localPlayerIndexOther)
+                if (localPlayerIndex == localPlayerIndexOther)
                 {
                     found = t;
                     break;
@@ -3406,7 +3409,10 @@ public sealed class scriptGameController : MonoBehaviour
             scriptRemotePlayer dR = scriptMatchData.GetPlayerWithID(killed, killedLocalIndex);
             
             Transform rocketShipT = NNUKE_FindRocketShip(killed, killedLocalIndex);            
-            dR.m_lastKilledPosition = rocketShipT.position;
+            if (dR != null)
+            {
+                dR.m_lastKilledPosition = rocketShipT.position;
+            }
             
             if (killer == killed && killerLocalIndex == killedLocalIndex)
             {
@@ -3416,13 +3422,12 @@ public sealed class scriptGameController : MonoBehaviour
             }
             else
             {
-                dR.m_lastKilledByWithColor = scriptMisc.ColorCodeString("+1 ", 0x00FF00) + kR.GetColorCodedName();
-                
                 kR.m_kills++;
                 kR.m_score++;
                 
                 if (dR != null)
                 {
+                    dR.m_lastKilledByWithColor = scriptMisc.ColorCodeString("+1 ", 0x00FF00) + kR.GetColorCodedName();
                     dR.m_deaths++;
                 }
             }

@@ -147,7 +147,7 @@ public sealed class scriptSelectionBoxNGUI : MonoBehaviour
         m_enabledSlots = number;
         bool open = m_selectedMode != -1;
 
-        for (int ii = 0; ii < MaximumNumberOfSlotsInUI; ++ii)
+        for (int ii = 0; ii < MaximumNumberOfSlotsInUI && ii < m_slots.Count; ++ii)
         {
             NGUITools.SetActiveChildren(m_slots[ii], open && ii < m_enabledSlots);
 
@@ -249,7 +249,7 @@ public sealed class scriptSelectionBoxNGUI : MonoBehaviour
             return;
         }
 
-        for (int ii = 0; ii < MaximumNumberOfSlotsInUI; ++ii)
+        for (int ii = 0; ii < MaximumNumberOfSlotsInUI && ii < m_slots.Count; ++ii)
         {
             bool enableInput = ii >= index;
             UIInput input = m_nameInputs[ii];
@@ -304,6 +304,7 @@ public sealed class scriptSelectionBoxNGUI : MonoBehaviour
             Debug.LogError(string.Format("scriptSelectionBoxNGUI.DoSelection - error, handler==null=>{0}, func:\"{1}\", val=\"{2}\""
                        , handler == null
                        , function, val));
+            return;
         }
 
         handler.SendMessage(function, new string[] { val, valString }, SendMessageOptions.DontRequireReceiver);
@@ -370,6 +371,7 @@ public sealed class scriptSelectionBoxNGUI : MonoBehaviour
             UnityEngine.Debug.LogError(string.Format("scriptSelectionBoxNGUI.UpdateSelectionName - error, handler==null=>{0}, func:{1}, vals[0]=\"{2}\", vals[1]=\"{3}\""
                        , handler == null
                        , function, vals[0], vals[1]));
+            return;
         }
 
         handler.SendMessage(function, vals, SendMessageOptions.DontRequireReceiver);

@@ -605,7 +605,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
 
 
         float rand = UnityEngine.Random.Range(0.0f, 2.0f * Mathf.PI);
-        float diverge = 90.0f;
+        float diverge = 0.5f * Mathf.PI;
 
         // evade
 

@@ -39,4 +39,12 @@ public sealed class scriptMeshExplosion : MonoBehaviour
             Destroy(gameObject);
         }
     }
+
+    void OnDestroy()
+    {
+        for (int i = 0; m_materials != null && i < m_materials.Length; i++)
+        {
+            Destroy(m_materials[i]);
+        }
+    }
 }

@@ -35,7 +35,6 @@ public sealed class scriptDecoration : MonoBehaviour
 		{
 			Destroy(transform.GetComponent<Collider>());
 		}
-		sm_instances.Add(transform);
 		FlipUVs(m_flipX, m_flipY);
 		UpdateDepth();
 	}
@@ -74,6 +73,11 @@ public sealed class scriptDecoration : MonoBehaviour
 	private void OnApplicationQuit()
 	{
 		m_quit = true;
+	}
+	
+	private void OnEnable()
+	{
+		sm_instances.Add(transform);
 	}
 	
 	private void OnDisable()
