@@ -130,7 +130,8 @@ public class BotTests : GameTest
 
 	// A bot waits its start time, gets a path to the enemy (goal end first), follows it over the
 	// pillar, faces the enemy and fires; short of fuel it flies to the level's one base, docks until
-	// full and goes for the enemy again; held still for 10 s it self-destructs.
+	// full and goes for the enemy again; held still for 10 s it self-destructs, and in an internet
+	// match (the host's bots share its network ID) its death is marked where the bot died.
 	[Fact]
 	public void ABotChasesAndFiresRefuelsAtTheBaseAndSelfDestructsWhenStuck()
 	{
@@ -176,10 +177,13 @@ public class BotTests : GameTest
 		Assert.True(Engine.RunUntil(() => bot.m_aiState == 3, 30));
 
 		ship.GetComponent<Rigidbody>().isKinematic = true;	// wedged
+		scriptPlayTypeSelectionManager.sm_mode = scriptPlayTypeSelectionManager.MODE_INTERNET;
+		Vector3 wedged = ship.transform.position;
 		float time = Time.time;
 		Assert.True(Engine.RunUntil(() => ship == null, 700));
 		Assert.InRange(Time.time - time, 10f, 10.2f);
 		Assert.True(ship.m_suicidePressed);
+		Assert.True(Vector3.Distance(wedged, scriptMatchData.GetPlayerWithID(Network.player.ToString(), 1).m_lastKilledPosition) < 1f);
 		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -158,7 +158,8 @@ public class EditorTests : GameTest
 	// Select (the nearest object under the pointer; land stands for its polygon), drag, and edit the
 	// selection: a vertex between two neighbours, type, depth, scale; rotate, flip and retype a
 	// decoration; the gravity and static check boxes and type of a physics object; retype a base
-	// (its building stays) and a spawn point; delete; clone.
+	// (its building stays) and a spawn point; delete; clone. The Delete key, held over a spawn point
+	// on land, deletes only the spawn point.
 	[Fact]
 	public void TheSelectedObjectIsMovedEditedRetypedDeletedAndCloned()
 	{
@@ -227,6 +228,14 @@ public class EditorTests : GameTest
 		Tap(new Vector3(-1200f, 600f));
 		Tap(new Vector3(-1200f, -900f));
 		Assert.Equal(new[] { (600f, 6), (-900f, 6) }, Object.FindObjectsOfType<scriptDecoration>().Select(x => (x.transform.position.y, x.m_type)));
+
+		Open(LEVEL);
+		Point(new Vector3(-600f, -200f));
+		Input.SetKey(KeyCode.Delete, true);
+		Engine.Run(3);
+		Input.SetKey(KeyCode.Delete, false);
+		Assert.Empty(scriptSpawnPoint.sm_instancesPlayer);
+		One<scriptEditorPolygon>("Polygon");
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -318,9 +318,9 @@ public class InGameTests : GameTest
 	}
 
 	// Physics objects, run by the server: a balloon rises and pops, a turret aims and fires, a UFO
-	// moves, fires and comes back at its spawn point, a fireball emitter fires, a barrel and a gas
-	// tank explode, a breakable rock splits in three, a turret takes the hits of its pieces, a
-	// gravity field pulls and a mine kills.
+	// moves, fires and comes back at its spawn point, a fireball emitter fires (the fireball turned
+	// to its travel direction), a barrel and a gas tank explode, a breakable rock splits in three, a
+	// turret takes the hits of its pieces, a gravity field pulls and a mine kills.
 	[Fact]
 	public void PhysicsObjectsExplodeSplitRisePopPullFireAndKill()
 	{
@@ -336,6 +336,7 @@ public class InGameTests : GameTest
 		Assert.True(Engine.RunUntil(() => Bullet(scriptBullet.TYPE_TURRET_GUN, p => p.x < -300f), 300));
 		Assert.True(Engine.RunUntil(() => Bullet(scriptBullet.TYPE_TURRET_GUN, p => p.x > 300f), 300));
 		Assert.True(Engine.RunUntil(() => Bullet(scriptBullet.TYPE_FIREBALL, p => p.x > 1000f), 300));
+		Assert.Equal(Object(10).transform.eulerAngles.z + 90f, All<scriptBullet>().First(b => b.m_type == scriptBullet.TYPE_FIREBALL).transform.eulerAngles.z, 0.01);
 
 		int explosions = Explosions();
 		SendExplosion(0, -1200f, 300f, 100f, false, scriptBullet.TYPE_BIG_ROCKET);

@@ -131,7 +131,8 @@ public class NetworkTests : GameTest
 	static bool Checked(string name) { return GameObject.Find(name).GetComponent<UICheckbox>().isChecked; }
 
 	// Job 1: hosting on LAN starts the server and opens the lobby; the match is broadcast once a
-	// second to the searchers' port; leaving the lobby stops the broadcast.
+	// second to the searchers' port, also after the start-up scene's managers are made again (the
+	// duplicates go); leaving the lobby stops the broadcast.
 	[Fact]
 	public void HostingALanMatchBroadcastsItUntilTheHostLeaves()
 	{
@@ -143,6 +144,7 @@ public class NetworkTests : GameTest
 		Click("ButtonHost");
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == WAIT, 1000));
 		Assert.True(Network.isServer);
+		Engine.Build(StartScenes.BuildNetworkManagers);
 		Engine.RunSeconds(1.1f);
 		Assert.Equal(GAME + ";FRIDAY;1;8;ANN (3)^00^N^OSX^N;25010", Receive(searcher));
 		Assert.Equal("[FF0000]ANN[-]", Text("LabelPlayers"));
@@ -160,8 +162,8 @@ public class NetworkTests : GameTest
 	}
 
 	// Job 2: other games, full servers and servers the country/OS filters refuse are dropped; the
-	// rest are listed a page at a time; choosing one stops listening, connects to its address and
-	// port and opens the lobby as a client.
+	// rest are listed a page at a time (a cleared page leaves no removed items in the list's data);
+	// choosing one stops listening, connects to its address and port and opens the lobby as a client.
 	[Fact]
 	public void LanMatchesAreFoundFilteredPagedAndJoined()
 	{
@@ -179,6 +181,12 @@ public class NetworkTests : GameTest
 		Engine.Step();
 		Assert.Equal(("3 - 4", "GAMMA (3/8)"), (Text("LabelMatchListSelector"), Text("ListItem 0/UILabel-Title")));
 		Assert.Null(GameObject.Find("ListItem 1"));
+		ScrollableListManager list = GameObject.Find("ScrollableListMatches").GetComponent<ScrollableListManager>();
+		ScrollableListData page = list.m_scrollableListData;
+		list.Clear();
+		Engine.Step();
+		list.Initialize(page, 0);
+		Assert.All(page.m_categories[0], item => Assert.True((Transform)item != null));
 		Click("ButtonPrevMatches");
 
 		Click("Content/ListItem 1");
