@@ -84,8 +84,9 @@ public class SaveGameTests : GameTest
 	}
 
 	// A save whose statistics were edited (the checksum no longer matches) keeps its settings but
-	// resets the profiles and home-made levels; a first run (no game ID) wipes what is there,
-	// makes the default profile and applies the settings.
+	// resets the profiles and home-made levels; a save of another game (or with no game ID, as on
+	// a first run), even with its checksum intact, is wiped: the default profile is made and the
+	// settings applied.
 	[Fact]
 	public void WrongChecksumResetsProfilesAndFirstRunStartsClean()
 	{
@@ -102,7 +103,8 @@ public class SaveGameTests : GameTest
 		Assert.Equal(new[] { 0, 0, 0, 0, 0 }, P.sm_kills);
 		Assert.All(P.sm_levels, l => Assert.Equal("", l));
 
-		PlayerPrefs.DeleteKey("gameID");
+		S.NNUKE_SaveGame(false);
+		PlayerPrefs.SetString("gameID", "Otherspace");
 		PlayerPrefs.Save();
 		PlayerPrefs.Reload();
 		SetAll(0);

@@ -309,6 +309,7 @@ public sealed class scriptSaveGameManager : MonoBehaviour
 		{
 			// First time playing this game, create a default profile
 			PlayerPrefs.DeleteAll();
+			saveGameFound = false;
 		}
 
 		// SFX
