@@ -400,7 +400,8 @@ public static class InGameScene
 
 	// A local match as the host screen starts one: profiles 0.. for the humans, bots after them, the
 	// level (built-in ID, a home-made text for ID -1..-10, or generator parameters for ID <= -100),
-	// a local server, the players registered, then the loading screen; runs until the ships can fire (0.5 s).
+	// a local server, the players registered, then the loading screen; the level starts in a frame with
+	// no fixed step, so its ships are made before Update; runs until the ships can fire (0.5 s).
 	// The 2-player split (sm_verticalSplit, sm_rotateOtherScreen180) is the caller's; for other counts
 	// both are cleared, as the play-type screen leaves them.
 	public static scriptGameController StartLocalMatch(int humans, int bots, int levelID = 1, string custom = null)
@@ -448,6 +449,8 @@ public static class InGameScene
 		scriptWaitScreenManager.sm_mode = scriptWaitScreenManager.MODE_SERVER;
 		scriptLoadingScreenManager.sm_loadNextSceneName = "sceneInGame";
 		Engine.LoadScene("sceneLoadingScreen");
+		Engine.RunUntil(() => Application.loadedLevelName == "sceneInGame", 10);
+		Engine.Step(0f);
 		Engine.RunUntil(() => scriptGameController.sm_this != null && scriptGameController.sm_this.m_gameIsOn && Ship(0) != null && Ship(0).m_aliveTimeS >= 0.5f, 90);
 		return scriptGameController.sm_this;
 	}

@@ -126,6 +126,7 @@ namespace UnityEngine
 			RunStarts();
 			CallAll("Update");
 			RunCoroutines();
+			RunStarts();
 			CallAll("LateUpdate");
 			foreach (Camera cam in FindObjects(typeof(Camera), false))
 				if (cam.enabled)
