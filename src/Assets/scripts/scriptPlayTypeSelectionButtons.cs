@@ -16,7 +16,7 @@ public sealed class scriptPlayTypeSelectionButtons : MonoBehaviour
 	void OnClick()
 	{
 		scriptPlayTypeSelectionManager manager = 
-			((Component)m_manager).GetComponent<scriptPlayTypeSelectionManager>();
+			m_manager.GetComponent<scriptPlayTypeSelectionManager>();
 		
         if (m_iD == BUTTON_BACK)
 		{

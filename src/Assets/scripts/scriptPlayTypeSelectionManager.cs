@@ -113,10 +113,10 @@ public sealed class scriptPlayTypeSelectionManager : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        sm_profile1 = (int)scriptPlayerProfiles.sm_selectedPlayerProfile[0];
-        sm_profile2 = (int)scriptPlayerProfiles.sm_selectedPlayerProfile[1];
-        sm_profile3 = (int)scriptPlayerProfiles.sm_selectedPlayerProfile[2];
-        sm_profile4 = (int)scriptPlayerProfiles.sm_selectedPlayerProfile[3];
+        sm_profile1 = scriptPlayerProfiles.sm_selectedPlayerProfile[0];
+        sm_profile2 = scriptPlayerProfiles.sm_selectedPlayerProfile[1];
+        sm_profile3 = scriptPlayerProfiles.sm_selectedPlayerProfile[2];
+        sm_profile4 = scriptPlayerProfiles.sm_selectedPlayerProfile[3];
      }
 
     // Start is called just before any of the 
@@ -125,7 +125,7 @@ public sealed class scriptPlayTypeSelectionManager : MonoBehaviour
     {
         // Set mode selection
         TwoButtonSelectorManager modeLogic
-            = ((Component)m_modeSelector).GetComponent<TwoButtonSelectorManager>();
+            = m_modeSelector.GetComponent<TwoButtonSelectorManager>();
         modeLogic.SetSelection(sm_mode);
 
         // Profile selections
@@ -138,37 +138,37 @@ public sealed class scriptPlayTypeSelectionManager : MonoBehaviour
         sm_profileLUT = profilesLUT;
 
         TwoButtonSelectorManager profilesLogic 
-            = ((Component)m_profiles1Selector).GetComponent<TwoButtonSelectorManager>();
+            = m_profiles1Selector.GetComponent<TwoButtonSelectorManager>();
         profilesLogic.SetSelectionItems(profilesStrings, System.Array.IndexOf(profilesLUT, sm_profile1));
 
         profilesLogic 
-            = ((Component)m_profiles2Selector).GetComponent<TwoButtonSelectorManager>();
+            = m_profiles2Selector.GetComponent<TwoButtonSelectorManager>();
         profilesLogic.SetSelectionItems(profilesStrings, System.Array.IndexOf(profilesLUT, sm_profile2));
 
         profilesLogic
-            = ((Component)m_profiles3Selector).GetComponent<TwoButtonSelectorManager>();
+            = m_profiles3Selector.GetComponent<TwoButtonSelectorManager>();
         profilesLogic.SetSelectionItems(profilesStrings, System.Array.IndexOf(profilesLUT, sm_profile3));
 
         profilesLogic
-            = ((Component)m_profiles4Selector).GetComponent<TwoButtonSelectorManager>();
+            = m_profiles4Selector.GetComponent<TwoButtonSelectorManager>();
         profilesLogic.SetSelectionItems(profilesStrings, System.Array.IndexOf(profilesLUT, sm_profile4));
 
         // Player count selection
         sm_localPlayerCount = sm_previousLocalPlayerCount;
         TwoButtonSelectorManager playerCountLogic =
-            ((Component)m_playerCountSelector)
+            m_playerCountSelector
             .GetComponent<TwoButtonSelectorManager>();
         playerCountLogic.SetSelection(sm_localPlayerCount - 1);
 
         // AI count selection
         TwoButtonSelectorManager aiCountLogic =
-            ((Component)m_aiCountSelector)
+            m_aiCountSelector
             .GetComponent<TwoButtonSelectorManager>();
         aiCountLogic.SetSelection(sm_aiBotsCount);
 
         // Two player mode
         TwoButtonSelectorManager twoPMode =
-            ((Component)m_2pModeSelector).GetComponent<TwoButtonSelectorManager>();
+            m_2pModeSelector.GetComponent<TwoButtonSelectorManager>();
         if (Application.platform == RuntimePlatform.IPhonePlayer
             || Application.platform == RuntimePlatform.Android
             || Application.platform == RuntimePlatform.OSXEditor
@@ -254,45 +254,45 @@ public sealed class scriptPlayTypeSelectionManager : MonoBehaviour
     {
         // Get mode from menu state
         TwoButtonSelectorManager modeLogic
-            = ((Component)m_modeSelector).GetComponent<TwoButtonSelectorManager>();
+            = m_modeSelector.GetComponent<TwoButtonSelectorManager>();
         sm_mode = modeLogic.GetSelection();
 
         // Get profile indices from menu state
         TwoButtonSelectorManager profilesLogic
-            = ((Component)m_profiles1Selector).GetComponent<TwoButtonSelectorManager>();
+            = m_profiles1Selector.GetComponent<TwoButtonSelectorManager>();
         sm_profile1 = profilesLogic.GetSelection();
-        sm_profileID1 = sm_profileLUT[(int)sm_profile1];
+        sm_profileID1 = sm_profileLUT[sm_profile1];
         scriptPlayerProfiles.sm_selectedPlayerProfile[0] = sm_profileID1;
 
         if (sm_mode == MODE_LOCAL_MULTIPLAYER)
         {
             // Handle additional player counts from the menu state
             TwoButtonSelectorManager playerCountLogic
-                = ((Component)m_playerCountSelector).GetComponent<TwoButtonSelectorManager>();
+                = m_playerCountSelector.GetComponent<TwoButtonSelectorManager>();
             sm_localPlayerCount = playerCountLogic.GetSelection() + 1;
 
             profilesLogic
-                = ((Component)m_profiles2Selector).GetComponent<TwoButtonSelectorManager>();
+                = m_profiles2Selector.GetComponent<TwoButtonSelectorManager>();
             sm_profile2 = profilesLogic.GetSelection();
-            sm_profileID2 = sm_profileLUT[(int)sm_profile2];
+            sm_profileID2 = sm_profileLUT[sm_profile2];
             scriptPlayerProfiles.sm_selectedPlayerProfile[1] = sm_profileID2;
 
             profilesLogic
-                = ((Component)m_profiles3Selector).GetComponent<TwoButtonSelectorManager>();
+                = m_profiles3Selector.GetComponent<TwoButtonSelectorManager>();
             sm_profile3 = profilesLogic.GetSelection();
-            sm_profileID3 = sm_profileLUT[(int)sm_profile3];
+            sm_profileID3 = sm_profileLUT[sm_profile3];
             scriptPlayerProfiles.sm_selectedPlayerProfile[2] = sm_profileID3;
 
             profilesLogic
-                = ((Component)m_profiles4Selector).GetComponent<TwoButtonSelectorManager>();
+                = m_profiles4Selector.GetComponent<TwoButtonSelectorManager>();
             sm_profile4 = profilesLogic.GetSelection();
-            sm_profileID4 = sm_profileLUT[(int)sm_profile4];
+            sm_profileID4 = sm_profileLUT[sm_profile4];
             scriptPlayerProfiles.sm_selectedPlayerProfile[3] = sm_profileID4;
 
             if (sm_localPlayerCount == 2)
             {
                 TwoButtonSelectorManager twoPMode =
-                    ((Component)m_2pModeSelector).GetComponent<TwoButtonSelectorManager>();
+                    m_2pModeSelector.GetComponent<TwoButtonSelectorManager>();
                 string mode = twoPMode.GetSelectionString();
                 if (mode == TWO_PLAYER_MODE_HORIZONTAL)
                 {
@@ -319,20 +319,20 @@ public sealed class scriptPlayTypeSelectionManager : MonoBehaviour
                 sm_rotateOtherScreen180 = false;
             }
 
-            ((Component)m_buttonPlay).gameObject.active = true;
-            ((Component)m_buttonHostAGame).gameObject.active = false;
-            ((Component)m_buttonLookForAGame).gameObject.active = false;
-            ((Component)m_labelVS).gameObject.active = true;
-            ((Component)m_playerCountSelector).gameObject.active = true;
-            ((Component)m_aiCountSelector).gameObject.active
+            m_buttonPlay.gameObject.active = true;
+            m_buttonHostAGame.gameObject.active = false;
+            m_buttonLookForAGame.gameObject.active = false;
+            m_labelVS.gameObject.active = true;
+            m_playerCountSelector.gameObject.active = true;
+            m_aiCountSelector.gameObject.active
                 = sm_localPlayerCount == 1;
-            ((Component)m_profiles2Selector).gameObject.active
+            m_profiles2Selector.gameObject.active
                 = sm_localPlayerCount > 1;
-            ((Component)m_profiles3Selector).gameObject.active
+            m_profiles3Selector.gameObject.active
                 = sm_localPlayerCount > 2;
-            ((Component)m_profiles4Selector).gameObject.active
+            m_profiles4Selector.gameObject.active
                 = sm_localPlayerCount > 3;
-            ((Component)m_2pModeSelector).gameObject.active
+            m_2pModeSelector.gameObject.active
                 = sm_localPlayerCount == 2;
 
             // Set positions...
@@ -396,7 +396,7 @@ public sealed class scriptPlayTypeSelectionManager : MonoBehaviour
             {
                 // Handle additional AI player counts for "Player vs AIs" mode
                 TwoButtonSelectorManager aiCountLogic =
-                    ((Component)m_aiCountSelector)
+                    m_aiCountSelector
                     .GetComponent<TwoButtonSelectorManager>();
                 sm_aiBotsCount = aiCountLogic.GetSelection();
             }
@@ -407,17 +407,17 @@ public sealed class scriptPlayTypeSelectionManager : MonoBehaviour
         }
         else if (sm_mode == MODE_INTERNET)
         {
-            ((Component)m_buttonPlay).gameObject.active = false;
-            ((Component)m_buttonHostAGame).gameObject.active = true;
-            ((Component)m_buttonLookForAGame).gameObject.active = true;
-            ((Component)m_labelVS).gameObject.active = false;
+            m_buttonPlay.gameObject.active = false;
+            m_buttonHostAGame.gameObject.active = true;
+            m_buttonLookForAGame.gameObject.active = true;
+            m_labelVS.gameObject.active = false;
 
-            ((Component)m_playerCountSelector).gameObject.active = false;
-            ((Component)m_aiCountSelector).gameObject.active = false;
-            ((Component)m_profiles2Selector).gameObject.active = false;
-            ((Component)m_profiles3Selector).gameObject.active = false;
-            ((Component)m_profiles4Selector).gameObject.active = false;
-            ((Component)m_2pModeSelector).gameObject.active = false;
+            m_playerCountSelector.gameObject.active = false;
+            m_aiCountSelector.gameObject.active = false;
+            m_profiles2Selector.gameObject.active = false;
+            m_profiles3Selector.gameObject.active = false;
+            m_profiles4Selector.gameObject.active = false;
+            m_2pModeSelector.gameObject.active = false;
 
             // Position adjustment for internet mode
             m_profiles1Selector.localPosition
@@ -460,23 +460,23 @@ public sealed class scriptPlayTypeSelectionManager : MonoBehaviour
     {
         switch(button)
         {
-            case (int) scriptPlayTypeSelectionButtons.BUTTON_BACK:
+            case scriptPlayTypeSelectionButtons.BUTTON_BACK:
                 sm_previousLocalPlayerCount = sm_localPlayerCount;
                 sm_localPlayerCount = 1;
                 Application.LoadLevel("sceneMainMenu");
                 break;
-            case (int) scriptPlayTypeSelectionButtons.BUTTON_PLAY:
+            case scriptPlayTypeSelectionButtons.BUTTON_PLAY:
                 sm_previousLocalPlayerCount = sm_localPlayerCount;
                 scriptServerScreenHostAGameManager.sm_mode
                     = scriptServerScreenHostAGameManager.MODE_LOCAL;
                 Application.LoadLevel("sceneServerScreenHostAGame");
                 break;
-            case (int) scriptPlayTypeSelectionButtons.BUTTON_HOST_A_GAME:
+            case scriptPlayTypeSelectionButtons.BUTTON_HOST_A_GAME:
                 sm_previousLocalPlayerCount = sm_localPlayerCount;
                 sm_localPlayerCount = 1; // Always 1 player on network mode
                 Application.LoadLevel("sceneServerScreenHostAGame");
                 break;
-            case (int) scriptPlayTypeSelectionButtons.BUTTON_LOOK_FOR_A_GAME:
+            case scriptPlayTypeSelectionButtons.BUTTON_LOOK_FOR_A_GAME:
                 sm_previousLocalPlayerCount = sm_localPlayerCount;
                 sm_localPlayerCount = 1; // Always 1 player on network mode
                 Application.LoadLevel("sceneServerScreenLookForAGame");
