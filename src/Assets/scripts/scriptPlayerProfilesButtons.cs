@@ -62,7 +62,7 @@ public sealed class scriptPlayerProfilesButtons : MonoBehaviour
         UITexture uiTexture = m_colorPicker.GetComponent<UITexture>();
 
         // Load color selection texture
-        m_colorPickerTexture = (Texture2D)((Component)uiTexture).GetComponent<Renderer>().material.mainTexture;
+        m_colorPickerTexture = (Texture2D)uiTexture.GetComponent<Renderer>().material.mainTexture;
 
         m_textAverageLifeTime = GameObject.Find("valueAverageLifeTime").GetComponent<UILabel>();
         m_textDeaths = GameObject.Find("valueDeaths").GetComponent<UILabel>();
@@ -131,9 +131,9 @@ public sealed class scriptPlayerProfilesButtons : MonoBehaviour
 
                     float dt = Time.deltaTime;
                     Vector3 pos = m_colorSelectionSprite.transform.position;
-                    Vector3 size = new Vector3(
+                    Vector3 movedPos = new Vector3(
                         pos.x + dt * yAxis, pos.y - dt * xAxis, pos.z);
-                    inputPos = m_camera.WorldToScreenPoint(size);
+                    inputPos = m_camera.WorldToScreenPoint(movedPos);
                 }
             }
             
@@ -385,7 +385,7 @@ public sealed class scriptPlayerProfilesButtons : MonoBehaviour
         bool rc = Physics.Raycast(new Ray(pos, Vector3.forward), out hit);
         if (rc && hit.collider)
         {
-            if (hit.collider && m_colorPicker && ((Component)hit.collider).gameObject == m_colorPicker)
+            if (hit.collider && m_colorPicker && hit.collider.gameObject == m_colorPicker)
             {
                 if (m_colorSelectionSprite != null)
                 {
