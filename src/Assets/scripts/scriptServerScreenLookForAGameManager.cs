@@ -33,7 +33,7 @@ public sealed class scriptServerScreenLookForAGameManager : MonoBehaviour
 	private float m_matchWindowAutoRefreshTimerS = 0.0f;
 	private int m_matchBatchIndex = 0;
 	private float m_errorBoxTimerS = 0.0f;
-	private HostData sm_selectedHostData = null;
+	private HostData m_selectedHostData = null;
 	private static bool sm_1stUpdate = true;
 	
 	
@@ -84,8 +84,8 @@ public sealed class scriptServerScreenLookForAGameManager : MonoBehaviour
 	{
 		NGUITools.SetActive( errorBox.gameObject, true );
 		
-		Transform ttt = errorBox.Find( "text" );
-		UILabel cur = ttt.gameObject.GetComponent<UILabel>();
+		Transform textT = errorBox.Find( "text" );
+		UILabel cur = textT.gameObject.GetComponent<UILabel>();
 		
 		string s = netError.ToString();
 		
@@ -114,7 +114,7 @@ public sealed class scriptServerScreenLookForAGameManager : MonoBehaviour
 	public void ScrollableListManagerListItemPressed( object listItem )
 	{
 		ScrollableListItem item = (ScrollableListItem)listItem;
-		sm_selectedHostData = (HostData)item.m_payloadObject;
+		m_selectedHostData = (HostData)item.m_payloadObject;
 		ButtonPressed( scriptServerScreenLookForAGameButtons.BUTTON_JOIN );
 	}
 	
@@ -196,14 +196,14 @@ public sealed class scriptServerScreenLookForAGameManager : MonoBehaviour
 		outLabels.Add( textLabel.text );			
 		output.m_categoryLabels = outLabels;
 		
-		List<List<object>> kk = new List<List<object>>();
+		List<List<object>> categories = new List<List<object>>();
 		List<object> props = new List<object>();
 		for( int i = indexStart; (i <= indexEnd) && (i < hostDataList.Count); i++ )
 		{
 			Transform tObject = (Transform)Instantiate( m_prefabScrollableListItem, new Vector3(0, 0, 0), Quaternion.identity );
 			NGUITools.SetActive( tObject.gameObject, false );
 			ScrollableListItem listItem = tObject.GetComponent<ScrollableListItem>();
-			HostData hostData = (HostData)hostDataList[ i ];
+			HostData hostData = hostDataList[ i ];
 			
 			listItem.m_iD = i;
 			listItem.m_payloadObject = hostData;
@@ -221,8 +221,8 @@ public sealed class scriptServerScreenLookForAGameManager : MonoBehaviour
 			
 			props.Add( tObject );
 		}
-		kk.Add( props );			
-		output.m_categories = kk;
+		categories.Add( props );			
+		output.m_categories = categories;
 		
 		return output;
 	}
@@ -383,16 +383,16 @@ public sealed class scriptServerScreenLookForAGameManager : MonoBehaviour
 			selectionBoxSystem.OnButtonSelectionBoxCancel();
 		}
 		
-		Vector3 temp = m_scrollableListMatches.localPosition;
+		Vector3 listPos = m_scrollableListMatches.localPosition;
 		if( sm_mode == MODE_LOCAL )
 		{
 			m_scrollableListMatches.gameObject.active = true;
-			m_scrollableListMatches.localPosition = new Vector3( 0.0f, temp.y, temp.z );
+			m_scrollableListMatches.localPosition = new Vector3( 0.0f, listPos.y, listPos.z );
 		}
 		else if( sm_mode == MODE_MATCH_MAKING_SERVER )
 		{
 			m_scrollableListMatches.gameObject.active = true;
-			m_scrollableListMatches.localPosition = new Vector3( 223.8f, temp.y, temp.z );
+			m_scrollableListMatches.localPosition = new Vector3( 223.8f, listPos.y, listPos.z );
 		}
 		else if( sm_mode == MODE_DIRECT_CONNECTION )
 		{
@@ -431,13 +431,13 @@ public sealed class scriptServerScreenLookForAGameManager : MonoBehaviour
 				{
 					scriptLANSniffer.NNUKE_EndSearching();
 					
-					string ip = sm_selectedHostData.ip[0];
-					int port = sm_selectedHostData.port;
+					string ip = m_selectedHostData.ip[0];
+					int port = m_selectedHostData.port;
 					error = Network.Connect( ip, port );
 				}
 				else if( sm_mode == MODE_MATCH_MAKING_SERVER )
 				{
-					error = Network.Connect( sm_selectedHostData );
+					error = Network.Connect( m_selectedHostData );
 				}
 				
 				if( error != NetworkConnectionError.NoError )
