@@ -12,11 +12,11 @@ public class scriptFilterWindow : MonoBehaviour
 
 	void Start()
 	{
-		var script = m_labelCountry.GetComponent<UILabel>();
-		script.text += "(" + scriptNetworkManager.NNUKE_sm_countryCode + ")";
+		var label = m_labelCountry.GetComponent<UILabel>();
+		label.text += "(" + scriptNetworkManager.NNUKE_sm_countryCode + ")";
 
-		script = m_labelOS.GetComponent<UILabel>();
-		script.text += "\n(" + scriptNetworkManager.NNUKE_sm_operatingSystem + ")";
+		label = m_labelOS.GetComponent<UILabel>();
+		label.text += "\n(" + scriptNetworkManager.NNUKE_sm_operatingSystem + ")";
 	}
 
 	void OnEnable()

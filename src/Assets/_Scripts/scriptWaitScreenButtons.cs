@@ -14,11 +14,11 @@ public sealed class scriptWaitScreenButtons : MonoBehaviour
 	void OnClick()
 	{
 
-		scriptWaitScreenManager		mB = m_manager.GetComponent<scriptWaitScreenManager>();
+		scriptWaitScreenManager		manager = m_manager.GetComponent<scriptWaitScreenManager>();
 
-		if (m_iD == BUTTON_BACK) { mB.ButtonPressed(m_iD); }
+		if (m_iD == BUTTON_BACK) { manager.ButtonPressed(m_iD); }
 
-		if (m_iD == BUTTON_PLAY) { mB.ButtonPressed(m_iD); }
+		if (m_iD == BUTTON_PLAY) { manager.ButtonPressed(m_iD); }
 
 	}
 

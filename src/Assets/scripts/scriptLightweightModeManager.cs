@@ -22,8 +22,8 @@ public class scriptLightweightModeManager : MonoBehaviour
 		{return;}
 
 		// lightweight camera
-		for (int camera = 0; camera < m_cameras.Length; camera++)
-		{m_cameras[camera].SetActive(false);}
+		for (int i = 0; i < m_cameras.Length; i++)
+		{m_cameras[i].SetActive(false);}
 		m_cameraLightweight.SetActive(true);
 	}
 	

@@ -13,7 +13,7 @@ public sealed class scriptServerScreenHostAGameButtons : MonoBehaviour
 
 	void OnClick()
 	{
-        var thisScript = m_manager.GetComponent<scriptServerScreenHostAGameManager>();
-        thisScript.ButtonPressed(m_iD);
+        var manager = m_manager.GetComponent<scriptServerScreenHostAGameManager>();
+        manager.ButtonPressed(m_iD);
 	}
 }
