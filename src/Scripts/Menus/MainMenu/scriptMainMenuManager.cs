@@ -77,11 +77,11 @@ public sealed class scriptMainMenuManager : MonoBehaviour
         form.AddField("message", 	message);    
         
 		WWW www = new WWW("http://feedback.example/Feedback.php", form);
-		StartCoroutine(WaitForRequestSubmitToContest(www));
+		StartCoroutine(WaitForRequestSendFeedback(www));
 	}
 
 	[Obfuscate]
-	private IEnumerator WaitForRequestSubmitToContest(WWW www)
+	private IEnumerator WaitForRequestSendFeedback(WWW www)
 	{
 		// Wait for download to complete
 		yield return www;
@@ -118,7 +118,7 @@ public sealed class scriptMainMenuManager : MonoBehaviour
 		
 		// game center - remove if found
 		GameObject gameCenter = GameObject.Find("ButtonGameCenter");
-		if ((bool)gameCenter)
+		if (gameCenter)
 		{
 			gameCenter.SetActiveRecursively(false);
 			UIButtonKeys buttonPlay = GameObject.Find("ButtonPlay").GetComponent<UIButtonKeys>();
