@@ -64,7 +64,7 @@ public sealed class scriptLANSniffer : MonoBehaviour
 	
 	private static string sm_networkPlayerIPAddress = string.Empty;
 	
-	private float sm_timeServersLive = 5f; // Servers that haven't been updated in 5 seconds won't appear anymore...
+	private float m_timeServersLive = 5f; // Servers that haven't been updated in 5 seconds won't appear anymore...
 
 	// Universal time
 
@@ -208,7 +208,7 @@ public sealed class scriptLANSniffer : MonoBehaviour
 			{
 				foreach ( ReceivedMessage l_server in sm_lstServers )
 				{
-					if ( sm_time > ( l_server.m_time + sm_timeServersLive ) )
+					if ( sm_time > ( l_server.m_time + m_timeServersLive ) )
 					{
 						sm_lstServers.Remove( l_server );
 
@@ -245,9 +245,9 @@ public sealed class scriptLANSniffer : MonoBehaviour
 			
 			// Broadcast data!
 
-			byte[] l_str = Encoding.ASCII.GetBytes( l_message );
+			byte[] l_bytes = Encoding.ASCII.GetBytes( l_message );
 			
-			sm_objUDPClient.Send( l_str, l_str.Length, new IPEndPoint( sm_broadcastAddress, SNIFFER_CLIENT_PORT ) );
+			sm_objUDPClient.Send( l_bytes, l_bytes.Length, new IPEndPoint( sm_broadcastAddress, SNIFFER_CLIENT_PORT ) );
 		}
 	}
 
@@ -294,16 +294,16 @@ public sealed class scriptLANSniffer : MonoBehaviour
 				continue; // Server isn't running the same client version
 			}
 
-			HostData obj = new HostData();
+			HostData hostData = new HostData();
 
-			obj.comment          = server.m_comment;
-			obj.connectedPlayers = server.m_connectedPlayers;
-			obj.gameName         = server.m_gameName;
-			obj.ip               = new string[] { server.m_ip };
-			obj.playerLimit      = server.m_playerLimit;
-			obj.port             = server.m_serverPort;
+			hostData.comment          = server.m_comment;
+			hostData.connectedPlayers = server.m_connectedPlayers;
+			hostData.gameName         = server.m_gameName;
+			hostData.ip               = new string[] { server.m_ip };
+			hostData.playerLimit      = server.m_playerLimit;
+			hostData.port             = server.m_serverPort;
 
-			output.Add( obj );
+			output.Add( hostData );
 		}
 
 		return output;
