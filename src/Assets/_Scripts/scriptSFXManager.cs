@@ -147,10 +147,10 @@ public sealed class scriptSFXManager : MonoBehaviour
 		else if (magnitude <  400) { sfxID = SFX_COLLISION_4; }
 		else { sfxID = SFX_COLLISION_5; }
 
-		GameObject	g0 = sm_this.CreateNewAudioSource(sfxID);
-		g0.transform.position = position;
+		GameObject	audioObject = sm_this.CreateNewAudioSource(sfxID);
+		audioObject.transform.position = position;
 
-		return (AddAudioSource(g0, sfxID, false, volume, pitch));
+		return (AddAudioSource(audioObject, sfxID, false, volume, pitch));
 	}
 
 	//------------------------------------------------------------------------
@@ -163,21 +163,21 @@ public sealed class scriptSFXManager : MonoBehaviour
 		volume = CalculateVolume(volume, magnitude / 4);
 		if (volume < 0.01f) return (null);
 
-		float		ft2 = Random.Range(0.0f, 1.0f);
+		float		randomValue = Random.Range(0.0f, 1.0f);
 		int			sfxID = SFX_WATER_SPLASH_1;
-		if (ft2 < 0.333f)
+		if (randomValue < 0.333f)
 		{
 			sfxID = SFX_WATER_SPLASH_2;
 		}
-		else if (ft2 < 0.666f)
+		else if (randomValue < 0.666f)
 		{
 			sfxID = SFX_WATER_SPLASH_3;
 		}
 
-		GameObject	g0 = sm_this.CreateNewAudioSource(sfxID);
-		g0.transform.position = position;
+		GameObject	audioObject = sm_this.CreateNewAudioSource(sfxID);
+		audioObject.transform.position = position;
 
-		return (AddAudioSource(g0, sfxID, false, volume, pitch));
+		return (AddAudioSource(audioObject, sfxID, false, volume, pitch));
 	}
 
 	//------------------------------------------------------------------------
@@ -190,21 +190,21 @@ public sealed class scriptSFXManager : MonoBehaviour
 		volume = CalculateVolume(volume, 100);
 		if (volume < 0.01f) return (null);
 
-		float		ft2 = Random.Range(0.0f, 1.0f);
+		float		randomValue = Random.Range(0.0f, 1.0f);
 		int			sfxID = SFX_RICOCHET_1;
-		if (ft2 < 0.333f)
+		if (randomValue < 0.333f)
 		{
 			sfxID = SFX_RICOCHET_2;
 		}
-		else if (ft2 < 0.666f)
+		else if (randomValue < 0.666f)
 		{
 			sfxID = SFX_RICOCHET_3;
 		}
 
-		GameObject	g0 = sm_this.CreateNewAudioSource(sfxID);
-		g0.transform.position = position;
+		GameObject	audioObject = sm_this.CreateNewAudioSource(sfxID);
+		audioObject.transform.position = position;
 
-		return (AddAudioSource(g0, sfxID, false, volume, pitch));
+		return (AddAudioSource(audioObject, sfxID, false, volume, pitch));
 	}
 
 	//------------------------------------------------------------------------
@@ -217,21 +217,21 @@ public sealed class scriptSFXManager : MonoBehaviour
 		volume = CalculateVolume(volume, magnitude / 4);
 		if (volume < 0.01f) return (null);
 
-		float		ft2 = Random.Range(0.0f, 1.0f);
+		float		randomValue = Random.Range(0.0f, 1.0f);
 		int			sfxID = SFX_BOING_1;
-		if (ft2 < 0.333f)
+		if (randomValue < 0.333f)
 		{
 			sfxID = SFX_BOING_2;
 		}
-		else if (ft2 < 0.666f)
+		else if (randomValue < 0.666f)
 		{
 			sfxID = SFX_BOING_3;
 		}
 
-		GameObject	g0 = sm_this.CreateNewAudioSource(sfxID);
-		g0.transform.position = position;
+		GameObject	audioObject = sm_this.CreateNewAudioSource(sfxID);
+		audioObject.transform.position = position;
 
-		return (AddAudioSource(g0, sfxID, false, volume, pitch));
+		return (AddAudioSource(audioObject, sfxID, false, volume, pitch));
 	}
 
 	//------------------------------------------------------------------------
@@ -244,21 +244,21 @@ public sealed class scriptSFXManager : MonoBehaviour
 		volume = CalculateVolume(volume, magnitude);
 		if (volume < 0.01f) return (null);
 
-		float		ft2 = Random.Range(0.0f, 1.0f);
+		float		randomValue = Random.Range(0.0f, 1.0f);
 		int			sfxID = SFX_MACHINE_GUN_HIT_1;
-		if (ft2 < 0.333f)
+		if (randomValue < 0.333f)
 		{
 			sfxID = SFX_MACHINE_GUN_HIT_2;
 		}
-		else if (ft2 < 0.666f)
+		else if (randomValue < 0.666f)
 		{
 			sfxID = SFX_MACHINE_GUN_HIT_3;
 		}
 
-		GameObject	g0 = sm_this.CreateNewAudioSource(sfxID);
-		g0.transform.position = position;
+		GameObject	audioObject = sm_this.CreateNewAudioSource(sfxID);
+		audioObject.transform.position = position;
 
-		return (AddAudioSource(g0, sfxID, false, volume, pitch));
+		return (AddAudioSource(audioObject, sfxID, false, volume, pitch));
 
 	}
 
@@ -272,16 +272,16 @@ public sealed class scriptSFXManager : MonoBehaviour
 		volume = CalculateVolume(volume, magnitude);
 		if (volume < 0.01f) return (null);
 
-		float		ft2 = Random.Range(0.0f, 1.0f);
+		float		randomValue = Random.Range(0.0f, 1.0f);
 		int			sfxID = SFX_EXPLOSION_SMALL_1;
 		if (magnitude < 5) return (null);
 		else if (magnitude < 35)
 		{
-			if (ft2 < 0.33f)
+			if (randomValue < 0.33f)
 			{
 				sfxID = SFX_EXPLOSION_SMALL_1;
 			}
-			else if (ft2 < 0.66f)
+			else if (randomValue < 0.66f)
 			{
 				sfxID = SFX_EXPLOSION_SMALL_2;
 			}
@@ -292,11 +292,11 @@ public sealed class scriptSFXManager : MonoBehaviour
 		}
 		else if (magnitude < 70)
 		{
-			if (ft2 < 0.33f)
+			if (randomValue < 0.33f)
 			{
 				sfxID = SFX_EXPLOSION_MEDIUM_1;
 			}
-			else if (ft2 < 0.66f)
+			else if (randomValue < 0.66f)
 			{
 				sfxID = SFX_EXPLOSION_MEDIUM_2;
 			}
@@ -307,11 +307,11 @@ public sealed class scriptSFXManager : MonoBehaviour
 		}
 		else
 		{
-			if (ft2 < 0.33f)
+			if (randomValue < 0.33f)
 			{
 				sfxID = SFX_EXPLOSION_BIG_1;
 			}
-			else if (ft2 < 0.66f)
+			else if (randomValue < 0.66f)
 			{
 				sfxID = SFX_EXPLOSION_BIG_2;
 			}
@@ -321,10 +321,10 @@ public sealed class scriptSFXManager : MonoBehaviour
 			}
 		}
 
-		GameObject	g0 = sm_this.CreateNewAudioSource(sfxID);
-		g0.transform.position = position;
+		GameObject	audioObject = sm_this.CreateNewAudioSource(sfxID);
+		audioObject.transform.position = position;
 
-		return (AddAudioSource(g0, sfxID, false, volume, pitch));
+		return (AddAudioSource(audioObject, sfxID, false, volume, pitch));
 
 	}
 
@@ -338,13 +338,13 @@ public sealed class scriptSFXManager : MonoBehaviour
 		volume = CalculateVolume(volume, magnitude);
 		if (volume < 0.01f) return (null);
 
-		float		ft2 = Random.Range(0.0f, 1.0f);
+		float		randomValue = Random.Range(0.0f, 1.0f);
 		int			sfxID = SFX_IMPULSE_EXPLOSION_1;
-		if (ft2 < 0.33f)
+		if (randomValue < 0.33f)
 		{
 			sfxID = SFX_IMPULSE_EXPLOSION_1;
 		}
-		else if (ft2 < 0.66f)
+		else if (randomValue < 0.66f)
 		{
 			sfxID = SFX_IMPULSE_EXPLOSION_2;
 		}
@@ -353,10 +353,10 @@ public sealed class scriptSFXManager : MonoBehaviour
 			sfxID = SFX_IMPULSE_EXPLOSION_3;
 		}
 
-		GameObject	g0 = sm_this.CreateNewAudioSource(sfxID);
-		g0.transform.position = position;
+		GameObject	audioObject = sm_this.CreateNewAudioSource(sfxID);
+		audioObject.transform.position = position;
 
-		return (AddAudioSource(g0, sfxID, false, volume, pitch));
+		return (AddAudioSource(audioObject, sfxID, false, volume, pitch));
 
 	}
 
@@ -370,13 +370,13 @@ public sealed class scriptSFXManager : MonoBehaviour
 		volume = CalculateVolume(volume);
 		if (volume < 0.01f) return (null);
 
-		float		ft2 = Random.Range(0.0f, 1.0f);
+		float		randomValue = Random.Range(0.0f, 1.0f);
 		int			sfxID = SFX_BALLOON_POP_1;
-		if (ft2 < 0.33f)
+		if (randomValue < 0.33f)
 		{
 			sfxID = SFX_BALLOON_POP_1;
 		}
-		else if (ft2 < 0.66f)
+		else if (randomValue < 0.66f)
 		{
 			sfxID = SFX_BALLOON_POP_2;
 		}
@@ -385,10 +385,10 @@ public sealed class scriptSFXManager : MonoBehaviour
 			sfxID = SFX_BALLOON_POP_3;
 		}
 
-		GameObject	g0 = sm_this.CreateNewAudioSource(sfxID);
-		g0.transform.position = position;
+		GameObject	audioObject = sm_this.CreateNewAudioSource(sfxID);
+		audioObject.transform.position = position;
 
-		return (AddAudioSource(g0, sfxID, false, volume, pitch));
+		return (AddAudioSource(audioObject, sfxID, false, volume, pitch));
 
 	}
 
@@ -402,11 +402,11 @@ public sealed class scriptSFXManager : MonoBehaviour
 		volume = CalculateVolume(volume);
 		if (volume < 0.01f) return (null);
 
-		GameObject	g0 = sm_this.CreateNewAudioSource(sfxID);
-		g0.transform.parent = emitter;
-		g0.transform.localPosition = new Vector3(0, 0, 0);
+		GameObject	audioObject = sm_this.CreateNewAudioSource(sfxID);
+		audioObject.transform.parent = emitter;
+		audioObject.transform.localPosition = new Vector3(0, 0, 0);
 
-		return (AddAudioSource(g0, sfxID, loops, volume, pitch));
+		return (AddAudioSource(audioObject, sfxID, loops, volume, pitch));
 	}
 
 	//------------------------------------------------------------------------
@@ -419,10 +419,10 @@ public sealed class scriptSFXManager : MonoBehaviour
 		volume = CalculateVolume(volume);
 		if (volume < 0.01f) return (null);
 
-		GameObject	g0 = sm_this.CreateNewAudioSource(sfxID);
-		g0.transform.position = position;
+		GameObject	audioObject = sm_this.CreateNewAudioSource(sfxID);
+		audioObject.transform.position = position;
 
-		return (AddAudioSource(g0, sfxID, loops, volume, pitch));
+		return (AddAudioSource(audioObject, sfxID, loops, volume, pitch));
 	}
 
 	//------------------------------------------------------------------------
