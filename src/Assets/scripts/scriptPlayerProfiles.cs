@@ -26,12 +26,12 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
 	public static float[] sm_playTimeS = new float[MAX_PROFILES];
 	
 	// specific player stats
-	public static float[,] sm_accumGunWieldTimeS = new float[MAX_PROFILES,14];
-	public static int[,] sm_accumGunFired = new int[MAX_PROFILES,14];
-	public static float[,] sm_accumRocketShipUsageTimeS = new float[MAX_PROFILES,4];
-	public static float[,] sm_matchGunWieldTimeS = new float[MAX_PROFILES,14];
-	public static int[,] sm_matchGunFired = new int[MAX_PROFILES,14];
-	public static float[,] sm_matchRocketShipUsageTimeS = new float[MAX_PROFILES,4];
+	public static float[,] sm_accumGunWieldTimeS = new float[MAX_PROFILES,scriptGameController.GUNS_MAX];
+	public static int[,] sm_accumGunFired = new int[MAX_PROFILES,scriptGameController.GUNS_MAX];
+	public static float[,] sm_accumRocketShipUsageTimeS = new float[MAX_PROFILES,scriptRocketShip.TYPES_MAX];
+	public static float[,] sm_matchGunWieldTimeS = new float[MAX_PROFILES,scriptGameController.GUNS_MAX];
+	public static int[,] sm_matchGunFired = new int[MAX_PROFILES,scriptGameController.GUNS_MAX];
+	public static float[,] sm_matchRocketShipUsageTimeS = new float[MAX_PROFILES,scriptRocketShip.TYPES_MAX];
 	
 	// level memory
 	public static string[] sm_levels = new string[MAX_LEVELS];
@@ -252,17 +252,17 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
 		sm_playTimeS[i] = 0.0f;
 		sm_handedness[i] = Handedness.Right;
 		sm_matchesPlayed[i] = 0;
-		sm_currentGun1[i] = 1;
-		sm_currentGun2[i] = 0;
-		sm_currentRocketShipType[i] = 1;
+		sm_currentGun1[i] = scriptGameController.GUN_BIG_ROCKET;
+		sm_currentGun2[i] = scriptGameController.GUN_MACHINE_GUN;
+		sm_currentRocketShipType[i] = scriptRocketShip.TYPE_B;
 		sm_colors[i] = new Color(1.0f,1.0f,1.0f);
 		
-		for(int j=0; j<14; j++)
+		for(int j=0; j<scriptGameController.GUNS_MAX; j++)
 		{
 			sm_accumGunWieldTimeS[i,j] = 0.0f;
 			sm_accumGunFired[i,j] = 0;
 		}
-		for(int j=0; j<4; j++)
+		for(int j=0; j<scriptRocketShip.TYPES_MAX; j++)
 		{
 			sm_accumRocketShipUsageTimeS[i,j] = 0.0f;
 		}
@@ -273,12 +273,12 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
 	{
 		for(int j=0; j<MAX_PROFILES; j++)
 		{
-			for(int i=0; i<14; i++)
+			for(int i=0; i<scriptGameController.GUNS_MAX; i++)
 			{
 				sm_matchGunWieldTimeS[j,i] = 0.0f;
 				sm_matchGunFired[j,i] = 0;
 			}
-			for(int i=0; i<4; i++)
+			for(int i=0; i<scriptRocketShip.TYPES_MAX; i++)
 			{
 				sm_matchRocketShipUsageTimeS[j,i] = 0.0f;
 			}	
@@ -292,12 +292,12 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
 		// accumulate per-match data into persistent data 
 		for(int j=0; j<MAX_PROFILES; j++)
 		{
-			for(int i=0; i<14; i++)
+			for(int i=0; i<scriptGameController.GUNS_MAX; i++)
 			{
 				sm_accumGunWieldTimeS[j,i] += sm_matchGunWieldTimeS[j,i];
 				sm_accumGunFired[j,i] += sm_matchGunFired[j,i];
 			}
-			for(int i=0; i<4; i++)
+			for(int i=0; i<scriptRocketShip.TYPES_MAX; i++)
 			{
 				sm_accumRocketShipUsageTimeS[j,i] += sm_matchRocketShipUsageTimeS[j,i];
 			}	
@@ -338,7 +338,7 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
 		int mostAccessed = -1;
 		float minT = float.MaxValue;
 		float maxT = float.MinValue;
-		for(int i=0; i<14; i++)
+		for(int i=0; i<scriptGameController.GUNS_MAX; i++)
 		{
 			if(sm_matchGunWieldTimeS[profileID,i] > maxT)
 			{
@@ -355,7 +355,7 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
 		mostAccessed = -1;
 		minT = float.MaxValue;
 		maxT = float.MinValue;
-		for(int i=0; i<4; i++)
+		for(int i=0; i<scriptRocketShip.TYPES_MAX; i++)
 		{
 			if(sm_matchRocketShipUsageTimeS[profileID,i] > maxT)
 			{
@@ -388,11 +388,11 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
 	{
 		if(levelName.Contains(";")) // f.ex. "name;12", expect only "name"
 		{
-			string[] tmp = levelName.Split(new char[] {';'});
+			string[] parts = levelName.Split(new char[] {';'});
 			if(returnOnlyFirstPart)
-				levelName = tmp[0];
+				levelName = parts[0];
 			else
-				levelName = tmp[0] + tmp[1];
+				levelName = parts[0] + parts[1];
 		}
 		return levelName;
 	}
@@ -460,19 +460,19 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
 
         int builtInLevelsCount = NNUKE_GetBuiltInLevelsCount();
 
-        List<scriptLevel> level = new List<scriptLevel>();
+        List<scriptLevel> categoryLevels = new List<scriptLevel>();
 
         for (int i = 0; i < builtInLevelsCount; i++)
         {
             scriptLevel scriptLevel = new scriptLevel();
             scriptLevel.m_iD = i + 1;
             scriptLevel.m_name = scriptLevelData.BUILT_IN_LEVEL_NAMES[i];
-            level.Add(scriptLevel);
+            categoryLevels.Add(scriptLevel);
         }
-        levels.Add(level);
+        levels.Add(categoryLevels);
 
         // home-made
-        level = new List<scriptLevel>();
+        categoryLevels = new List<scriptLevel>();
 
         for (int i = 0; i < MAX_LEVELS; i++)
         {
@@ -481,40 +481,40 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
             scriptLevel scriptLevel = new scriptLevel();
             scriptLevel.m_iD = -i - 1;
             scriptLevel.m_name = sm_levelNames[i];
-            level.Add(scriptLevel);
+            categoryLevels.Add(scriptLevel);
         }
 
-        if (level.Count > 0)
+        if (categoryLevels.Count > 0)
         {
-            levels.Add(level);
+            levels.Add(categoryLevels);
             categoryNames.Add("HOME MADE");
         }
 
         // generator
         categoryNames.Add("GENERATOR");
-        level = new List<scriptLevel>();
+        categoryLevels = new List<scriptLevel>();
 
         for (int i = 0; i < scriptLevelData.GENERATOR_LEVEL_NAMES.Length; i++)
         {
             scriptLevel scriptLevel = new scriptLevel();
             scriptLevel.m_iD = -100 - i;
             scriptLevel.m_name = scriptLevelData.GENERATOR_LEVEL_NAMES[i];
-            level.Add(scriptLevel);
+            categoryLevels.Add(scriptLevel);
         }
-        levels.Add(level);
+        levels.Add(categoryLevels);
 
         // bonus
         categoryNames.Add("BONUS");
-        level = new List<scriptLevel>();
+        categoryLevels = new List<scriptLevel>();
 
         for (int i = 0; i < 1; i++)
         {
             scriptLevel scriptLevel = new scriptLevel();
             scriptLevel.m_iD = 100 + i;
             scriptLevel.m_name = scriptLevelData.BONUS_LEVEL_NAMES[i];
-            level.Add(scriptLevel);
+            categoryLevels.Add(scriptLevel);
         }
-        levels.Add(level);
+        levels.Add(categoryLevels);
     }
 
 }
