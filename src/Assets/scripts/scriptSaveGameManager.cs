@@ -215,21 +215,21 @@ public sealed class scriptSaveGameManager : MonoBehaviour
 			PlayerPrefs.SetInt("inFlightHUD-" + i,scriptMisc.BoolToInt(scriptPlayerProfiles.sm_showInFlightHUD[i]));
 
 			float [,]playerGunWieldTimeS = scriptPlayerProfiles.sm_accumGunWieldTimeS;
-			int numGuns = 14;
+			int numGuns = scriptGameController.GUNS_MAX;
 			for(int j=0;j<numGuns;j++)
 			{
 				PlayerPrefs.SetFloat("gunWieldTimeS-" + i + "-" + j, playerGunWieldTimeS[i,j]);
 			}
 
 			int [,]playerGunFired = scriptPlayerProfiles.sm_accumGunFired;
-			numGuns = 14;
+			numGuns = scriptGameController.GUNS_MAX;
 			for(int j=0;j<numGuns;j++)
 			{
 				PlayerPrefs.SetInt("gunFired-" + i + "-" + j, playerGunFired[i,j]);
 			}
 
 			playerGunWieldTimeS = scriptPlayerProfiles.sm_accumRocketShipUsageTimeS;
-			int numRocketShips = 4;
+			int numRocketShips = scriptRocketShip.TYPES_MAX;
 			for(int j=0;j<numRocketShips;j++)
 			{
 				PlayerPrefs.SetFloat("rocketShipUsageTimeS-" + i + "-" + j, playerGunWieldTimeS[i,j]);
@@ -401,21 +401,21 @@ public sealed class scriptSaveGameManager : MonoBehaviour
 			scriptPlayerProfiles.sm_showInFlightHUD[i] = scriptMisc.IntToBool(PlayerPrefs.GetInt("inFlightHUD-" + i));
 
 			float [,]playerGunWieldTimeS = scriptPlayerProfiles.sm_accumGunWieldTimeS;
-			int numGuns = 14;
+			int numGuns = scriptGameController.GUNS_MAX;
 			for(int j=0;j<numGuns;j++)
 			{
 				playerGunWieldTimeS[i,j] = PlayerPrefs.GetFloat("gunWieldTimeS-" + i + "-" + j);
 			}
 
 			int [,]playerGunFired = scriptPlayerProfiles.sm_accumGunFired;
-			numGuns = 14;
+			numGuns = scriptGameController.GUNS_MAX;
 			for(int j=0;j<numGuns;j++)
 			{
 				playerGunFired[i,j] = PlayerPrefs.GetInt("gunFired-" + i + "-" + j);
 			}
 
 			playerGunWieldTimeS = scriptPlayerProfiles.sm_accumRocketShipUsageTimeS;
-			int numRocketShips = 4;
+			int numRocketShips = scriptRocketShip.TYPES_MAX;
 			for(int j=0;j<numRocketShips;j++)
 			{
 				playerGunWieldTimeS[i,j] = PlayerPrefs.GetFloat("rocketShipUsageTimeS-" + i + "-" + j);
