@@ -280,18 +280,18 @@ public sealed class scriptWaitScreenManager : MonoBehaviour
 
         List<scriptRemotePlayer> remotePlayers = scriptMatchData.GetPlayerList();
         string whatToDisplay = string.Empty;
-        string whatToDisplay2 = string.Empty;
+        string scoresToDisplay = string.Empty;
         int remotePlayerCount = 0;
         foreach (scriptRemotePlayer player in remotePlayers)
         {
             if (remotePlayerCount > 0)
             {
                 whatToDisplay += "\n";
-                whatToDisplay2 += "\n";
+                scoresToDisplay += "\n";
             }
             whatToDisplay += player.GetColorCodedName();
 
-            whatToDisplay2 += (string.Empty + player.m_score);
+            scoresToDisplay += (string.Empty + player.m_score);
 
             remotePlayerCount++;
         }
@@ -301,9 +301,9 @@ public sealed class scriptWaitScreenManager : MonoBehaviour
             labelPlayers.text = whatToDisplay;
         }
 
-        if (labelTotalScores.text != whatToDisplay2)
+        if (labelTotalScores.text != scoresToDisplay)
         {
-            labelTotalScores.text = whatToDisplay2; 
+            labelTotalScores.text = scoresToDisplay; 
         }
 
         if (sm_mode == MODE_SERVER)
@@ -340,7 +340,7 @@ public sealed class scriptWaitScreenManager : MonoBehaviour
                  if (sm_aiControlledHost)
                 {
                     scriptServerScreenHostAGameManager.sm_aiHostPassthrough = true; 
-                    ButtonPressed(0);
+                    ButtonPressed(scriptWaitScreenButtons.BUTTON_BACK);
                 }
             }
         }
@@ -412,7 +412,7 @@ public sealed class scriptWaitScreenManager : MonoBehaviour
 
                 if (sm_aiStartTimerS <= 0)
                 {
-                    ButtonPressed(1); // "Start"
+                    ButtonPressed(scriptWaitScreenButtons.BUTTON_PLAY); // "Start"
                 }
             }
             else
@@ -456,7 +456,7 @@ public sealed class scriptWaitScreenManager : MonoBehaviour
 
         switch (button)
         {
-            case 0: {
+            case scriptWaitScreenButtons.BUTTON_BACK: {
                     sm_aiControlledHost = false;
                     scriptNetworkManager.NNUKE_Disconnect();
 
@@ -478,7 +478,7 @@ public sealed class scriptWaitScreenManager : MonoBehaviour
 
                     break;
                 }
-            case 1:
+            case scriptWaitScreenButtons.BUTTON_PLAY:
                 {
                     if (sm_mode == MODE_SERVER)
                     {
@@ -784,6 +784,6 @@ public sealed class scriptWaitScreenManager : MonoBehaviour
     {
         sm_spawnPointID = spawnPointID;
 
-        ButtonPressed(1);
+        ButtonPressed(scriptWaitScreenButtons.BUTTON_PLAY);
     }
 }
