@@ -574,7 +574,7 @@ public sealed class scriptServerScreenHostAGameManager : MonoBehaviour
 								scriptWaitScreenManager.sm_aiControlledHost = true;
 
 				// Let go, lets go!
-								ButtonPressed (1);
+								ButtonPressed (scriptServerScreenHostAGameButtons.BUTTON_HOST);
 						}
 				}
 		}
@@ -602,14 +602,14 @@ public sealed class scriptServerScreenHostAGameManager : MonoBehaviour
 
 	private int UpdateSlider(Transform rootT, string title, string div, string zero, int min, int max, string footer)
 	{
-		Transform t1 = rootT.Find ("Label");
-		Transform t2 = rootT.Find ("Slider");
-		UISlider slider = t2.GetComponent<UISlider> ();
+		Transform labelT = rootT.Find ("Label");
+		Transform sliderT = rootT.Find ("Slider");
+		UISlider slider = sliderT.GetComponent<UISlider> ();
 
 		float floatV = slider.sliderValue + 0.001f;
 		int v = min + (int)(floatV * (max - min));
 		
-		UILabel labelComp = t1.GetComponent<UILabel>();
+		UILabel labelComp = labelT.GetComponent<UILabel>();
 		string setV = v + footer;
 		if (v <= min && zero != null) {
 						setV = zero;
@@ -654,18 +654,18 @@ public sealed class scriptServerScreenHostAGameManager : MonoBehaviour
 		if (sm_levelDataCollectorThread!=null) {
 			return;
 				}
-		if (button == 0) {
+		if (button == scriptServerScreenHostAGameButtons.BUTTON_BACK) {
 						sm_aiHostPassthrough = false;
 						scriptMatchData.BackupMatchData ();
 						SaveMatchData ();
 						Application.LoadLevel ("scenePlayTypeSelection");
-				} else if (button == 2) {
+				} else if (button == scriptServerScreenHostAGameButtons.BUTTON_LEVEL_1) {
 						OpenLevelSelection (0);
-				} else if (button == 3) {
+				} else if (button == scriptServerScreenHostAGameButtons.BUTTON_LEVEL_2) {
 						OpenLevelSelection (1);
-				} else if (button == 4) {
+				} else if (button == scriptServerScreenHostAGameButtons.BUTTON_LEVEL_3) {
 						OpenLevelSelection (2);
-				} else if (button == 1) {
+				} else if (button == scriptServerScreenHostAGameButtons.BUTTON_HOST) {
 						scriptWaitScreenManager.sm_goBack = scriptWaitScreenManager.GO_BACK_TO_HOST_A_GAME;
 						scriptWaitScreenManager.sm_mode = scriptWaitScreenManager.MODE_SERVER;
 						scriptMatchData.BackupMatchData ();
@@ -683,26 +683,26 @@ public sealed class scriptServerScreenHostAGameManager : MonoBehaviour
 		for (int localPID=0; localPID<scriptPlayTypeSelectionManager.sm_localPlayerCount; localPID++) {
 			int profileID=scriptPlayTypeSelectionManager.GetProfileIndexForLocalPlayer(localPID);
 			string name=scriptPlayerProfiles.GetPlayerName(profileID);
-			string nowServer=Network.player.ToString();
-			int dmg=0;
-			int skt=0;
-			int pbl=0;
-			float pro=0;
-			int com=0;
-			scriptPlayerProfiles.GetPlayerDSKPC(profileID,out dmg,out skt,out pbl,out pro,out com);
-			scriptMatchData.AddRemotePlayer(name,scriptNetworkManager.NNUKE_sm_countryCode,nowServer,localPID ,dmg,skt,pbl,pro,com);
+			string iD=Network.player.ToString();
+			int deaths=0;
+			int suicides=0;
+			int kills=0;
+			float playTimeS=0;
+			int color=0;
+			scriptPlayerProfiles.GetPlayerDSKPC(profileID,out deaths,out suicides,out kills,out playTimeS,out color);
+			scriptMatchData.AddRemotePlayer(name,scriptNetworkManager.NNUKE_sm_countryCode,iD,localPID ,deaths,suicides,kills,playTimeS,color);
 		}
 		for (int bot=0; bot<scriptPlayTypeSelectionManager.sm_aiBotsCount; bot++) {
 			int profileID=scriptPlayTypeSelectionManager.GetProfileIndexForLocalPlayer(bot+1);
 			string name=scriptPlayerProfiles.GetPlayerName(profileID);
-			string nowServer=Network.player.ToString();
-			int dmg=0;
-			int skt=0;
-			int pbl=0;
-			float pro=0;
-			int com=0;
-			scriptPlayerProfiles.GetPlayerDSKPC(profileID,out dmg,out skt,out pbl,out pro,out com);
-			scriptMatchData.AddRemotePlayer(name,scriptNetworkManager.NNUKE_sm_countryCode,nowServer,bot+1 ,dmg,skt,pbl,pro,com);
+			string iD=Network.player.ToString();
+			int deaths=0;
+			int suicides=0;
+			int kills=0;
+			float playTimeS=0;
+			int color=0;
+			scriptPlayerProfiles.GetPlayerDSKPC(profileID,out deaths,out suicides,out kills,out playTimeS,out color);
+			scriptMatchData.AddRemotePlayer(name,scriptNetworkManager.NNUKE_sm_countryCode,iD,bot+1 ,deaths,suicides,kills,playTimeS,color);
 		}
 	}
 
@@ -760,18 +760,18 @@ public sealed class scriptServerScreenHostAGameManager : MonoBehaviour
 	{
 		if (vals.Length < 2)
 						return;
-		int val;
-		if (!int.TryParse (vals [0], out val)) {
+		int index;
+		if (!int.TryParse (vals [0], out index)) {
 			return;
 		}
 
 	
 
 		if (sm_mode == MODE_MATCH_MAKING_SERVER) {
-			scriptNetworkManager.NNUKE_ReInitNetwork (val, scriptNetworkManager.ServerMode.System);
+			scriptNetworkManager.NNUKE_ReInitNetwork (index, scriptNetworkManager.ServerMode.System);
 				}
 
-		sm_selectedMatchMakingSystem = val;
+		sm_selectedMatchMakingSystem = index;
 		sm_selectedMatchMakingUser = -1;
 	}
 
@@ -779,19 +779,19 @@ public sealed class scriptServerScreenHostAGameManager : MonoBehaviour
 		{
 		if (vals.Length < 2)
 			return;
-		int val;
-		if (!int.TryParse (vals [0], out val)) {
+		int index;
+		if (!int.TryParse (vals [0], out index)) {
 			return;
 		}
 
 		if (sm_mode == MODE_MATCH_MAKING_SERVER) {
-						string valName = NNUKE_GetUserMatchMakingServer(vals);
-						scriptSaveGameManager.NNUKE_UpdateMatchMakingServerPersonal (val, valName);
-						scriptNetworkManager.NNUKE_ReInitNetwork (val, scriptNetworkManager.ServerMode.Personal);
+						string serverName = NNUKE_GetUserMatchMakingServer(vals);
+						scriptSaveGameManager.NNUKE_UpdateMatchMakingServerPersonal (index, serverName);
+						scriptNetworkManager.NNUKE_ReInitNetwork (index, scriptNetworkManager.ServerMode.Personal);
 
 
 				}
 		sm_selectedMatchMakingSystem = -1;
-		sm_selectedMatchMakingUser = val;
+		sm_selectedMatchMakingUser = index;
 		}
 }
