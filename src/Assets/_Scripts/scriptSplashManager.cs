@@ -87,14 +87,14 @@ public class scriptSplashManager : MonoBehaviour
 	void SetAlpha(Transform rootT, float alpha)
 	{
 
-		UISprite[]			sL = rootT.GetComponentsInChildren<UISprite>();
-		foreach (UISprite s in sL)
+		UISprite[]			sprites = rootT.GetComponentsInChildren<UISprite>();
+		foreach (UISprite s in sprites)
 		{
 			s.alpha = alpha;
 		}
 
-		UILabel[]			lL = rootT.GetComponentsInChildren<UILabel>();
-		foreach (UILabel l in lL)
+		UILabel[]			labels = rootT.GetComponentsInChildren<UILabel>();
+		foreach (UILabel l in labels)
 		{
 			l.alpha = alpha;
 		}

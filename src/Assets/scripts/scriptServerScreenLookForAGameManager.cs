@@ -85,7 +85,7 @@ public sealed class scriptServerScreenLookForAGameManager : MonoBehaviour
 		NGUITools.SetActive( errorBox.gameObject, true );
 		
 		Transform textT = errorBox.Find( "text" );
-		UILabel cur = textT.gameObject.GetComponent<UILabel>();
+		UILabel textLabel = textT.gameObject.GetComponent<UILabel>();
 		
 		string s = netError.ToString();
 		
@@ -105,7 +105,7 @@ public sealed class scriptServerScreenLookForAGameManager : MonoBehaviour
 		else if( netError == NetworkConnectionError.TooManyConnectedPlayers ) { s = "Too many connected players"; }
 
 		s = header + ": \"" + s + "\"";
-		cur.text = s;
+		textLabel.text = s;
 		
 		float errorBoxTimerS = 5;
 		return errorBoxTimerS;
