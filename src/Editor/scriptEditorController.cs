@@ -217,8 +217,8 @@ public sealed class scriptEditorController : MonoBehaviour
 	[Obfuscar.ObfuscateAttribute]
 	public void ClearLevel(bool deselect)
 	{
-		GameObject[] go = GameObject.FindObjectsOfType( typeof(GameObject) ) as GameObject[];
-		foreach (GameObject obj in go)
+		GameObject[] allObjects = GameObject.FindObjectsOfType( typeof(GameObject) ) as GameObject[];
+		foreach (GameObject obj in allObjects)
 		{
 			string t = obj.tag;			
 			if (t == "Polygon" || t == "PolygonVertex" || t == "SpawnPoint" || t == "Base" || t == "BaseBuilding" || t == "Land" || t == "PhysicsObject" || t == "Effect" || t == "Decoration")
@@ -1101,8 +1101,8 @@ public sealed class scriptEditorController : MonoBehaviour
 		allData += "bim" + sep + sm_backgroundID + sep;
 		allData += "bgm" + sep + sm_bgmID + sep; 
 
-		GameObject[] go = GameObject.FindObjectsOfType(typeof(GameObject)) as GameObject[];
-		foreach (GameObject obj in go)
+		GameObject[] allObjects = GameObject.FindObjectsOfType(typeof(GameObject)) as GameObject[];
+		foreach (GameObject obj in allObjects)
 		{
 			if (obj.tag == "SpawnPoint" || obj.tag == "Base" || obj.tag == "PhysicsObject" || obj.tag == "Polygon" || obj.tag == "Decoration")
 			{
@@ -1231,12 +1231,12 @@ public sealed class scriptEditorController : MonoBehaviour
 			case "a1+":
 				// spawn point
 				x = float.Parse(words[i++]) * mulObj; y = float.Parse(words[i++]) * mulObj;
-				int ttt = 0;
+				int spawnPointType = 0;
 				if (words[start] == "a1+")
 				{
-					ttt = int.Parse(words[i++]);
+					spawnPointType = int.Parse(words[i++]);
 				}
-				newT = AddNewObject(ADD_SPAWN_POINT, new Vector3(x, y, 0.0f), prefabsT, ttt);
+				newT = AddNewObject(ADD_SPAWN_POINT, new Vector3(x, y, 0.0f), prefabsT, spawnPointType);
 				break;
 			case "a2":
 				// base
@@ -1531,8 +1531,8 @@ public sealed class scriptEditorController : MonoBehaviour
 			{
 				if (processLands)
 				{
-					GameObject[] go = GameObject.FindObjectsOfType( typeof(GameObject) ) as GameObject[];
-					foreach (GameObject obj in go)
+					GameObject[] allObjects = GameObject.FindObjectsOfType( typeof(GameObject) ) as GameObject[];
+					foreach (GameObject obj in allObjects)
 					{
 						if (obj.tag == "Polygon")
 						{
