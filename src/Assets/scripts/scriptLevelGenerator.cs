@@ -369,7 +369,7 @@ public class scriptLevelGenerator
 		}
 
 		// theme-dependent
-		if (theme == 2) // volcano surface
+		if (theme == scriptGeneratorSettings.THEME_DARK_CAVE) // volcano surface
 		{
 			brickTypeSurface = 9;
 			for(int y = dY - 1; y > (dY - 5); y--)
@@ -409,16 +409,16 @@ public class scriptLevelGenerator
 		int backgroundType = 0;
 		int backgroundModifier = 0;
 		int gravity = 0;
-		if (m_theme == 0)
+		if (m_theme == scriptGeneratorSettings.THEME_ALIEN_WORLD)
 		{backgroundType = 0; backgroundModifier = 3; gravity = 40;}
 		
-		else if (m_theme == 2)
+		else if (m_theme == scriptGeneratorSettings.THEME_DARK_CAVE)
 		{backgroundType = 1; backgroundModifier = 2; gravity = 60;}
 		
-		else if (m_theme == 1)
+		else if (m_theme == scriptGeneratorSettings.THEME_DEEP_SPACE)
 		{backgroundType = 2; backgroundModifier = 0; gravity = 15;}
 		
-		else if (m_theme == 3)
+		else if (m_theme == scriptGeneratorSettings.THEME_TOY_LAND)
 		{backgroundType = 3; backgroundModifier = 1; gravity = 40;}
 		
 		string output = "cam;0.000;0.000;1600.000;scr;1;1;gra;" + gravity + ";bim;" + backgroundType + ";bgm; " + backgroundModifier + ";";
@@ -440,7 +440,7 @@ public class scriptLevelGenerator
 		int halfY = dY >> 1;
 		int liquid = 2;
 		
-		if (m_theme == 3)
+		if (m_theme == scriptGeneratorSettings.THEME_TOY_LAND)
 		{
 			int dXY = dX * dY;
 			int brickTypeTunnels = 7;
@@ -577,13 +577,13 @@ public class scriptLevelGenerator
 
 		// game items		
 		if (m_gunTurrets > 0)
-		{output += AddPhysicsObjects(m_gunTurrets, 13, freeTopX, freeTopY, freeTop);}
+		{output += AddPhysicsObjects(m_gunTurrets, scriptEditorPhysicsObject.TYPE_TURRET_GUN, freeTopX, freeTopY, freeTop);}
 
 		if (m_rocketTurrets > 0)
-		{output += AddPhysicsObjects(m_rocketTurrets, 14, freeTopX, freeTopY, freeTop);}
+		{output += AddPhysicsObjects(m_rocketTurrets, scriptEditorPhysicsObject.TYPE_TURRET_ROCKET, freeTopX, freeTopY, freeTop);}
 
 		if (m_ufos > 0)
-		{output += AddPhysicsObjects(m_ufos, 15, eraseFromCandidatesX, eraseFromCandidatesY, eraseFromCandidatesN, 2);}
+		{output += AddPhysicsObjects(m_ufos, scriptEditorPhysicsObject.TYPE_UFO, eraseFromCandidatesX, eraseFromCandidatesY, eraseFromCandidatesN, 2);}
 			
 		// return
 		return output;
@@ -614,7 +614,7 @@ public class scriptLevelGenerator
 				{
 					float x = (placesX[where] - halfX) * step;
 					float y = -(placesY[where] - halfY) * step;
-					if (type == 13 || type == 14)
+					if (type == scriptEditorPhysicsObject.TYPE_TURRET_GUN || type == scriptEditorPhysicsObject.TYPE_TURRET_ROCKET)
 					{y -= offset;}
 					
 					// point remove from list
