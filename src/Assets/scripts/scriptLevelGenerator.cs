@@ -30,8 +30,8 @@ public class scriptLevelGenerator
 	public bool m_bad;
 	private Miner[] m_miners;
 	private int m_minersN;
-	private float m_dXY;
-	private float m_mXY;
+	private float m_step;
+	private float m_offset;
 	
 	private struct Miner
 	{
@@ -111,7 +111,7 @@ public class scriptLevelGenerator
 		m_rocketTurrets = rocketTurrets;
 		m_ufos = ufos;
 		m_caveSizePct = caveSizePct;
-		int minXFreePercentage = (int)(((float)dX * dY) * caveSizePct);
+		int minFreeCells = (int)(((float)dX * dY) * caveSizePct);
 			
 		// miner
 		m_random = new System.Random();
@@ -152,13 +152,13 @@ public class scriptLevelGenerator
 					}
 				}
 				if (m_miners[i].m_active == true) {activeMiners++;}
-				if (m_mined > minXFreePercentage) {running = false; break;}
+				if (m_mined > minFreeCells) {running = false; break;}
 			}					
 			if (m_minersN >= maxMiners) break;
 			if (activeMiners <= 0) // inactive
 			{
-				int point = m_random.Next(0, m_minersN);
-				m_miners[point].Reactivate();
+				int minerIndex = m_random.Next(0, m_minersN);
+				m_miners[minerIndex].Reactivate();
 				reactivationN++;
 			}			
 		}
@@ -171,7 +171,7 @@ public class scriptLevelGenerator
 		
 		for(int j = 2; j < dY - 2; j++)
 		{
-			float m7th = 1.0f / 8.0f;
+			float oneEighth = 1.0f / 8.0f;
 			for(int i = 2; i < dX - 2; i++)
 			{
 				int pos = j * m_dX + i;
@@ -181,7 +181,7 @@ public class scriptLevelGenerator
 					data[pos - 1 - dX] + data[pos - 1 + dX] + 
 					data[pos + 1 - dX] + data[pos + 1 + dX];
 				
-				floatData[pos] = neighbours * m7th;
+				floatData[pos] = neighbours * oneEighth;
 			}
 		}
 		
@@ -225,25 +225,25 @@ public class scriptLevelGenerator
 		}
 		
 		// 3 lines or more clear -> 1 line
-		int[] horLinesSignal = new int[dY];
+		int[] solidLines = new int[dY];
 		for(int j = 0; j < dY; j++)
 		{
-			horLinesSignal[j] = 1;
+			solidLines[j] = 1;
 			int pos = j * m_dX;
 			for(int i = 0; i < dX; i++)
 			{
 				if (data[pos++] == 0)
 				{
-					horLinesSignal[j] = 0;
+					solidLines[j] = 0;
 					break;
 				}
 			}
 		}
 		for(int j = 0; j < dY / 2; j++)
 		{
-			if	(	horLinesSignal[j + 0] == 1 &&
-					horLinesSignal[j + 1] == 1 &&
-					horLinesSignal[j + 2] == 1)
+			if	(	solidLines[j + 0] == 1 &&
+					solidLines[j + 1] == 1 &&
+					solidLines[j + 2] == 1)
 			{
 				int pos = j * dX;
 				for(int i = 0; i < dX; i++)
@@ -254,9 +254,9 @@ public class scriptLevelGenerator
 		}
 		for(int j = dY - 1; j > dY / 2; j--)
 		{
-			if	(	horLinesSignal[j - 0] == 1 &&
-					horLinesSignal[j - 1] == 1 &&
-					horLinesSignal[j - 2] == 1)
+			if	(	solidLines[j - 0] == 1 &&
+					solidLines[j - 1] == 1 &&
+					solidLines[j - 2] == 1)
 			{
 				int pos = j * dX;
 				for(int i = 0; i < dX; i++)
@@ -267,16 +267,16 @@ public class scriptLevelGenerator
 		}
 		
 		// vertical lines
-		horLinesSignal = new int[dX];
+		solidLines = new int[dX];
 		for(int i = 0; i < dX; i++)
 		{
-			horLinesSignal[i] = 1;
+			solidLines[i] = 1;
 			int pos = i;
 			for(int j = 0; j < dY; j++)
 			{
 				if (data[pos] == 0)
 				{
-					horLinesSignal[i] = 0;
+					solidLines[i] = 0;
 					break;
 				}
 				pos += dX;
@@ -284,9 +284,9 @@ public class scriptLevelGenerator
 		}
 		for(int j = 0; j < dX / 2; j++)
 		{
-			if	(	horLinesSignal[j + 0] == 1 &&
-					horLinesSignal[j + 1] == 1 &&
-					horLinesSignal[j + 2] == 1)
+			if	(	solidLines[j + 0] == 1 &&
+					solidLines[j + 1] == 1 &&
+					solidLines[j + 2] == 1)
 			{
 				int pos = j;
 				for(int i = 0; i < dY; i++)
@@ -297,9 +297,9 @@ public class scriptLevelGenerator
 		}
 		for(int j = dX - 1; j > dX / 2; j--)
 		{
-			if	(	horLinesSignal[j - 0] == 1 &&
-					horLinesSignal[j - 1] == 1 &&
-					horLinesSignal[j - 2] == 1)
+			if	(	solidLines[j - 0] == 1 &&
+					solidLines[j - 1] == 1 &&
+					solidLines[j - 2] == 1)
 			{
 				int pos = j;
 				for(int i = 0; i < dY; i++)
@@ -424,8 +424,8 @@ public class scriptLevelGenerator
 		string output = "cam;0.000;0.000;1600.000;scr;1;1;gra;" + gravity + ";bim;" + backgroundType + ";bgm; " + backgroundModifier + ";";
 		float step = 350.0f;
 		float offset = step * 0.5f + 1.0f;
-		this.m_dXY = step;
-		this.m_mXY = offset;
+		this.m_step = step;
+		this.m_offset = offset;
 		string offsetLow = f2S(-offset);
 		string offsetHigh = f2S(offset);
 		
@@ -438,7 +438,7 @@ public class scriptLevelGenerator
 		int dY = m_dY;
 		int halfX = dX >> 1;
 		int halfY = dY >> 1;
-		int liquid = 2;
+		int wallType = 2;
 		
 		if (m_theme == scriptGeneratorSettings.THEME_TOY_LAND)
 		{
@@ -446,10 +446,10 @@ public class scriptLevelGenerator
 			int brickTypeTunnels = 7;
 			for(int i = 0; i < dXY; i++)
 			{
-				if (dataType[i] == liquid)	
+				if (dataType[i] == wallType)	
 				{dataType[i] = brickTypeTunnels;}
 			}
-			liquid = brickTypeTunnels;
+			wallType = brickTypeTunnels;
 		}
 		
 		int ptr = 0;
@@ -486,13 +486,13 @@ public class scriptLevelGenerator
 
 						// top
 						float verticalOffset = offset;
-						for(int offsetorPtr = 0; offsetorPtr < range; offsetorPtr ++)
+						for(int cell = 0; cell < range; cell ++)
 						{
 							output += f2S(verticalOffset) + ";" + offsetLow + ";";
 							verticalOffset += step;
 						}
 						// bottom
-						for(int offsetorPtr = 0; offsetorPtr < range; offsetorPtr ++)
+						for(int cell = 0; cell < range; cell ++)
 						{
 							verticalOffset -= step;
 							output += f2S(verticalOffset) + ";" + offsetHigh + ";";
@@ -532,7 +532,7 @@ public class scriptLevelGenerator
 				int posBelow = pos + dX;
 				if (// player free top
 					(data[pos] == 0) && 
-					(data[posBelow] == 1 && dataType[posBelow] == liquid && dataForm[posBelow] == FORM_BLOCK))
+					(data[posBelow] == 1 && dataType[posBelow] == wallType && dataForm[posBelow] == FORM_BLOCK))
 				{
 					// reserve as used
 					data[pos] = -1;
@@ -597,8 +597,8 @@ public class scriptLevelGenerator
 		
 		int halfX = m_dX >> 1;
 		int halfY = m_dY >> 1;
-		float step = m_dXY;
-		float offset = m_mXY;
+		float step = m_step;
+		float offset = m_offset;
 		
 		if (count > placesN)
 		{m_bad = true; return output;}
