@@ -44,11 +44,11 @@ public class scriptLevelGenerator
 		[Obfuscate]		
 		public void SetMiner(int pX, int pY, bool active, int dX, int dY)
 		{
-			this.m_pX = pX;
-			this.m_pY = pY;
-			this.m_dX = dX;
-			this.m_dY = dY;
-			this.m_active = active;
+			m_pX = pX;
+			m_pY = pY;
+			m_dX = dX;
+			m_dY = dY;
+			m_active = active;
 		}
 		
 		[Obfuscate]
@@ -86,13 +86,13 @@ public class scriptLevelGenerator
 			}
 			
 			// give up		
-			this.m_active = false;
+			m_active = false;
 			return false;
 		}
 		
 		[Obfuscate]
 		public void Reactivate()
-		{ this.m_active = true; }
+		{ m_active = true; }
 	}
 	
 	////////////////////////////////////////////
@@ -382,7 +382,7 @@ public class scriptLevelGenerator
 					dataType[pos] = brickTypeSurface;
 					mask[pos] = 0;
 				}
-				dataForm[pos] = scriptLevelGenerator.FORM_BLOCK;
+				dataForm[pos] = FORM_BLOCK;
 			}
 		}
 	}
@@ -424,8 +424,8 @@ public class scriptLevelGenerator
 		string output = "cam;0.000;0.000;1600.000;scr;1;1;gra;" + gravity + ";bim;" + backgroundType + ";bgm; " + backgroundModifier + ";";
 		float step = 350.0f;
 		float offset = step * 0.5f + 1.0f;
-		this.m_step = step;
-		this.m_offset = offset;
+		m_step = step;
+		m_offset = offset;
 		string offsetLow = f2S(-offset);
 		string offsetHigh = f2S(offset);
 		
@@ -463,8 +463,8 @@ public class scriptLevelGenerator
 				if (value == 1)
 				{
 					int type = dataType[ptr];
-					float x = (float)((i - halfX) * step);
-					float y = (float)(-(j - halfY) * step);					
+					float x = (i - halfX) * step;
+					float y = -(j - halfY) * step;					
 					output += "aA;" + f2S(x) + ";" + f2S(y) + ";" + type + ";" + scriptMisc.FloatToString(color, 3) + ";";
 					int form = dataForm[ptr];
 					if (form == FORM_BLOCK)
