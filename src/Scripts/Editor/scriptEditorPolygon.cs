@@ -243,7 +243,7 @@ public sealed class scriptEditorPolygon : MonoBehaviour
 
 	#endregion
 
-	#region Func 1
+	#region Land Functions
 
 	[Obfuscar.Obfuscate]
 	public void RecreateMesh()
@@ -266,10 +266,10 @@ public sealed class scriptEditorPolygon : MonoBehaviour
 		{
 			m_polygonManager = GameObject.Find("Polygon Manager").transform;
 		}
-		var script = m_polygonManager.GetComponent<scriptPolygonManager>();
+		var polygonManagerS = m_polygonManager.GetComponent<scriptPolygonManager>();
 
 		// Create new land from landWall
-		m_land = script.NNUKE_CreateLandGameObject(gameObject.transform);
+		m_land = polygonManagerS.NNUKE_CreateLandGameObject(gameObject.transform);
 
 		// Set pivot to center of polygon
 		RepositionPivot();
@@ -286,9 +286,9 @@ public sealed class scriptEditorPolygon : MonoBehaviour
 			return;
 		}
 
-		var script = landT.GetComponent<scriptLand>();
-		script.m_depth = m_depth;
-		script.UpdateDepth();
+		var landS = landT.GetComponent<scriptLand>();
+		landS.m_depth = m_depth;
+		landS.UpdateDepth();
 	}
 
 	[Obfuscar.Obfuscate]
@@ -311,7 +311,7 @@ public sealed class scriptEditorPolygon : MonoBehaviour
 
 	#endregion
 
-	#region Func 2
+	#region Transform Functions
 
 	[Obfuscar.Obfuscate]
 	public void Scale(float scale)
@@ -334,7 +334,7 @@ public sealed class scriptEditorPolygon : MonoBehaviour
 			Transform vertexT = m_vertices[i];
 			var vertexS = vertexT.GetComponent<scriptEditorPolygonVertex>();
 			vertexS.m_offset = Quaternion.Euler(0.0f, 0.0f, rotation) * vertexS.m_offset;
-			vertexS.transform.position = this.transform.position + vertexS.m_offset;
+			vertexS.transform.position = transform.position + vertexS.m_offset;
 		}
 
 		RecreateMesh();
@@ -349,7 +349,7 @@ public sealed class scriptEditorPolygon : MonoBehaviour
 			Transform vertexT = m_vertices[i];
 			var vertexS = vertexT.GetComponent<scriptEditorPolygonVertex>();
 			vertexS.m_offset = new Vector3(vertexS.m_offset.x * xMul, vertexS.m_offset.y * yMul, vertexS.m_offset.z);
-			vertexS.transform.position = this.transform.position + vertexS.m_offset;
+			vertexS.transform.position = transform.position + vertexS.m_offset;
 		}
 
 		RecreateMesh();
