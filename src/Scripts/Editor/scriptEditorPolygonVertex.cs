@@ -20,9 +20,9 @@ public sealed class scriptEditorPolygonVertex : MonoBehaviour
 	[Obfuscar.Obfuscate]
 	public void RecalculateOffset(bool refreshPolygon = true)
 	{
-		Vector3 position1 = transform.position;
-		Vector3 position2 = m_polygon.position;
-		m_offset = position1 - position2;
+		Vector3 vertexPos = transform.position;
+		Vector3 polygonPos = m_polygon.position;
+		m_offset = vertexPos - polygonPos;
 
 		if (refreshPolygon)
 		{
@@ -48,17 +48,17 @@ public sealed class scriptEditorPolygonVertex : MonoBehaviour
 	[Obfuscar.Obfuscate]
 	public Transform CreateVertexBetween(Transform v2, Transform prefabsT)
 	{
-		var script = prefabsT.GetComponent<scriptLevelItemPrefabs>();
+		var prefabsS = prefabsT.GetComponent<scriptLevelItemPrefabs>();
 
 		// Calculate the position
-		Vector3 v1V1 = this.transform.position;
-		Vector3 v2V1 = v2.position;
-		Vector3 newV1 = (v1V1 + v2V1) * 0.5f;
+		Vector3 v1Pos = transform.position;
+		Vector3 v2Pos = v2.position;
+		Vector3 newPos = (v1Pos + v2Pos) * 0.5f;
 
 		// Create new vertex
-		Transform newVertexT = (Transform)Object.Instantiate(script.m_polygonVertexPrefab, newV1, Quaternion.identity);
-		var newScriptS = newVertexT.GetComponent<scriptEditorPolygonVertex>();
-		newScriptS.SetPolygon(m_polygon, false);
+		Transform newVertexT = (Transform)Object.Instantiate(prefabsS.m_polygonVertexPrefab, newPos, Quaternion.identity);
+		var newVertexS = newVertexT.GetComponent<scriptEditorPolygonVertex>();
+		newVertexS.SetPolygon(m_polygon, false);
 
 		return newVertexT;
 	}
