@@ -169,11 +169,11 @@ public sealed class scriptPolygonManager : MonoBehaviour
 
 		NNUKE_calculateMeshTangents(mesh);
 
-		scriptLand scriptLand = gO.GetComponent<scriptLand>();
-		scriptLand.m_type = type;
-		scriptLand.m_polygons.Clear();
-		scriptLand.m_polygons.Add(polygon);
-		scriptLand.RecalculateAABB();
+		scriptLand land = gO.GetComponent<scriptLand>();
+		land.m_type = type;
+		land.m_polygons.Clear();
+		land.m_polygons.Add(polygon);
+		land.RecalculateAABB();
 		
 		// Needed for script editor 2D/3D camera switch
 		if(type == 2)
