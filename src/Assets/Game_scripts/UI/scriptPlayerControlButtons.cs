@@ -128,15 +128,15 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 
 	private List<GameObject> m_shipLabels = new List<GameObject>();
 
-	private string[] m_gunIconMappings = new string[14];
+	private string[] m_gunIconMappings = new string[scriptGameController.GUNS_MAX];
 
 	private List<GameObject> m_ouyaButtonImages = new List<GameObject>();
 
 	private static Vector3 sm_shipButtonOffset;
 
-	private Color sm_gunOverheatColor0 = new Color(1f, 1f, 0f);
+	private Color m_gunOverheatColor0 = new Color(1f, 1f, 0f);
 
-	private Color sm_gunOverheatColor1 = new Color(1f, 0f, 0f);
+	private Color m_gunOverheatColor1 = new Color(1f, 0f, 0f);
 
 	private Dictionary<scriptRemotePlayer, GameObject> m_distanceLabels = new Dictionary<scriptRemotePlayer, GameObject>();
 
@@ -146,37 +146,37 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 
 	private void Awake()
 	{
-		GameObject gameObject = base.gameObject.transform.parent.gameObject;
+		GameObject uiRoot = base.gameObject.transform.parent.gameObject;
 		m_player.m_playerButtons = this;
-		m_player.m_uiRoot = gameObject.transform;
+		m_player.m_uiRoot = uiRoot.transform;
 		m_playerInput = m_player.GetComponent<scriptPlayerInput>();
 		if (m_player.m_usedPlayerProfileID >= 10 || m_player.m_usedPlayerProfileID < 0)
 		{
 			return;
 		}
-		GameObject turningRight = scriptMisc.FindChildRecursive(gameObject, "Panel, Turning - Right", true);
-		GameObject turningLeft = scriptMisc.FindChildRecursive(gameObject, "Panel, Turning - Left", true);
-		GameObject objLeft = scriptMisc.FindChildRecursive(gameObject, "Panel, Weapons - Left", true);
-		GameObject objRight = scriptMisc.FindChildRecursive(gameObject, "Panel, Weapons - Right", true);
+		GameObject turningRight = scriptMisc.FindChildRecursive(uiRoot, "Panel, Turning - Right", true);
+		GameObject turningLeft = scriptMisc.FindChildRecursive(uiRoot, "Panel, Turning - Left", true);
+		GameObject weaponsLeft = scriptMisc.FindChildRecursive(uiRoot, "Panel, Weapons - Left", true);
+		GameObject weaponsRight = scriptMisc.FindChildRecursive(uiRoot, "Panel, Weapons - Right", true);
 		GameObject activePanel = null;
 		GameObject inactivePanel = null;
 		Debug.Log("m_player.m_usedPlayerProfileID = " + m_player.m_usedPlayerProfileID);
 		if (scriptPlayerProfiles.sm_handedness[m_player.m_usedPlayerProfileID] == scriptPlayerProfiles.Handedness.Left)
 		{
-			activePanel = objLeft;
+			activePanel = weaponsLeft;
 			inactivePanel = turningRight;
-			NGUITools.SetActiveChildren(objRight, false);
+			NGUITools.SetActiveChildren(weaponsRight, false);
 			NGUITools.SetActiveChildren(turningLeft, false);
-			NGUITools.SetActive(objRight, false);
+			NGUITools.SetActive(weaponsRight, false);
 			NGUITools.SetActive(turningLeft, false);
 		}
 		else
 		{
-			activePanel = objRight;
+			activePanel = weaponsRight;
 			inactivePanel = turningLeft;
-			NGUITools.SetActiveChildren(objLeft, false);
+			NGUITools.SetActiveChildren(weaponsLeft, false);
 			NGUITools.SetActiveChildren(turningRight, false);
-			NGUITools.SetActive(objLeft, false);
+			NGUITools.SetActive(weaponsLeft, false);
 			NGUITools.SetActive(turningRight, false);
 		}
 		m_gunIconMappings[0] = "NetThrust-WeaponIcons-07-02";
@@ -193,10 +193,10 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		m_gunIconMappings[11] = "NetThrust-WeaponIcons-04-06";
 		m_gunIconMappings[12] = "NetThrust-WeaponIcons-04-05";
 		m_gunIconMappings[13] = "NetThrust-WeaponIcons-07-04";
-		m_shipLeftButton = scriptMisc.FindChildRecursive(gameObject, "buttonShip_down", false);
-		m_shipRightButton = scriptMisc.FindChildRecursive(gameObject, "buttonShip_up", false);
+		m_shipLeftButton = scriptMisc.FindChildRecursive(uiRoot, "buttonShip_down", false);
+		m_shipRightButton = scriptMisc.FindChildRecursive(uiRoot, "buttonShip_up", false);
 		m_wantedInFlightGUIVisiblity = scriptPlayerProfiles.sm_showInFlightHUD[m_player.m_localPlayerIndex];
-		m_checkBoxInFlightGUI = scriptMisc.FindChildRecursive(gameObject, "CheckBoxInFlightGUI", true).GetComponent<UICheckbox>();
+		m_checkBoxInFlightGUI = scriptMisc.FindChildRecursive(uiRoot, "CheckBoxInFlightGUI", true).GetComponent<UICheckbox>();
 		m_checkBoxInFlightGUI.isChecked = m_wantedInFlightGUIVisiblity;
 		m_landingSwitchControls.Add(m_shipLeftButton);
 		m_landingSwitchControls.Add(m_shipRightButton);
@@ -208,14 +208,14 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(m_checkBoxInFlightGUI.gameObject, "UISlicedSprite", false));
 		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(m_checkBoxInFlightGUI.gameObject, "UISprite", false));
 		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(m_checkBoxInFlightGUI.gameObject, "ouyaRoot", false));
-		GameObject gameObject2 = scriptMisc.FindChildRecursive(gameObject, "buttonZoomOut", true);
-		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(gameObject2, "Background", true));
-		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(gameObject2, "Image", true));
-		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(gameObject2, "ouyaRoot", true));
-		gameObject2 = scriptMisc.FindChildRecursive(gameObject, "buttonZoomIn", true);
-		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(gameObject2, "Background", true));
-		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(gameObject2, "Image", true));
-		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(gameObject2, "ouyaRoot", true));
+		GameObject zoomButton = scriptMisc.FindChildRecursive(uiRoot, "buttonZoomOut", true);
+		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(zoomButton, "Background", true));
+		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(zoomButton, "Image", true));
+		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(zoomButton, "ouyaRoot", true));
+		zoomButton = scriptMisc.FindChildRecursive(uiRoot, "buttonZoomIn", true);
+		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(zoomButton, "Background", true));
+		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(zoomButton, "Image", true));
+		m_landingSwitchControls.Add(scriptMisc.FindChildRecursive(zoomButton, "ouyaRoot", true));
 		m_inFlightGUIElements.Add(scriptMisc.FindChildRecursive(inactivePanel, "buttonSuicide", false));
 		m_inFlightGUIElements.Add(scriptMisc.FindChildRecursive(inactivePanel, "buttonTurnLeft", false));
 		m_inFlightGUIElements.Add(scriptMisc.FindChildRecursive(inactivePanel, "buttonTurnRight", false));
@@ -230,57 +230,57 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		m_inFlightVisibleWhenLanded.Add(scriptMisc.FindChildRecursive(inactivePanel, "buttonTurnRight", false));
 		m_inFlightVisibleWhenLanded.Add(scriptMisc.FindChildRecursive(activePanel, "buttonThrust", false));
 		m_inFlightVisibleWhenLanded.Add(scriptMisc.FindChildRecursive(inactivePanel, "buttonSuicide", false));
-		m_fuelBox = scriptMisc.FindChildRecursive(gameObject, "fuelBox", true);
-		m_healthBox = scriptMisc.FindChildRecursive(gameObject, "healthBox", true);
+		m_fuelBox = scriptMisc.FindChildRecursive(uiRoot, "fuelBox", true);
+		m_healthBox = scriptMisc.FindChildRecursive(uiRoot, "healthBox", true);
 		m_gunOverheatBox1 = scriptMisc.FindChildRecursive(activePanel, "gunOverheatBox1", false);
 		m_gunOverheatBox2 = scriptMisc.FindChildRecursive(activePanel, "gunOverheatBox2", false);
 		m_originalScale = m_fuelBox.transform.localScale.x;
 		m_originalScaleGunOverheat1 = m_gunOverheatBox1.transform.localScale.y;
 		m_originalScaleGunOverheat2 = m_gunOverheatBox2.transform.localScale.x;
-		m_spriteWarningFuelLow = scriptMisc.FindChildRecursive(gameObject, "SpriteWarningFuelLow", true);
-		m_spriteWarningHealthLow = scriptMisc.FindChildRecursive(gameObject, "SpriteWarningHealthLow", true);
-		m_scoreBoxPanel = scriptMisc.FindChildRecursive(gameObject, "scoreBoxPanel", true);
-		m_scoreBoxBox = scriptMisc.FindChildRecursive(gameObject, "scoreBoxBox", true);
-		m_infoBoxPanel = scriptMisc.FindChildRecursive(gameObject, "infoBoxPanel", true);
-		m_scoreBoxPlayers = scriptMisc.FindChildRecursive(gameObject, "scoreBoxPlayers", true).GetComponent<UILabel>();
-		m_scoreBoxScores = scriptMisc.FindChildRecursive(gameObject, "scoreBoxScores", true).GetComponent<UILabel>();
-		m_infoBoxText = scriptMisc.FindChildRecursive(gameObject, "infoBoxText", true).GetComponent<UILabel>();
-		m_infoBoxTitle = scriptMisc.FindChildRecursive(gameObject, "infoBoxTitle", true).GetComponent<UILabel>();
+		m_spriteWarningFuelLow = scriptMisc.FindChildRecursive(uiRoot, "SpriteWarningFuelLow", true);
+		m_spriteWarningHealthLow = scriptMisc.FindChildRecursive(uiRoot, "SpriteWarningHealthLow", true);
+		m_scoreBoxPanel = scriptMisc.FindChildRecursive(uiRoot, "scoreBoxPanel", true);
+		m_scoreBoxBox = scriptMisc.FindChildRecursive(uiRoot, "scoreBoxBox", true);
+		m_infoBoxPanel = scriptMisc.FindChildRecursive(uiRoot, "infoBoxPanel", true);
+		m_scoreBoxPlayers = scriptMisc.FindChildRecursive(uiRoot, "scoreBoxPlayers", true).GetComponent<UILabel>();
+		m_scoreBoxScores = scriptMisc.FindChildRecursive(uiRoot, "scoreBoxScores", true).GetComponent<UILabel>();
+		m_infoBoxText = scriptMisc.FindChildRecursive(uiRoot, "infoBoxText", true).GetComponent<UILabel>();
+		m_infoBoxTitle = scriptMisc.FindChildRecursive(uiRoot, "infoBoxTitle", true).GetComponent<UILabel>();
 		m_weapon1 = scriptMisc.FindChildRecursive(activePanel, "iconWeapon1", false);
 		m_weapon2 = scriptMisc.FindChildRecursive(activePanel, "iconWeapon2", false);
 		m_weaponIcon1 = m_weapon1.GetComponent<UISprite>();
 		m_weaponIcon2 = m_weapon2.GetComponent<UISprite>();
-		m_cameraObject = scriptMisc.FindChildRecursive(gameObject, "Camera", true);
+		m_cameraObject = scriptMisc.FindChildRecursive(uiRoot, "Camera", true);
 		m_camera = m_cameraObject.GetComponent<Camera>();
-		UICamera component = m_cameraObject.GetComponent<UICamera>();
-		component.submitKey0 = m_playerInput.NGUISubmitKey0;
-		component.submitKey1 = m_playerInput.NGUISubmitKey1;
-		component.cancelKey0 = m_playerInput.NGUICancelKey0;
-		component.cancelKey1 = m_playerInput.NGUICancelKey1;
-		component.horizontalAxisName = m_playerInput.NGUIAxisNameHorizontal;
-		component.verticalAxisName = m_playerInput.NGUIAxisNameVertical;
-		GameObject[] array = GameObject.FindGameObjectsWithTag("OuyaButton");
-		foreach (GameObject item in array)
+		UICamera uiCamera = m_cameraObject.GetComponent<UICamera>();
+		uiCamera.submitKey0 = m_playerInput.NGUISubmitKey0;
+		uiCamera.submitKey1 = m_playerInput.NGUISubmitKey1;
+		uiCamera.cancelKey0 = m_playerInput.NGUICancelKey0;
+		uiCamera.cancelKey1 = m_playerInput.NGUICancelKey1;
+		uiCamera.horizontalAxisName = m_playerInput.NGUIAxisNameHorizontal;
+		uiCamera.verticalAxisName = m_playerInput.NGUIAxisNameVertical;
+		GameObject[] ouyaButtons = GameObject.FindGameObjectsWithTag("OuyaButton");
+		foreach (GameObject ouyaButton in ouyaButtons)
 		{
-			m_ouyaButtonImages.Add(item);
+			m_ouyaButtonImages.Add(ouyaButton);
 		}
-		GameObject gameObject3 = scriptMisc.FindChildRecursive(PrefabShipLabel, "label", true);
-		if (gameObject3 != null)
+		GameObject shipLabelText = scriptMisc.FindChildRecursive(PrefabShipLabel, "label", true);
+		if (shipLabelText != null)
 		{
-			m_labelLocalOffsetY = gameObject3.transform.localPosition.y;
+			m_labelLocalOffsetY = shipLabelText.transform.localPosition.y;
 		}
 	}
 
 	public void RotateButtonsNinetyDegrees(bool clockWise)
 	{
-		float num = (clockWise ? (-Mathf.PI / 2f) : (Mathf.PI / 2f));
-		Dictionary<UIAnchor.Side, UIAnchor.Side> dictionary = ((!clockWise) ? sm_anchorMapCounterClockWise90 : sm_anchorMapClockWise90);
-		m_uiRotatedAngle = num;
-		UIAnchor[] componentsInChildren = base.gameObject.transform.parent.GetComponentsInChildren<UIAnchor>();
-		foreach (UIAnchor obj in componentsInChildren)
+		float angle = (clockWise ? (-Mathf.PI / 2f) : (Mathf.PI / 2f));
+		Dictionary<UIAnchor.Side, UIAnchor.Side> anchorMap = ((!clockWise) ? sm_anchorMapCounterClockWise90 : sm_anchorMapClockWise90);
+		m_uiRotatedAngle = angle;
+		UIAnchor[] anchors = base.gameObject.transform.parent.GetComponentsInChildren<UIAnchor>();
+		foreach (UIAnchor anchor in anchors)
 		{
-			obj.side = dictionary[obj.side];
-			obj.transform.RotateAround(Vector3.forward, num);
+			anchor.side = anchorMap[anchor.side];
+			anchor.transform.RotateAround(Vector3.forward, angle);
 		}
 	}
 
@@ -298,43 +298,43 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 			}
 			m_currentInFlightGUIVisiblity = wanted;
 		}
-		foreach (GameObject item in m_inFlightVisibleWhenLanded)
+		foreach (GameObject landedElement in m_inFlightVisibleWhenLanded)
 		{
-			NGUITools.SetActiveChildren(item, m_landedButtonsVisible || m_currentInFlightGUIVisiblity);
+			NGUITools.SetActiveChildren(landedElement, m_landedButtonsVisible || m_currentInFlightGUIVisiblity);
 		}
 	}
 
 	private void AssignGamepadMappingsToButtons()
 	{
-		GameObject gameObject = base.gameObject.transform.parent.gameObject;
-		foreach (KeyValuePair<string, KeyCode> item in m_playerInput.m_gamepadButtonMap)
+		GameObject uiRoot = base.gameObject.transform.parent.gameObject;
+		foreach (KeyValuePair<string, KeyCode> mapping in m_playerInput.m_gamepadButtonMap)
 		{
-			GameObject gameObject2 = scriptMisc.FindChildRecursive(gameObject, item.Key, false);
-			if (gameObject2 != null)
+			GameObject button = scriptMisc.FindChildRecursive(uiRoot, mapping.Key, false);
+			if (button != null)
 			{
-				UIButtonKeyBinding component = gameObject2.GetComponent<UIButtonKeyBinding>();
-				if (component != null)
+				UIButtonKeyBinding keyBinding = button.GetComponent<UIButtonKeyBinding>();
+				if (keyBinding != null)
 				{
-					component.keyCode = item.Value;
+					keyBinding.keyCode = mapping.Value;
 				}
 			}
 		}
 	}
 
-	private void SetOuyaButtonVisiblity(bool flag)
+	private void SetOuyaButtonVisiblity(bool visible)
 	{
 		foreach (GameObject ouyaButtonImage in m_ouyaButtonImages)
 		{
-			NGUITools.SetActiveChildren(ouyaButtonImage, flag);
-			NGUITools.SetActive(ouyaButtonImage, flag);
+			NGUITools.SetActiveChildren(ouyaButtonImage, visible);
+			NGUITools.SetActive(ouyaButtonImage, visible);
 		}
 	}
 
 	private void Start()
 	{
 		AssignGamepadMappingsToButtons();
-		UIRoot component = base.gameObject.transform.parent.GetComponent<UIRoot>();
-		m_screenHeight = component.manualHeight;
+		UIRoot uiRoot = base.gameObject.transform.parent.GetComponent<UIRoot>();
+		m_screenHeight = uiRoot.manualHeight;
 		m_screenWidth = m_screenHeight * m_camera.aspect;
 		m_halfScreenWidth = 0.5f * m_screenWidth;
 		m_halfScreenHeight = 0.5f * m_screenHeight;
@@ -416,14 +416,14 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 			{
 				return m_shipIndicators[index];
 			}
-			GameObject gameObject = Object.Instantiate(PrefabShipIndicator, Vector3.zero, Quaternion.identity);
-			gameObject.transform.parent = m_cameraObject.transform;
-			float num = Mathf.Min(m_camera.rect.height, m_camera.rect.width);
-			gameObject.transform.localScale = num * Vector3.one;
-			NGUITools.SetActiveChildren(gameObject, false);
-			NGUITools.SetActive(gameObject, false);
-			m_shipIndicators.Add(gameObject);
-			return gameObject;
+			GameObject indicator = Object.Instantiate(PrefabShipIndicator, Vector3.zero, Quaternion.identity);
+			indicator.transform.parent = m_cameraObject.transform;
+			float scale = Mathf.Min(m_camera.rect.height, m_camera.rect.width);
+			indicator.transform.localScale = scale * Vector3.one;
+			NGUITools.SetActiveChildren(indicator, false);
+			NGUITools.SetActive(indicator, false);
+			m_shipIndicators.Add(indicator);
+			return indicator;
 		}
 		return null;
 	}
@@ -431,7 +431,7 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 	[Obfuscate]
 	private void RunBoxMeter(GameObject meter, float pct, float originalScale, bool horizontal, Color c1, Color c2)
 	{
-		float num = 1f;
+		float alpha = 1f;
 		if (pct > 1f)
 		{
 			pct = 1f;
@@ -439,28 +439,28 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		if (pct <= 0f)
 		{
 			pct = 0.0001f;
-			num = 0f;
+			alpha = 0f;
 		}
 		Vector3 localScale = meter.transform.localScale;
-		Vector3 vector = new Vector3(localScale.x, localScale.y, localScale.z);
+		Vector3 newScale = new Vector3(localScale.x, localScale.y, localScale.z);
 		if (horizontal)
 		{
-			vector.x = originalScale * pct;
+			newScale.x = originalScale * pct;
 		}
 		else
 		{
-			vector.y = originalScale * pct;
+			newScale.y = originalScale * pct;
 		}
-		if (vector != localScale)
+		if (newScale != localScale)
 		{
-			meter.transform.localScale = vector;
+			meter.transform.localScale = newScale;
 		}
-		UISlicedSprite component = meter.GetComponent<UISlicedSprite>();
+		UISlicedSprite sprite = meter.GetComponent<UISlicedSprite>();
 		Color color = Color.Lerp(c1, c2, pct);
-		color.a = num;
-		if (component.color != color)
+		color.a = alpha;
+		if (sprite.color != color)
 		{
-			component.color = color;
+			sprite.color = color;
 		}
 	}
 
@@ -471,18 +471,18 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		{
 			return;
 		}
-		UISlicedSprite component = m_healthBox.GetComponent<UISlicedSprite>();
-		RunBoxMeter(m_healthBox, healthPct, m_originalScale, true, component.color, component.color);
-		component = m_fuelBox.GetComponent<UISlicedSprite>();
-		RunBoxMeter(m_fuelBox, fuelPct, m_originalScale, true, component.color, component.color);
+		UISlicedSprite sprite = m_healthBox.GetComponent<UISlicedSprite>();
+		RunBoxMeter(m_healthBox, healthPct, m_originalScale, true, sprite.color, sprite.color);
+		sprite = m_fuelBox.GetComponent<UISlicedSprite>();
+		RunBoxMeter(m_fuelBox, fuelPct, m_originalScale, true, sprite.color, sprite.color);
 		if (!m_currentInFlightGUIVisiblity)
 		{
 			gunOverheatPct1 = -0.1f;
 			gunOverheatPct2 = -0.1f;
 		}
-		RunBoxMeter(m_gunOverheatBox1, gunOverheatPct1, m_originalScaleGunOverheat1, false, sm_gunOverheatColor0, sm_gunOverheatColor1);
-		RunBoxMeter(m_gunOverheatBox2, gunOverheatPct2, m_originalScaleGunOverheat2, true, sm_gunOverheatColor0, sm_gunOverheatColor1);
-		if (healthPct < 0.2f && healthPct > 0f)
+		RunBoxMeter(m_gunOverheatBox1, gunOverheatPct1, m_originalScaleGunOverheat1, false, m_gunOverheatColor0, m_gunOverheatColor1);
+		RunBoxMeter(m_gunOverheatBox2, gunOverheatPct2, m_originalScaleGunOverheat2, true, m_gunOverheatColor0, m_gunOverheatColor1);
+		if (healthPct < scriptRocketShip.WARNING_PCT_HEALTH && healthPct > 0f)
 		{
 			m_warningTimerHealth += deltaTime;
 			if (m_warningTimerHealth < 1f)
@@ -508,7 +508,7 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		{
 			m_spriteWarningHealthLow.active = false;
 		}
-		if (fuelPct < 0.2f && healthPct > 0f)
+		if (fuelPct < scriptRocketShip.WARNING_PCT_FUEL && healthPct > 0f)
 		{
 			m_warningTimerFuel += deltaTime;
 			if (m_warningTimerFuel < 1f)
@@ -562,17 +562,17 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 	[Obfuscate]
 	private Vector3 GetWorldPointInGUI(Vector3 worldPos, Camera cam)
 	{
-		Vector3 vector = cam.WorldToScreenPoint(worldPos);
-		Vector3 vector2 = m_camera.ScreenToViewportPoint(vector);
-		return new Vector3(m_screenWidth * (vector2.x - 0.5f), m_screenHeight * (vector2.y - 0.5f), 0f);
+		Vector3 screenPoint = cam.WorldToScreenPoint(worldPos);
+		Vector3 viewportPoint = m_camera.ScreenToViewportPoint(screenPoint);
+		return new Vector3(m_screenWidth * (viewportPoint.x - 0.5f), m_screenHeight * (viewportPoint.y - 0.5f), 0f);
 	}
 
 	[Obfuscate]
 	private Vector3 GetGUIPointinWorld(Vector3 guiPos, Camera cam)
 	{
-		Vector3 position = new Vector3(guiPos.x / m_screenWidth + 0.5f, guiPos.y / m_screenHeight + 0.5f, 0f);
-		Vector3 position2 = m_camera.ViewportToScreenPoint(position);
-		return cam.ScreenToWorldPoint(position2);
+		Vector3 viewportPoint = new Vector3(guiPos.x / m_screenWidth + 0.5f, guiPos.y / m_screenHeight + 0.5f, 0f);
+		Vector3 screenPoint = m_camera.ViewportToScreenPoint(viewportPoint);
+		return cam.ScreenToWorldPoint(screenPoint);
 	}
 
 	[Obfuscate]
@@ -591,20 +591,20 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		}
 		if (!m_distanceLabels.ContainsKey(remotePlayer))
 		{
-			Camera component = m_player.m_camera.gameObject.GetComponent<Camera>();
+			Camera camera = m_player.m_camera.gameObject.GetComponent<Camera>();
 			GameObject body = MakeLabel(m_cameraObject.transform, PrefabDistanceLabel, true);
-			UILabel componentInChildren = body.GetComponentInChildren<UILabel>();
-			componentInChildren.pivot = UIWidget.Pivot.Center;
+			UILabel newText = body.GetComponentInChildren<UILabel>();
+			newText.pivot = UIWidget.Pivot.Center;
 			m_distanceLabels.Add(remotePlayer, body);
 		}
-		GameObject gameObject = m_distanceLabels[remotePlayer];
-		NGUITools.SetActiveChildren(gameObject, visible);
-		NGUITools.SetActive(gameObject, visible);
+		GameObject distanceLabel = m_distanceLabels[remotePlayer];
+		NGUITools.SetActiveChildren(distanceLabel, visible);
+		NGUITools.SetActive(distanceLabel, visible);
 		if (!visible)
 		{
 			return;
 		}
-		UILabel componentInChildren2 = gameObject.GetComponentInChildren<UILabel>();
+		UILabel distanceText = distanceLabel.GetComponentInChildren<UILabel>();
 		Vector3 textOffset = Vector3.zero;
 		if (m_uiRotatedAngle > 0.1f)
 		{
@@ -660,12 +660,12 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 				break;
 			}
 		}
-		gameObject.transform.localPosition = indicatorLocalPosition;
-		componentInChildren2.transform.localPosition = textOffset;
+		distanceLabel.transform.localPosition = indicatorLocalPosition;
+		distanceText.transform.localPosition = textOffset;
 		Vector3 worldPoint = GetGUIPointinWorld(indicatorLocalPosition, m_player.m_camera.GetComponent<Camera>());
 		worldPoint.z = rs.transform.position.z;
-		float num = (rs.transform.position - worldPoint).magnitude * 0.05f;
-		componentInChildren2.text = scriptMisc.ColorCodeString(string.Format("{0:0} m", num), remotePlayer.m_color);
+		float distance = (rs.transform.position - worldPoint).magnitude * 0.05f;
+		distanceText.text = scriptMisc.ColorCodeString(string.Format("{0:0} m", distance), remotePlayer.m_color);
 	}
 
 	[Obfuscate]
@@ -677,47 +677,47 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		}
 		List<Transform> instances = scriptRocketShip.sm_instances;
 		Vector3 worldPointInGUI = GetWorldPointInGUI(me.position, worldCamera);
-		Vector2 vector = new Vector2(worldPointInGUI.x, worldPointInGUI.y);
-		int num = 0;
-		foreach (Transform item in instances)
+		Vector2 myPoint = new Vector2(worldPointInGUI.x, worldPointInGUI.y);
+		int indicatorCount = 0;
+		foreach (Transform ship in instances)
 		{
-			if (item == me)
+			if (ship == me)
 			{
 				continue;
 			}
-			GameObject indicator = GetIndicator(num);
+			GameObject indicator = GetIndicator(indicatorCount);
 			if (indicator == null)
 			{
 				break;
 			}
-			Vector3 worldPointInGUI2 = GetWorldPointInGUI(item.position, worldCamera);
-			bool flag = IsOutOfScreen(worldPointInGUI2);
-			scriptRocketShip component = item.GetComponent<scriptRocketShip>();
-			if (component.NNUKE_IsSpecialWeaponActivated(10) >= 0)
+			Vector3 shipPointInGUI = GetWorldPointInGUI(ship.position, worldCamera);
+			bool showIndicator = IsOutOfScreen(shipPointInGUI);
+			scriptRocketShip rocketShip = ship.GetComponent<scriptRocketShip>();
+			if (rocketShip.NNUKE_IsSpecialWeaponActivated(scriptGameController.GUN_WARP) >= 0)
 			{
-				flag = false;
+				showIndicator = false;
 			}
 			IntersectionSide side = IntersectionSide.None;
-			if (flag)
+			if (showIndicator)
 			{
-				Vector2 vector2 = new Vector2(worldPointInGUI2.x, worldPointInGUI2.y);
+				Vector2 shipPoint = new Vector2(shipPointInGUI.x, shipPointInGUI.y);
 				Vector2 intersection = Vector2.zero;
-				side = GetIntersectionToViewPort(vector, vector2, out intersection, m_screenTopLeft, m_screenTopRight, m_screenBottomLeft, m_screenBottomRight);
-				flag = side != IntersectionSide.None;
-				if (flag)
+				side = GetIntersectionToViewPort(myPoint, shipPoint, out intersection, m_screenTopLeft, m_screenTopRight, m_screenBottomLeft, m_screenBottomRight);
+				showIndicator = side != IntersectionSide.None;
+				if (showIndicator)
 				{
 					indicator.transform.localPosition = new Vector3(intersection.x, intersection.y, -8f);
 				}
-				Transform transform = indicator.transform.Find("Icon");
-				UISprite component2 = transform.GetComponent<UISprite>();
-				component2.color = scriptRocketShip.NNUKE_GetColorFromShip(component);
+				Transform icon = indicator.transform.Find("Icon");
+				UISprite iconSprite = icon.GetComponent<UISprite>();
+				iconSprite.color = scriptRocketShip.NNUKE_GetColorFromShip(rocketShip);
 			}
-			SetIndicatorLabel(component, flag, indicator.transform.localPosition, side);
-			NGUITools.SetActiveChildren(indicator, flag);
-			NGUITools.SetActive(indicator, flag);
-			num++;
+			SetIndicatorLabel(rocketShip, showIndicator, indicator.transform.localPosition, side);
+			NGUITools.SetActiveChildren(indicator, showIndicator);
+			NGUITools.SetActive(indicator, showIndicator);
+			indicatorCount++;
 		}
-		for (int i = num; i < m_shipIndicators.Count; i++)
+		for (int i = indicatorCount; i < m_shipIndicators.Count; i++)
 		{
 			NGUITools.SetActiveChildren(m_shipIndicators[i], false);
 			NGUITools.SetActive(m_shipIndicators[i], false);
@@ -738,47 +738,47 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 	[Obfuscate]
 	private GameObject MakeLabel(Transform parent, GameObject prefab, bool scaleDown = false)
 	{
-		GameObject gameObject = Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
-		Camera component = m_player.m_camera.gameObject.GetComponent<Camera>();
-		gameObject.transform.parent = parent;
-		if (component.rect.width > component.rect.height + 0.1f)
+		GameObject label = Object.Instantiate(prefab, Vector3.zero, Quaternion.identity);
+		Camera camera = m_player.m_camera.gameObject.GetComponent<Camera>();
+		label.transform.parent = parent;
+		if (camera.rect.width > camera.rect.height + 0.1f)
 		{
-			gameObject.transform.localScale *= component.rect.width / component.rect.height;
+			label.transform.localScale *= camera.rect.width / camera.rect.height;
 		}
 		if (scaleDown)
 		{
-			float num = Mathf.Min(m_camera.rect.width, m_camera.rect.height);
-			gameObject.transform.localScale *= num;
+			float scale = Mathf.Min(m_camera.rect.width, m_camera.rect.height);
+			label.transform.localScale *= scale;
 		}
-		gameObject.transform.RotateAround(Vector3.forward, m_uiRotatedAngle);
-		return gameObject;
+		label.transform.RotateAround(Vector3.forward, m_uiRotatedAngle);
+		return label;
 	}
 
 	[Obfuscate]
 	private void RemoveExpiredKillLabels()
 	{
-		List<scriptRemotePlayer> list = new List<scriptRemotePlayer>();
+		List<scriptRemotePlayer> expired = new List<scriptRemotePlayer>();
 		foreach (KeyValuePair<scriptRemotePlayer, KeyValuePair<float, GameObject>> killLabel in m_killLabels)
 		{
 			if (killLabel.Value.Key < Time.time)
 			{
-				list.Add(killLabel.Key);
+				expired.Add(killLabel.Key);
 			}
 		}
-		foreach (scriptRemotePlayer item in list)
+		foreach (scriptRemotePlayer remotePlayer in expired)
 		{
-			Object.DestroyObject(m_killLabels[item].Value);
-			m_killLabels.Remove(item);
+			Object.DestroyObject(m_killLabels[remotePlayer].Value);
+			m_killLabels.Remove(remotePlayer);
 		}
 	}
 
 	[Obfuscate]
 	private void UpdateKillLabelPositions()
 	{
-		Camera component = m_player.m_camera.gameObject.GetComponent<Camera>();
+		Camera camera = m_player.m_camera.gameObject.GetComponent<Camera>();
 		foreach (KeyValuePair<scriptRemotePlayer, KeyValuePair<float, GameObject>> killLabel in m_killLabels)
 		{
-			Vector3 worldPointInGUI = GetWorldPointInGUI(killLabel.Key.m_lastKilledPosition, component);
+			Vector3 worldPointInGUI = GetWorldPointInGUI(killLabel.Key.m_lastKilledPosition, camera);
 			killLabel.Value.Value.transform.localPosition = worldPointInGUI + m_labelOffset;
 		}
 	}
@@ -790,11 +790,11 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		{
 			if (!string.IsNullOrEmpty(remotePlayer.m_lastKilledByWithColor) && !m_killLabels.ContainsKey(remotePlayer))
 			{
-				Camera component = m_player.m_camera.gameObject.GetComponent<Camera>();
-				GameObject gameObject = MakeLabel(m_cameraObject.transform, PrefabShipLabel);
-				UILabel componentInChildren = gameObject.GetComponentInChildren<UILabel>();
-				componentInChildren.text = remotePlayer.m_lastKilledByWithColor;
-				m_killLabels.Add(remotePlayer, new KeyValuePair<float, GameObject>(Time.time + 1f, gameObject));
+				Camera camera = m_player.m_camera.gameObject.GetComponent<Camera>();
+				GameObject killLabel = MakeLabel(m_cameraObject.transform, PrefabShipLabel);
+				UILabel label = killLabel.GetComponentInChildren<UILabel>();
+				label.text = remotePlayer.m_lastKilledByWithColor;
+				m_killLabels.Add(remotePlayer, new KeyValuePair<float, GameObject>(Time.time + 1f, killLabel));
 			}
 		}
 	}
@@ -802,58 +802,58 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 	[Obfuscate]
 	private void UpdateLabelOffset()
 	{
-		Camera component = m_player.m_camera.gameObject.GetComponent<Camera>();
-		Quaternion quaternion = Quaternion.AngleAxis(57.29578f * m_uiRotatedAngle, Vector3.forward);
-		float num = m_labelLocalOffsetY * (500f / component.orthographicSize) * m_screenHeight;
-		m_labelOffset = quaternion * (num * Vector3.up);
+		Camera camera = m_player.m_camera.gameObject.GetComponent<Camera>();
+		Quaternion rotation = Quaternion.AngleAxis(57.29578f * m_uiRotatedAngle, Vector3.forward);
+		float offsetLength = m_labelLocalOffsetY * (500f / camera.orthographicSize) * m_screenHeight;
+		m_labelOffset = rotation * (offsetLength * Vector3.up);
 	}
 
 	[Obfuscate]
 	private void UpdateShipLabels()
 	{
-		Transform rocketShip = m_player.m_rocketShip;
-		int num = 0;
+		Transform myShip = m_player.m_rocketShip;
+		int labelCount = 0;
 		List<Transform> instances = scriptRocketShip.sm_instances;
 		for (int i = 0; i < instances.Count; i++)
 		{
-			Transform transform = instances[i];
-			if (transform == rocketShip)
+			Transform ship = instances[i];
+			if (ship == myShip)
 			{
 				continue;
 			}
-			scriptRocketShip component = transform.GetComponent<scriptRocketShip>();
-			if (component != null && component.m_remotePlayer != null && !component.m_remotePlayer.m_labelVisibility)
+			scriptRocketShip rocketShip = ship.GetComponent<scriptRocketShip>();
+			if (rocketShip != null && rocketShip.m_remotePlayer != null && !rocketShip.m_remotePlayer.m_labelVisibility)
 			{
 				continue;
 			}
-			GameObject gameObject = null;
-			if (m_shipLabels.Count > num)
+			GameObject shipLabel = null;
+			if (m_shipLabels.Count > labelCount)
 			{
-				gameObject = m_shipLabels[num];
+				shipLabel = m_shipLabels[labelCount];
 			}
 			else
 			{
-				gameObject = MakeLabel(m_cameraObject.transform, PrefabShipLabel);
-				m_shipLabels.Add(gameObject);
+				shipLabel = MakeLabel(m_cameraObject.transform, PrefabShipLabel);
+				m_shipLabels.Add(shipLabel);
 			}
-			UILabel componentInChildren = gameObject.GetComponentInChildren<UILabel>();
-			Camera component2 = m_player.m_camera.gameObject.GetComponent<Camera>();
-			Vector3 worldPointInGUI = GetWorldPointInGUI(transform.position, component2);
-			gameObject.transform.localPosition = worldPointInGUI + m_labelOffset;
-			if (componentInChildren != null && component != null && !component.m_dead)
+			UILabel label = shipLabel.GetComponentInChildren<UILabel>();
+			Camera camera = m_player.m_camera.gameObject.GetComponent<Camera>();
+			Vector3 worldPointInGUI = GetWorldPointInGUI(ship.position, camera);
+			shipLabel.transform.localPosition = worldPointInGUI + m_labelOffset;
+			if (label != null && rocketShip != null && !rocketShip.m_dead)
 			{
-				componentInChildren.text = scriptRocketShip.NNUKE_GetNameFromShip(component);
-				componentInChildren.color = scriptRocketShip.NNUKE_GetColorFromShip(component);
+				label.text = scriptRocketShip.NNUKE_GetNameFromShip(rocketShip);
+				label.color = scriptRocketShip.NNUKE_GetColorFromShip(rocketShip);
 			}
-			num++;
+			labelCount++;
 		}
-		for (int j = num; j < m_shipLabels.Count; j++)
+		for (int j = labelCount; j < m_shipLabels.Count; j++)
 		{
 			Object.DestroyObject(m_shipLabels[j].gameObject);
 		}
-		if (num < m_shipLabels.Count)
+		if (labelCount < m_shipLabels.Count)
 		{
-			m_shipLabels.RemoveRange(num, m_shipLabels.Count - num);
+			m_shipLabels.RemoveRange(labelCount, m_shipLabels.Count - labelCount);
 		}
 	}
 
@@ -883,25 +883,25 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 	private static bool Intersects(ref Vector2 a1, ref Vector2 a2, ref Vector2 b1, ref Vector2 b2, out Vector2 intersection)
 	{
 		intersection = Vector2.zero;
-		Vector2 vector = a2 - a1;
-		Vector2 vector2 = b2 - b1;
-		float num = vector.x * vector2.y - vector.y * vector2.x;
-		if (num == 0f)
+		Vector2 directionA = a2 - a1;
+		Vector2 directionB = b2 - b1;
+		float cross = directionA.x * directionB.y - directionA.y * directionB.x;
+		if (cross == 0f)
 		{
 			return false;
 		}
-		Vector2 vector3 = b1 - a1;
-		float num2 = (vector3.x * vector2.y - vector3.y * vector2.x) / num;
-		if (num2 < 0f || num2 > 1f)
+		Vector2 startOffset = b1 - a1;
+		float fractionA = (startOffset.x * directionB.y - startOffset.y * directionB.x) / cross;
+		if (fractionA < 0f || fractionA > 1f)
 		{
 			return false;
 		}
-		float num3 = (vector3.x * vector.y - vector3.y * vector.x) / num;
-		if (num3 < 0f || num3 > 1f)
+		float fractionB = (startOffset.x * directionA.y - startOffset.y * directionA.x) / cross;
+		if (fractionB < 0f || fractionB > 1f)
 		{
 			return false;
 		}
-		intersection = a1 + num2 * vector;
+		intersection = a1 + fractionA * directionA;
 		return true;
 	}
 
@@ -921,32 +921,32 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		}
 		UpdateText(m_scoreBoxPanel, m_scoreBoxPlayers, players);
 		UpdateText(m_scoreBoxPanel, m_scoreBoxScores, scores);
-		float num = 111f;
+		float height = 111f;
 		if (playersN > 2)
 		{
-			num += (float)(playersN - 2) * 30f;
+			height += (float)(playersN - 2) * 30f;
 		}
 		Vector3 localScale = m_scoreBoxBox.transform.localScale;
-		if (localScale.y != num)
+		if (localScale.y != height)
 		{
-			m_scoreBoxBox.transform.localScale = new Vector3(localScale.x, num, localScale.z);
+			m_scoreBoxBox.transform.localScale = new Vector3(localScale.x, height, localScale.z);
 		}
 	}
 
 	[Obfuscate]
 	public void UpdateWeaponIcons()
 	{
-		int gun = m_player.GetGun1();
+		int gun1 = m_player.GetGun1();
 		int gun2 = m_player.GetGun2();
 		if (!(m_weaponIcon1 == null) && !(m_weaponIcon2 == null))
 		{
-			m_weaponIcon1.spriteName = ((gun > -1 && gun < 14) ? m_gunIconMappings[gun] : string.Empty);
-			m_weaponIcon2.spriteName = ((gun2 > -1 && gun2 < 14) ? m_gunIconMappings[gun2] : string.Empty);
-			float num = 0.25f;
+			m_weaponIcon1.spriteName = ((gun1 > -1 && gun1 < scriptGameController.GUNS_MAX) ? m_gunIconMappings[gun1] : string.Empty);
+			m_weaponIcon2.spriteName = ((gun2 > -1 && gun2 < scriptGameController.GUNS_MAX) ? m_gunIconMappings[gun2] : string.Empty);
+			float iconScale = 0.25f;
 			UIAtlas.Sprite atlasSprite = m_weaponIcon1.GetAtlasSprite();
 			UIAtlas.Sprite atlasSprite2 = m_weaponIcon2.GetAtlasSprite();
-			m_weapon1.transform.localScale = new Vector3(atlasSprite.inner.width * m_weaponIcon1.atlas.texture.width * num, atlasSprite.inner.height * m_weaponIcon1.atlas.texture.height * num, 1f);
-			m_weapon2.transform.localScale = new Vector3(atlasSprite2.inner.width * m_weaponIcon2.atlas.texture.width * num, atlasSprite2.inner.height * m_weaponIcon2.atlas.texture.height * num, 1f);
+			m_weapon1.transform.localScale = new Vector3(atlasSprite.inner.width * m_weaponIcon1.atlas.texture.width * iconScale, atlasSprite.inner.height * m_weaponIcon1.atlas.texture.height * iconScale, 1f);
+			m_weapon2.transform.localScale = new Vector3(atlasSprite2.inner.width * m_weaponIcon2.atlas.texture.width * iconScale, atlasSprite2.inner.height * m_weaponIcon2.atlas.texture.height * iconScale, 1f);
 		}
 	}
 
@@ -955,10 +955,10 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 	{
 		if (!(obj == null) && !(label == null))
 		{
-			bool flag = !string.IsNullOrEmpty(text);
-			NGUITools.SetActiveChildren(obj, flag);
-			NGUITools.SetActive(obj, flag);
-			if (flag)
+			bool visible = !string.IsNullOrEmpty(text);
+			NGUITools.SetActiveChildren(obj, visible);
+			NGUITools.SetActive(obj, visible);
+			if (visible)
 			{
 				label.text = text;
 			}
@@ -1154,10 +1154,10 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		m_player.m_buttonExitEnabled = true;
 	}
 
-	public void OnCheckboxControlsVisible(bool flag)
+	public void OnCheckboxControlsVisible(bool visible)
 	{
-		m_wantedInFlightGUIVisiblity = flag;
-		scriptPlayerProfiles.sm_showInFlightHUD[m_player.m_localPlayerIndex] = flag;
+		m_wantedInFlightGUIVisiblity = visible;
+		scriptPlayerProfiles.sm_showInFlightHUD[m_player.m_localPlayerIndex] = visible;
 	}
 
 	public void InitInFlightHUDCheckbox(bool mode)
