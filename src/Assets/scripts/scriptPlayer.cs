@@ -220,16 +220,16 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 	[Obfuscar.Obfuscate]
 	public void NNUKE_CopyAStarPath()
 	{
-		scriptAStar scriptAStar = this.m_aStar;
-		int pathLength = scriptAStar.m_pathLength;
+		scriptAStar aStar = this.m_aStar;
+		int pathLength = aStar.m_pathLength;
 		for (int i = 0; i < pathLength; ++i)
 		{
-			this.m_pathX[i] = scriptAStar.m_pathX[i];
-			this.m_pathY[i] = scriptAStar.m_pathY[i];
+			this.m_pathX[i] = aStar.m_pathX[i];
+			this.m_pathY[i] = aStar.m_pathY[i];
 		}
 		this.m_pathLength = pathLength;
 		this.m_pathTargetNode = -1;
-		scriptAStar.m_state = 0;
+		aStar.m_state = 0;
 	}
 
 	[Obfuscar.Obfuscate]
@@ -242,28 +242,28 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 		UnityEngine.Vector3 position = rS.transform.position;
 		float x = position.x;
 		float y = position.y;
-		float num = 160f;
-		num *= num;
-		int num2 = 0;
-		float num3 = this.m_pathX[0] - x;
-		float num4 = this.m_pathY[0] - y;
-		float num5 = num3 * num3 + num4 * num4;
+		float reachedDistanceSq = 160f;
+		reachedDistanceSq *= reachedDistanceSq;
+		int closestNode = 0;
+		float dx = this.m_pathX[0] - x;
+		float dy = this.m_pathY[0] - y;
+		float closestDistanceSq = dx * dx + dy * dy;
 		for (int i = 1; i < this.m_pathLength; ++i)
 		{
-			num3 = this.m_pathX[i] - x;
-			num4 = this.m_pathY[i] - y;
-			float num6 = num3 * num3 + num4 * num4;
-			if (num6 < num)
+			dx = this.m_pathX[i] - x;
+			dy = this.m_pathY[i] - y;
+			float distanceSq = dx * dx + dy * dy;
+			if (distanceSq < reachedDistanceSq)
 			{
 				break;
 			}
-			if (num6 < num5)
+			if (distanceSq < closestDistanceSq)
 			{
-				num5 = num6;
-				num2 = i;
+				closestDistanceSq = distanceSq;
+				closestNode = i;
 			}
 		}
-		this.m_pathTargetNode = num2;
+		this.m_pathTargetNode = closestNode;
 	}
 
 	[Obfuscar.Obfuscate]
@@ -326,10 +326,10 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 	private void Start()
 	{
 		this.LocateObjects();
-		UIButtonMessage[] componentsInChildren = this.m_uiRoot.GetComponentsInChildren<UIButtonMessage>();
-		for (int i = 0; i < componentsInChildren.Length; ++i)
+		UIButtonMessage[] buttonMessages = this.m_uiRoot.GetComponentsInChildren<UIButtonMessage>();
+		for (int i = 0; i < buttonMessages.Length; ++i)
 		{
-			componentsInChildren[i].target = this.m_playerButtons.gameObject;
+			buttonMessages[i].target = this.m_playerButtons.gameObject;
 		}
 		this.m_aiStartWaitS = UnityEngine.Random.Range(2f, 4f);
 		this.m_aiTurnSpeed = UnityEngine.Random.Range(350f, 450f);
@@ -347,15 +347,15 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 		this.m_spriteRoundOver = scriptMisc.FindChildRecursive(this.m_uiRoot.gameObject, "SpriteRoundOver", true).transform;
 		this.m_spriteMatchOver = scriptMisc.FindChildRecursive(this.m_uiRoot.gameObject, "SpriteMatchOver", true).transform;
 		this.m_labelLevelAofB = scriptMisc.FindChildRecursive(this.m_uiRoot.gameObject, "LabelLevelAofB", true).transform;
-		int sm_runningLevelNumber = scriptMatchData.sm_runningLevelNumber;
+		int runningLevelNumber = scriptMatchData.sm_runningLevelNumber;
 		int levelCount = scriptMatchData.GetLevelCount();
-		if (sm_runningLevelNumber == 0)
+		if (runningLevelNumber == 0)
 		{
 			this.m_spriteBegins = this.m_spriteRound1;
 			NGUITools.SetActive(this.m_spriteRound2.gameObject, false);
 			NGUITools.SetActive(this.m_spriteRound3.gameObject, false);
 		}
-		else if (sm_runningLevelNumber == 1)
+		else if (runningLevelNumber == 1)
 		{
 			this.m_spriteBegins = this.m_spriteRound2;
 			NGUITools.SetActive(this.m_spriteRound1.gameObject, false);
@@ -367,7 +367,7 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 			NGUITools.SetActive(this.m_spriteRound1.gameObject, false);
 			NGUITools.SetActive(this.m_spriteRound2.gameObject, false);
 		}
-		if (sm_runningLevelNumber >= levelCount - 1)
+		if (runningLevelNumber >= levelCount - 1)
 		{
 			this.m_spriteEnds = this.m_spriteMatchOver;
 			NGUITools.SetActive(this.m_spriteRoundOver.gameObject, false);
@@ -383,11 +383,11 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 		}
 		else
 		{
-			UILabel component = this.m_labelLevelAofB.GetComponent<UILabel>();
-			component.text = string.Concat(new object[]
+			UILabel levelLabel = this.m_labelLevelAofB.GetComponent<UILabel>();
+			levelLabel.text = string.Concat(new object[]
 			{
 				"LEVEL ",
-				sm_runningLevelNumber + 1,
+				runningLevelNumber + 1,
 				" of ",
 				levelCount,
 				" - \"",
@@ -400,21 +400,21 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 	[Obfuscar.Obfuscate]
 	public void SetInfoBoxData(int infoType, int infoData)
 	{
-		if (infoType == 0)
+		if (infoType == INFO_BOX_GUN)
 		{
 			this.m_infoBoxInfoTitle = scriptGameController.GUN_NAME[infoData];
 			this.m_infoBoxInfoDescription = scriptGameController.GUN_DESCRIPTION[infoData];
 		}
-		else if (infoType == 1)
+		else if (infoType == INFO_BOX_SHIP)
 		{
 			if (this.m_rocketShip != null)
 			{
-				string text = string.Empty;
-				string text2 = string.Empty;
-				scriptRocketShip component = this.m_rocketShip.GetComponent<scriptRocketShip>();
-				component.NNUKE_GetTypeStrings(out text, out text2);
-				this.m_infoBoxInfoTitle = text;
-				this.m_infoBoxInfoDescription = text2;
+				string title = string.Empty;
+				string description = string.Empty;
+				scriptRocketShip rocketShip = this.m_rocketShip.GetComponent<scriptRocketShip>();
+				rocketShip.NNUKE_GetTypeStrings(out title, out description);
+				this.m_infoBoxInfoTitle = title;
+				this.m_infoBoxInfoDescription = description;
 			}
 		}
 		this.UpdateIcons();
@@ -430,8 +430,8 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 	public void SetAlpha(float beginAlpha, float endAlpha)
 	{
 		float a = scriptMisc.SetUISpriteAlpha(this.m_spriteBegins, 0f, 1f, beginAlpha);
-		UILabel component = this.m_labelLevelAofB.GetComponent<UILabel>();
-		component.alpha = a;
+		UILabel levelLabel = this.m_labelLevelAofB.GetComponent<UILabel>();
+		levelLabel.alpha = a;
 		scriptMisc.SetUISpriteAlpha(this.m_spriteEnds, 0f, 0.1f, endAlpha);
 	}
 
@@ -497,8 +497,8 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 			else
 			{
 				this.m_matchLabelRules.gameObject.active = true;
-				UILabel component = this.m_matchLabelRules.GetComponent<UILabel>();
-				component.text = "SCORE TARGET " + scriptMatchData.sm_scoreTarget;
+				UILabel rulesLabel = this.m_matchLabelRules.GetComponent<UILabel>();
+				rulesLabel.text = "SCORE TARGET " + scriptMatchData.sm_scoreTarget;
 			}
 			scriptMisc.SetVisibility(this.m_matchLabelRules);
 		}
@@ -537,8 +537,8 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 		{
 			this.LocateObjects();
 		}
-		UILabel component = this.m_matchLabelTimeLeft.GetComponent<UILabel>();
-		UILabel component2 = this.m_matchLabelRules.GetComponent<UILabel>();
+		UILabel timeLeftLabel = this.m_matchLabelTimeLeft.GetComponent<UILabel>();
+		UILabel rulesLabel = this.m_matchLabelRules.GetComponent<UILabel>();
 		if (testMode)
 		{
 			if (this.m_matchLabelTimeLeft != null)
@@ -552,50 +552,50 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 		}
 		else
 		{
-			float num = (float)(scriptMatchData.sm_timeLimitM * 60) - scriptMatchData.sm_timeS;
-			if (num < 0f)
+			float timeLeftS = (float)(scriptMatchData.sm_timeLimitM * 60) - scriptMatchData.sm_timeS;
+			if (timeLeftS < 0f)
 			{
-				num = 0f;
+				timeLeftS = 0f;
 			}
-			int num2 = (int)(num / 60f);
-			int num3 = (int)num % 60;
-			string text = string.Concat(new object[]
+			int minutes = (int)(timeLeftS / 60f);
+			int seconds = (int)timeLeftS % 60;
+			string minutesText = string.Concat(new object[]
 			{
-				num2,
+				minutes,
 				string.Empty
 			});
-			if (num2 < 10)
+			if (minutes < 10)
 			{
-				text = "0" + text;
+				minutesText = "0" + minutesText;
 			}
-			string text2 = string.Concat(new object[]
+			string secondsText = string.Concat(new object[]
 			{
-				num3,
+				seconds,
 				string.Empty
 			});
-			if (num3 < 10)
+			if (seconds < 10)
 			{
-				text2 = "0" + text2;
+				secondsText = "0" + secondsText;
 			}
-			component.text = "TIME " + text + ":" + text2;
-			bool flag = false;
+			timeLeftLabel.text = "TIME " + minutesText + ":" + secondsText;
+			bool landed = false;
 			if (this.m_rocketShip != null)
 			{
-				scriptRocketShip component3 = this.m_rocketShip.GetComponent<scriptRocketShip>();
-				if (component3.m_landed)
+				scriptRocketShip rocketShip = this.m_rocketShip.GetComponent<scriptRocketShip>();
+				if (rocketShip.m_landed)
 				{
-					flag = true;
+					landed = true;
 				}
 			}
-			if (flag)
+			if (landed)
 			{
-				component.alpha = 0f;
-				component2.alpha = 0f;
+				timeLeftLabel.alpha = 0f;
+				rulesLabel.alpha = 0f;
 			}
 			else
 			{
-				component.alpha = 1f;
-				component2.alpha = 1f;
+				timeLeftLabel.alpha = 1f;
+				rulesLabel.alpha = 1f;
 			}
 		}
 	}
