@@ -220,7 +220,7 @@ public sealed class scriptGameController : MonoBehaviour
             player.m_localPlayerIndex = localPlayer;
             player.m_usedPlayerProfileID =scriptPlayTypeSelectionManager.GetProfileIndexForLocalPlayer(localPlayer);
 
-            if (player.m_usedPlayerProfileID >= 0 && player.m_usedPlayerProfileID < GUN_WARP)
+            if (player.m_usedPlayerProfileID >= 0 && player.m_usedPlayerProfileID < 10)
             {
                 player.m_ai = scriptPlayTypeSelectionManager.IsLocalPlayerAIControlled(localPlayer);
 
@@ -228,7 +228,7 @@ public sealed class scriptGameController : MonoBehaviour
                 player.SetGun2(scriptPlayerProfiles.sm_currentGun2[player.m_usedPlayerProfileID]);
                 player.SetRocketShipType(scriptPlayerProfiles.sm_currentRocketShipType[player.m_usedPlayerProfileID]);
             }
-            else if (player.m_usedPlayerProfileID >= GUN_WARP)
+            else if (player.m_usedPlayerProfileID >= 10)
             {
                 player.m_ai = true;
             }
@@ -412,7 +412,7 @@ public sealed class scriptGameController : MonoBehaviour
 
 
 
-        float v = 0f;
+        float endAlpha = 0f;
 
         // Match end fade.
         if (m_matchEnded)
@@ -429,12 +429,12 @@ public sealed class scriptGameController : MonoBehaviour
                 }
             }
 
-            v = m_matchTimerEnd;
+            endAlpha = m_matchTimerEnd;
         }
 
         for (int localPlayer=0; localPlayer < scriptPlayTypeSelectionManager.sm_localPlayerCount; localPlayer++)
         {
-            m_players[localPlayer].SetAlpha(m_matchTimerStart, v);
+            m_players[localPlayer].SetAlpha(m_matchTimerStart, endAlpha);
         }
     }
 
@@ -671,7 +671,7 @@ public sealed class scriptGameController : MonoBehaviour
 
             if (rS.m_landed && rS.m_landedBaseType == 0)
             {
-                player.SetInfoBoxData(0, player.GetGun2());
+                player.SetInfoBoxData(scriptPlayer.INFO_BOX_GUN, player.GetGun2());
             }
             else
             {
@@ -685,7 +685,7 @@ public sealed class scriptGameController : MonoBehaviour
 
             if (rS.m_landed && rS.m_landedBaseType == 0)
             {
-                player.SetInfoBoxData(0, player.GetGun1());
+                player.SetInfoBoxData(scriptPlayer.INFO_BOX_GUN, player.GetGun1());
             }
             else
             {
@@ -724,28 +724,28 @@ public sealed class scriptGameController : MonoBehaviour
         {
             player.m_buttonChangeGun1PlusEnabled = false;
             player.SetGun1(NNUKE_ChangeGun(player.GetGun1(), 1));
-            player.SetInfoBoxData(0, player.GetGun1());
+            player.SetInfoBoxData(scriptPlayer.INFO_BOX_GUN, player.GetGun1());
         }
 
         else if (player.m_buttonChangeGun1MinusEnabled)
         {
             player.m_buttonChangeGun1MinusEnabled = false;
             player.SetGun1(NNUKE_ChangeGun(player.GetGun1(), -1));
-            player.SetInfoBoxData(0, player.GetGun1());
+            player.SetInfoBoxData(scriptPlayer.INFO_BOX_GUN, player.GetGun1());
         }
 
         else if (player.m_buttonChangeGun2PlusEnabled)
         {
             player.m_buttonChangeGun2PlusEnabled = false;
             player.SetGun2(NNUKE_ChangeGun(player.GetGun2(), 1));
-            player.SetInfoBoxData(0, player.GetGun2());
+            player.SetInfoBoxData(scriptPlayer.INFO_BOX_GUN, player.GetGun2());
         }
 
         else if (player.m_buttonChangeGun2MinusEnabled)
         {
             player.m_buttonChangeGun2MinusEnabled = false;
             player.SetGun2(NNUKE_ChangeGun(player.GetGun2(), -1));
-            player.SetInfoBoxData(0, player.GetGun2());
+            player.SetInfoBoxData(scriptPlayer.INFO_BOX_GUN, player.GetGun2());
         }
 
         else if (player.m_buttonChangeShipLeftEnabled)
@@ -755,7 +755,7 @@ public sealed class scriptGameController : MonoBehaviour
             int oldType = rS.m_type;
             player.SetRocketShipType(rS.NNUKE_ChangeType(-1));
             NNUKE_RecreateRocketShip(player, oldType, rS.m_type);
-            player.SetInfoBoxData(1, rS.m_type);
+            player.SetInfoBoxData(scriptPlayer.INFO_BOX_SHIP, rS.m_type);
         }
 
         else if (player.m_buttonChangeShipRightEnabled)
@@ -765,7 +765,7 @@ public sealed class scriptGameController : MonoBehaviour
             int oldType = rS.m_type;
             player.SetRocketShipType(rS.NNUKE_ChangeType(1));
             NNUKE_RecreateRocketShip(player, oldType, rS.m_type);
-            player.SetInfoBoxData(1, rS.m_type);
+            player.SetInfoBoxData(scriptPlayer.INFO_BOX_SHIP, rS.m_type);
         }
     }
     
@@ -852,17 +852,17 @@ public sealed class scriptGameController : MonoBehaviour
         pct /= difference;
         
         float speed = 5.0f + pct * 10.0f;
-        float val = sm_deltaTime * 100 * speed;
+        float zoomStep = sm_deltaTime * 100 * speed;
 
         float movement = 0f;
 
         if (player.m_buttonZoomOutDown)
         {
-            movement = val * 0.5f;
+            movement = zoomStep * 0.5f;
         }
         else if (player.m_buttonZoomInDown)
         {
-            movement = -val * 0.5f;
+            movement = -zoomStep * 0.5f;
         }
 
         Camera cam = player.m_camera.GetComponent<Camera>();
@@ -924,11 +924,11 @@ public sealed class scriptGameController : MonoBehaviour
             return null;
         }
         
-        int num = instances.Count;
+        int count = instances.Count;
         
         for (int i=0; i<16; i++)
         {
-            int index = UnityEngine.Random.Range(0, num);
+            int index = UnityEngine.Random.Range(0, count);
             
             if (instances[index] != rS.transform)
             {
@@ -956,7 +956,7 @@ public sealed class scriptGameController : MonoBehaviour
             return null;
         }
         
-        int num = instances.Count;
+        int baseCount = instances.Count;
 
         List<Transform> rsInstances = scriptRocketShip.sm_instances;
 
@@ -970,7 +970,7 @@ public sealed class scriptGameController : MonoBehaviour
         float baseScoreMin = 0f;
         Transform rB = null;
         
-        for (int i=0; i<num; i++)
+        for (int i=0; i<baseCount; i++)
         {
             Transform baseT = instances[i];           
             
@@ -990,11 +990,11 @@ public sealed class scriptGameController : MonoBehaviour
     {
         List<Transform> instances = scriptRocketShip.sm_instances;
 
-        int num = 0;
+        int count = 0;
 
         if (instances != null)
         {
-            num = instances.Count;
+            count = instances.Count;
         }
         
         float dist = (rocketShipT.position - baseT.position).magnitude * 0.1f;
@@ -1015,7 +1015,7 @@ public sealed class scriptGameController : MonoBehaviour
         
         float maxDist = 2000f;
         
-        for (int i=0; i<num; i++)
+        for (int i=0; i<count; i++)
         {
             Transform otherT = instances[i];
             
@@ -1043,20 +1043,20 @@ public sealed class scriptGameController : MonoBehaviour
 
         instances = scriptEditorPhysicsObject.sm_instances;
 
-        num = 0;
+        count = 0;
 
         if (instances != null)
         {
-            num = instances.Count;
+            count = instances.Count;
         }
         
-        for (int i=0; i<num; i++)
+        for (int i=0; i<count; i++)
         {
             Transform otherT = instances[i];
             
             scriptEditorPhysicsObject otherS = otherT.GetComponent<scriptEditorPhysicsObject>();
 
-            if (otherS.m_type != 15)
+            if (otherS.m_type != scriptEditorPhysicsObject.TYPE_UFO)
             {
                 continue;
             }
@@ -1078,9 +1078,9 @@ public sealed class scriptGameController : MonoBehaviour
     void NNUKE_UpdateRGB(GameObject gO, float r, float g, float b)
     {        
         Material[] materials = gO.GetComponent<Renderer>().materials;
-        int num = materials.Length;
+        int materialCount = materials.Length;
         
-        for (int n = 0; n < num; n++)
+        for (int n = 0; n < materialCount; n++)
         {    
             Material m = materials[n];
             m.color = new Color(r, g, b, m.color.a);   
@@ -1092,14 +1092,14 @@ public sealed class scriptGameController : MonoBehaviour
     [Obfuscate]    
     void NNUKE_RunAI(scriptPlayer player, scriptRocketShip rS, float deltaTime)
     {
-        if (player.m_aiState == 0)
+        if (player.m_aiState == scriptPlayer.AI_START)
         {
             player.m_aiPathTimer += deltaTime;
             
             if (player.m_aiPathTimer > player.m_aiStartWaitS)
             {
                 player.m_aiPathTimer = 0f;
-                player.m_aiState = 1;
+                player.m_aiState = scriptPlayer.AI_IDLE;
             }
             else
             {
@@ -1120,9 +1120,9 @@ public sealed class scriptGameController : MonoBehaviour
         float distanceMin = 999999999;
         Transform targetT = null;
         
-        List<Transform> list = scriptRocketShip.sm_instances;
+        List<Transform> rocketShips = scriptRocketShip.sm_instances;
         
-        foreach (Transform t in list)
+        foreach (Transform t in rocketShips)
         {
             // Self?
             if (t == rS.transform)
@@ -1147,7 +1147,7 @@ public sealed class scriptGameController : MonoBehaviour
             }
         }
         
-        if (targetT != null && player.m_aiState < 5)
+        if (targetT != null && player.m_aiState < scriptPlayer.AI_RETREAT_1)
         {
             player.m_aiTargetRocketShip = targetT.GetComponent<scriptRocketShip>();
         }
@@ -1206,13 +1206,13 @@ public sealed class scriptGameController : MonoBehaviour
                 {
                     // In some situations it's good to stop escaping, and just run head first against the enemy.
                     // In some others, it's good to try to escape.
-                    if (player.m_aiState == 2 || player.m_aiState == 3 || player.m_aiState == 4)
+                    if (player.m_aiState == scriptPlayer.AI_ATTACK_1 || player.m_aiState == scriptPlayer.AI_ATTACK_2 || player.m_aiState == scriptPlayer.AI_ATTACK_3)
                     {
-                        player.m_aiState = 1;
+                        player.m_aiState = scriptPlayer.AI_IDLE;
                     }
                     else
                     {
-                        player.m_aiState = 5;
+                        player.m_aiState = scriptPlayer.AI_RETREAT_1;
                     }
 
                     rS.m_turboThrustTimerS = 0.5f; // Additional stimulation.
@@ -1237,7 +1237,7 @@ public sealed class scriptGameController : MonoBehaviour
             
                 if (rS.m_oldAIPositionTimerS >= 0.25f)
                 {
-                    if (player.m_aiState == 7)
+                    if (player.m_aiState == scriptPlayer.AI_RETREAT_3)
                     {                    
                         rocketShipT.position += new Vector3(0f, Time.deltaTime * 10f, 0f);
                         Debug.Log("CLIMBING!");
@@ -1292,11 +1292,11 @@ public sealed class scriptGameController : MonoBehaviour
                 {
                     scriptLand script = go.GetComponent<scriptLand>();
                     
-                    if (script.m_type == 6)
+                    if (script.m_type == scriptLand.TYPE_WATER)
                     {
                         continue;
                     }
-                    else if (script.m_type == 9 || (path == 0 && player.m_aiState < 8))
+                    else if (script.m_type == scriptLand.TYPE_LAVA || (path == 0 && player.m_aiState < scriptPlayer.AI_RETREAT_4))
                     {
                         collisionWithOnlySoftStuff = true;
                     }
@@ -1365,7 +1365,7 @@ public sealed class scriptGameController : MonoBehaviour
                 {
                     scriptLand script = go.GetComponent<scriptLand>();
                     
-                    if (script.m_type == 6)
+                    if (script.m_type == scriptLand.TYPE_WATER)
                     {
                         continue;
                     }
@@ -1450,19 +1450,19 @@ public sealed class scriptGameController : MonoBehaviour
             thrust = true;
         }
 
-        if (player.m_aiState < 5)
+        if (player.m_aiState < scriptPlayer.AI_RETREAT_1)
         {
             if (player.m_aiTargetRocketShip != null)
             {
                 if (!player.m_aiTargetRocketShip.enabled || player.m_aiTargetRocketShip.m_dead)
                 {
                     player.m_aiTargetRocketShip = null;
-                    player.m_aiState = 1;
+                    player.m_aiState = scriptPlayer.AI_IDLE;
                 }
             }
             else
             {
-                player.m_aiState = 1;
+                player.m_aiState = scriptPlayer.AI_IDLE;
             }
         }
         else
@@ -1472,7 +1472,7 @@ public sealed class scriptGameController : MonoBehaviour
             if (player.m_aiTargetBase != null && NNUKE_AreEnemiesNear(player.m_aiTargetBase.position, rocketShipT, 500f))
             {
                 player.m_aiTargetBase = null;
-                player.m_aiState = 5;
+                player.m_aiState = scriptPlayer.AI_RETREAT_1;
             }
             
             // Stay landed until health and fuel are full.
@@ -1490,42 +1490,42 @@ public sealed class scriptGameController : MonoBehaviour
         {
             if (player.m_oldHealthPct < 0.25f || player.m_oldFuelPct < 0.25f)
             {
-                if (player.m_aiState < 5)
+                if (player.m_aiState < scriptPlayer.AI_RETREAT_1)
                 {
-                    player.m_aiState = 5;
+                    player.m_aiState = scriptPlayer.AI_RETREAT_1;
                 }
                 
-                if (player.m_aiTargetBase != null && player.m_aiState > 5 && NNUKE_CalculateBaseScore(player.m_aiTargetBase, rocketShipT, false) > 500.0f)
+                if (player.m_aiTargetBase != null && player.m_aiState > scriptPlayer.AI_RETREAT_1 && NNUKE_CalculateBaseScore(player.m_aiTargetBase, rocketShipT, false) > 500.0f)
                 {
                     // Move to the new target, if the closest fort is being shot at.
                     player.m_aiTargetBase = null;
-                    player.m_aiState = 5;
+                    player.m_aiState = scriptPlayer.AI_RETREAT_1;
                 }
             }
             else
             {
-                if (player.m_aiState >= 5)
+                if (player.m_aiState >= scriptPlayer.AI_RETREAT_1)
                 {
-                    player.m_aiState = 1;
+                    player.m_aiState = scriptPlayer.AI_IDLE;
                 }
             }
         }
         
-        if (player.m_aiState < 5 && player.m_aiTargetRocketShip != null)
+        if (player.m_aiState < scriptPlayer.AI_RETREAT_1 && player.m_aiTargetRocketShip != null)
         {
             scriptRocketShip script = player.m_aiTargetRocketShip.GetComponent<scriptRocketShip>();
             
             if (script.NNUKE_IsSpecialWeaponActivated(GUN_WARP) >= 0)
             {
                 player.m_aiTargetRocketShip = null;
-                player.m_aiState = 1;
+                player.m_aiState = scriptPlayer.AI_IDLE;
             }
         }
 
         switch (player.m_aiState)
         {
             // Select target.
-        case 1:
+        case scriptPlayer.AI_IDLE:
         {
             scriptRocketShip targetRS = NNUKE_GetTargetRocketShip(rS);
 
@@ -1533,30 +1533,30 @@ public sealed class scriptGameController : MonoBehaviour
             {
                 player.m_aiTargetRocketShip = targetRS;
                 Vector3 targetPos = targetRS.transform.position;                
-                player.m_aiState = 2;                
+                player.m_aiState = scriptPlayer.AI_ATTACK_1;                
                 player.m_aStar.FindPath(pos.x, pos.y, targetPos.x, targetPos.y);
             }
         }
             break;
             
             // Get path.
-        case 2:
+        case scriptPlayer.AI_ATTACK_1:
         {
             if (aStarState == 2)
             {
                 NNUKE_CopyAStarPath(player);
-                player.m_aiState = 3;
+                player.m_aiState = scriptPlayer.AI_ATTACK_2;
             }
             else if (aStarState == 3)
             {
                 player.m_aiTargetRocketShip = null;
-                player.m_aiState = 1;
+                player.m_aiState = scriptPlayer.AI_IDLE;
             }
         }
             break;
             
             // Follow path.
-        case 3:
+        case scriptPlayer.AI_ATTACK_2:
         {
             NNUKE_NavigateToTarget(pos, rocketShipT, player, rS, player.m_aiTargetRocketShip.transform, 
                                    Vector3.zero, aStarState, deltaTime, 4,
@@ -1565,11 +1565,11 @@ public sealed class scriptGameController : MonoBehaviour
             break;
             
             // Back, and forth.
-        case 4:
+        case scriptPlayer.AI_ATTACK_3:
         {
             if ((pos - player.m_aiTargetRocketShip.transform.position).sqrMagnitude > 2250000f)
             {
-                player.m_aiState = 3;
+                player.m_aiState = scriptPlayer.AI_ATTACK_2;
             }
             else
             {
@@ -1608,7 +1608,7 @@ public sealed class scriptGameController : MonoBehaviour
             break;
             
             // Get target.
-        case 5:
+        case scriptPlayer.AI_RETREAT_1:
         {
             Transform baseT = NNUKE_GetTargetBase(rocketShipT);
            
@@ -1618,36 +1618,36 @@ public sealed class scriptGameController : MonoBehaviour
                 
                 Vector3 destination = baseT.position + m_targetBaseOffset;
                 
-                player.m_aiState = 6;                
+                player.m_aiState = scriptPlayer.AI_RETREAT_2;                
                 player.m_aStar.FindPath(pos.x, pos.y, destination.x, destination.y);
             }
         }
             break;
             
             // Get path.
-        case 6:
+        case scriptPlayer.AI_RETREAT_2:
         {
             if (aStarState == 2)
             {
                 NNUKE_CopyAStarPath(player);
-                player.m_aiState = 7;
+                player.m_aiState = scriptPlayer.AI_RETREAT_3;
             }
             else if (aStarState == 3)
             {
                 player.m_aiTargetBase = null;
-                player.m_aiState = 5;
+                player.m_aiState = scriptPlayer.AI_RETREAT_1;
             }
         }
             break;
             
             // Follow path.
-        case 7:
+        case scriptPlayer.AI_RETREAT_3:
         {
             NNUKE_NavigateToTarget(pos, rocketShipT, player, rS, player.m_aiTargetBase.transform, 
                                    m_targetBaseOffset, aStarState, deltaTime, 8,
                                    250000f, ref turnOverride, ref thrust);
 
-            if (player.m_aiState == 8)
+            if (player.m_aiState == scriptPlayer.AI_RETREAT_4)
             {
                 player.m_aiDockTimer = 0f;
             }
@@ -1656,7 +1656,7 @@ public sealed class scriptGameController : MonoBehaviour
             break;
             
             // Go to target, but don't dock yet. Wait for a clear landing slot. Align the spacecraft to point towards target.
-        case 8:
+        case scriptPlayer.AI_RETREAT_4:
         {
             Vector3 target = player.m_aiTargetBase.transform.position + m_targetBaseOffset;
             vTo = target - pos;
@@ -1666,15 +1666,15 @@ public sealed class scriptGameController : MonoBehaviour
 
             if (player.m_aiDockTimer > 3.0f)
             {
-                player.m_aiState = 7;
+                player.m_aiState = scriptPlayer.AI_RETREAT_3;
             }
             else if (vTo.sqrMagnitude > (700f * 700f))
             {
-                player.m_aiState = 7;
+                player.m_aiState = scriptPlayer.AI_RETREAT_3;
             }
             else if (vTo.sqrMagnitude < (120f * 120f))
             {
-                player.m_aiState = 9;
+                player.m_aiState = scriptPlayer.AI_RETREAT_5;
                 player.m_aiDockTimer = 0f;
                 player.m_aiBaseThrustS = 1f; // Thrust to hit the target.
                 turnOverride = 0;
@@ -1699,7 +1699,7 @@ public sealed class scriptGameController : MonoBehaviour
             break;
             
             // Go to target, and dock to base.
-        case 9:
+        case scriptPlayer.AI_RETREAT_5:
         {            
             turnOverride = 0;
             player.m_aiBaseThrustS -= Time.deltaTime;
@@ -1735,14 +1735,14 @@ public sealed class scriptGameController : MonoBehaviour
             // Go back to ready state, if the distance gets too great.
             if (vTo.sqrMagnitude > (100f * 100f) && !rS.m_collidingWithABase)
             {
-                player.m_aiState = 8;
+                player.m_aiState = scriptPlayer.AI_RETREAT_4;
             }
 
             player.m_aiDockTimer += deltaTime;
 
             if (player.m_aiDockTimer > 5.0f)
             {
-                player.m_aiState = 7;
+                player.m_aiState = scriptPlayer.AI_RETREAT_3;
             }
         }
             break;
@@ -1825,7 +1825,7 @@ public sealed class scriptGameController : MonoBehaviour
         // Adjust speed.        
         rocketShipT.GetComponent<Rigidbody>().velocity *= 0.98f;        
         
-        if (player.m_aiState > 2 && player.m_aiState < 8)
+        if (player.m_aiState > scriptPlayer.AI_ATTACK_1 && player.m_aiState < scriptPlayer.AI_RETREAT_4)
         {
             thrust = true;
         }
@@ -1975,7 +1975,7 @@ public sealed class scriptGameController : MonoBehaviour
             {
                 scriptEditorPhysicsObject otherS = go.GetComponent<scriptEditorPhysicsObject>();
 
-                if (otherS.m_type == 15)
+                if (otherS.m_type == scriptEditorPhysicsObject.TYPE_UFO)
                 {                                
                     return true;
                 }
@@ -2093,7 +2093,7 @@ public sealed class scriptGameController : MonoBehaviour
         {
             if (rS.m_landed && rS.m_landedBaseType == 0)
             {
-                player.SetInfoBoxData(1, rS.m_type);
+                player.SetInfoBoxData(scriptPlayer.INFO_BOX_SHIP, rS.m_type);
             }
          
             player.m_landedOld = rS.m_landed;
@@ -2785,15 +2785,15 @@ public sealed class scriptGameController : MonoBehaviour
             }
         }
         
-        int num = candidates.Count;
+        int candidateCount = candidates.Count;
         
-        if (num > 0)
+        if (candidateCount > 0)
         {
-            int chosenOne = UnityEngine.Random.Range(0, num);
+            int chosenOne = UnityEngine.Random.Range(0, candidateCount);
             
-            if (chosenOne > num - 1)
+            if (chosenOne > candidateCount - 1)
             {
-                chosenOne = num - 1;
+                chosenOne = candidateCount - 1;
             }
             
             Transform t = candidates[chosenOne];            
