@@ -113,15 +113,15 @@ public sealed class scriptResultsScreenManager : MonoBehaviour
 		
 		int index = 0;
 		bool isMe = false;
-		int firstIndexScoreAccon = 0;
+		int firstScoreAccum = 0;
 		foreach(scriptRemotePlayer player in players)
 		{
 			if(index == 0)
 			{
-				firstIndexScoreAccon = player.m_scoreAccum;
+				firstScoreAccum = player.m_scoreAccum;
 			}
 			
-			if(firstIndexScoreAccon == player.m_scoreAccum)
+			if(firstScoreAccum == player.m_scoreAccum)
 			{
 				if(player.m_iD == scriptMatchData.sm_networkPlayerToString)
 				{
@@ -142,20 +142,20 @@ public sealed class scriptResultsScreenManager : MonoBehaviour
 			index++;
 		}
 
-		UILabel lbl_players = m_labelPlayers.GetComponent<UILabel>();
-		lbl_players.text = playersText;
+		UILabel label = m_labelPlayers.GetComponent<UILabel>();
+		label.text = playersText;
 		
-		lbl_players = m_labelKills.GetComponent<UILabel>();
-		lbl_players.text = killsText;
+		label = m_labelKills.GetComponent<UILabel>();
+		label.text = killsText;
 		
-		lbl_players = m_labelSuicides.GetComponent<UILabel>();
-		lbl_players.text = suicidesText;
+		label = m_labelSuicides.GetComponent<UILabel>();
+		label.text = suicidesText;
 		
-		lbl_players = m_labelTotal.GetComponent<UILabel>();
-		lbl_players.text = totalText;
+		label = m_labelTotal.GetComponent<UILabel>();
+		label.text = totalText;
 		
-		lbl_players = m_labelDeaths.GetComponent<UILabel>();
-		lbl_players.text = deathsText;
+		label = m_labelDeaths.GetComponent<UILabel>();
+		label.text = deathsText;
 		
 		
 		if(!isMe)
@@ -194,8 +194,8 @@ public sealed class scriptResultsScreenManager : MonoBehaviour
 		m_myNameColorCoded = scriptPlayerProfiles.GetPlayerName(myProfileID);
 		m_myNameColorCoded = scriptMisc.ColorCodeString(m_myNameColorCoded, myColor);
 		
-		lbl_players = m_labelChatText.GetComponent<UILabel>();
-		lbl_players.text = string.Empty;
+		label = m_labelChatText.GetComponent<UILabel>();
+		label.text = string.Empty;
 		m_chatRowNext = 0;
 		
 		for(int i = 0; i < CHAT_ROWS; i++)
