@@ -197,20 +197,20 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
             {
                 for (int i = 0; i < m_subPieces.Length; i++)
                 {
-                    Transform sp = m_subPieces[i];
-                    if (sp != null)
+                    Transform subPiece = m_subPieces[i];
+                    if (subPiece != null)
                     {
-                        if (sp.GetComponent<Collider>() == null || !sp.GetComponent<Collider>().enabled)
+                        if (subPiece.GetComponent<Collider>() == null || !subPiece.GetComponent<Collider>().enabled)
                             continue;
 
                         if (GetComponent<Collider>() != null && GetComponent<Collider>().enabled)
-                            Physics.IgnoreCollision(GetComponent<Collider>(), sp.GetComponent<Collider>());
+                            Physics.IgnoreCollision(GetComponent<Collider>(), subPiece.GetComponent<Collider>());
 
                         for (int j = i + 1; j < m_subPieces.Length; j++)
                         {
-                            Transform sp2 = m_subPieces[j];
-                            if (sp2 != null && sp2.GetComponent<Collider>() != null && sp2.GetComponent<Collider>().enabled)
-                                Physics.IgnoreCollision(sp.GetComponent<Collider>(), sp2.GetComponent<Collider>());
+                            Transform otherSubPiece = m_subPieces[j];
+                            if (otherSubPiece != null && otherSubPiece.GetComponent<Collider>() != null && otherSubPiece.GetComponent<Collider>().enabled)
+                                Physics.IgnoreCollision(subPiece.GetComponent<Collider>(), otherSubPiece.GetComponent<Collider>());
                         }
                     }
                 }
@@ -419,10 +419,10 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
         tempScale = tempScale * tempScale * tempScale;
 
         m_health = (BASE_HEALTH[m_type] * tempScale) * 0.01f;
-        float m_mass = BASE_MASS[m_type] * tempScale * 0.1f;
+        float mass = BASE_MASS[m_type] * tempScale * 0.1f;
 
-        if (m_mass > 0.0f && GetComponent<Rigidbody>() != null)
-            GetComponent<Rigidbody>().mass = m_mass;
+        if (mass > 0.0f && GetComponent<Rigidbody>() != null)
+            GetComponent<Rigidbody>().mass = mass;
     }
 
     void FixedUpdate()
@@ -568,7 +568,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
                 continue;
 
             scriptRocketShip rs = t.GetComponent<scriptRocketShip>();
-            if (rs.NNUKE_IsSpecialWeaponActivated(TYPE_FIREBALL_EMITTER) >= 0)
+            if (rs.NNUKE_IsSpecialWeaponActivated(scriptGameController.GUN_WARP) >= 0)
                 continue;
 
             // 400 * 400
@@ -636,7 +636,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
 
                 if (o.tag == "Land")
                 {
-                    scriptLand land = (scriptLand)o.GetComponent<scriptLand>();
+                    scriptLand land = o.GetComponent<scriptLand>();
                     if (land.m_type == scriptLand.TYPE_WATER)
                         continue;
                 }
@@ -737,7 +737,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
                 continue;
 
             scriptRocketShip rs = t.GetComponent<scriptRocketShip>();
-            if (rs.NNUKE_IsSpecialWeaponActivated(TYPE_FIREBALL_EMITTER) >= 0)
+            if (rs.NNUKE_IsSpecialWeaponActivated(scriptGameController.GUN_WARP) >= 0)
                 continue;
 
             Vector2 relPos_2 = new Vector2(relPos.x, relPos.y);
@@ -935,7 +935,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
         string tag = gO.tag;
         if (tag == "Land")
         {
-            scriptLand land = (scriptLand)gO.GetComponent<scriptLand>();
+            scriptLand land = gO.GetComponent<scriptLand>();
             if (land.m_type == scriptLand.TYPE_WATER)
             {
                 m_insideLand = land.m_type;
