@@ -608,8 +608,8 @@ public sealed class scriptRocketShip : MonoBehaviour
 
         for (int i = 0; i < materialCount; i++)
         {
-            Material materiaL = materials[i];
-            materiaL.color = new Color(color.r, color.g, color.b, materiaL.color.a);
+            Material material = materials[i];
+            material.color = new Color(color.r, color.g, color.b, material.color.a);
         }
 
         vizObject.GetComponent<Renderer>().material.color = new Color(color.r, color.g, color.b, vizObject.GetComponent<Renderer>().material.color.a);
