@@ -14,8 +14,8 @@ public class scriptNavigationEngine : MonoBehaviour
 	
 		public int m_state;
 	
-		int m_counter1;
-		int m_counter2;
+		int m_cellY;
+		int m_cellX;
 
 		public scriptGameController m_gameController;
 		public bool[] m_map;
@@ -103,20 +103,20 @@ public class scriptNavigationEngine : MonoBehaviour
 			foreach(Transform t in pE_List)
 			{
 				scriptEditorPhysicsObject pScript = t.GetComponent<scriptEditorPhysicsObject>();
-				if(pScript.m_type != 11)
+				if(pScript.m_type != scriptEditorPhysicsObject.TYPE_GRAVITY_FIELD)
 					continue;
 		
 				Vector3 pos = t.position;
-				float pPE_CIRCULAR_RADIUS = pScript.m_scale * 13.0f;
+				float fieldRadius = pScript.m_scale * 13.0f;
 
 				float cX = pos.x;
 				float cY = pos.y;
 
 				// Quad
-				float q_minX = cX - pPE_CIRCULAR_RADIUS;
-				float q_maxX = cX + pPE_CIRCULAR_RADIUS;
-				float q_minY = cY - pPE_CIRCULAR_RADIUS;
-				float q_maxY = cY + pPE_CIRCULAR_RADIUS;
+				float q_minX = cX - fieldRadius;
+				float q_maxX = cX + fieldRadius;
+				float q_minY = cY - fieldRadius;
+				float q_maxY = cY + fieldRadius;
 
 				// Set min to map pos
 				cX -= m_mapMinX;
@@ -129,19 +129,19 @@ public class scriptNavigationEngine : MonoBehaviour
 				q_maxY -= m_mapMinY;
 
 				// Get map cell size
-				const float m_iCELL_DIAMETER = 1.0f / (CELL_RADIUS*2.0f);
+				const float INV_CELL_DIAMETER = 1.0f / (CELL_RADIUS*2.0f);
 
 				// Size of the circle in map cells
-				pPE_CIRCULAR_RADIUS *= m_iCELL_DIAMETER;
+				fieldRadius *= INV_CELL_DIAMETER;
 
 				// Position of the circle
-				int cCX = (int)(cX * m_iCELL_DIAMETER);
-				int cCY = (int)(cY * m_iCELL_DIAMETER);
+				int cCX = (int)(cX * INV_CELL_DIAMETER);
+				int cCY = (int)(cY * INV_CELL_DIAMETER);
 
-			    int nX1 = (int)(q_minX * m_iCELL_DIAMETER);
-			    int nY1 = (int)(q_minY * m_iCELL_DIAMETER);
-				int nX2 = (int)(q_maxX * m_iCELL_DIAMETER);
-				int nY2 = (int)(q_maxY * m_iCELL_DIAMETER);
+			    int nX1 = (int)(q_minX * INV_CELL_DIAMETER);
+			    int nY1 = (int)(q_minY * INV_CELL_DIAMETER);
+				int nX2 = (int)(q_maxX * INV_CELL_DIAMETER);
+				int nY2 = (int)(q_maxY * INV_CELL_DIAMETER);
 
 				for(int outerY=nY1; outerY<=nY2; outerY+=1)
 				{
@@ -154,7 +154,7 @@ public class scriptNavigationEngine : MonoBehaviour
 						int newY = outerY - cCY;
 					
 						// Check if in the circle
-						if(newX*newX + newY*newY > pPE_CIRCULAR_RADIUS * pPE_CIRCULAR_RADIUS)
+						if(newX*newX + newY*newY > fieldRadius * fieldRadius)
 							continue;
 				
 						// Index the cell
@@ -206,12 +206,12 @@ public class scriptNavigationEngine : MonoBehaviour
 			maxX -= sm_this.m_mapMinX;
 			maxY -= sm_this.m_mapMinY;
 
-			const float m_iCELL_DIAMETER = 1.0f / (CELL_RADIUS*2.0f);
+			const float INV_CELL_DIAMETER = 1.0f / (CELL_RADIUS*2.0f);
 		
-			int nX1 = (int)(minX * m_iCELL_DIAMETER);
-			int nY1 = (int)(minY * m_iCELL_DIAMETER);
-			int nX2 = (int)(maxX * m_iCELL_DIAMETER);
-			int nY2 = (int)(maxY * m_iCELL_DIAMETER);
+			int nX1 = (int)(minX * INV_CELL_DIAMETER);
+			int nY1 = (int)(minY * INV_CELL_DIAMETER);
+			int nX2 = (int)(maxX * INV_CELL_DIAMETER);
+			int nY2 = (int)(maxY * INV_CELL_DIAMETER);
 
 			for(int outerY=nY1; outerY<=nY2; outerY+=1)
 			{
@@ -252,7 +252,7 @@ public class scriptNavigationEngine : MonoBehaviour
 						{
 							// If it's a base, ignore it
 							scriptLand pScript = hitObject.GetComponent<scriptLand>();
-							if(pScript.m_type != 6)
+							if(pScript.m_type != scriptLand.TYPE_WATER)
 								foundSomething = true;
 						}
 						break;
@@ -266,8 +266,8 @@ public class scriptNavigationEngine : MonoBehaviour
 							
 							switch(pType)
 							{
-								case 9:
-								case 12:
+								case scriptEditorPhysicsObject.TYPE_STAR:
+								case scriptEditorPhysicsObject.TYPE_MINE:
 								{
 									foundSomething = true;
 								}
@@ -285,7 +285,7 @@ public class scriptNavigationEngine : MonoBehaviour
 							int pType = pScript.m_type;
 							switch(pType)
 							{
-								case 7:
+								case scriptBullet.TYPE_MINE:
 								{
 									foundSomething = true;
 								}
@@ -314,25 +314,25 @@ public class scriptNavigationEngine : MonoBehaviour
 		{
 			int cell_Count = 0;
 
-			while(m_counter1 < m_mapNY)
+			while(m_cellY < m_mapNY)
 			{
-				while(m_counter2 < m_mapNX)
+				while(m_cellX < m_mapNX)
 				{
-					TestAndMarkCell_NNUKE(m_counter2, m_counter1);
+					TestAndMarkCell_NNUKE(m_cellX, m_cellY);
 			
-					m_counter2 += 1;
+					m_cellX += 1;
 					cell_Count+= 1;
 				
 					if(cell_Count >= CELLS_PER_ITERATION) 
 						return;
 				}
 		
-				m_counter1 += 1;
-				m_counter2 = 0;
+				m_cellY += 1;
+				m_cellX = 0;
 			}
 		
-			m_counter1 = 0;
-			m_counter2 = 0;
+			m_cellY = 0;
+			m_cellX = 0;
 		
 			// Next state!
 			m_state += 1;
