@@ -669,7 +669,7 @@ public sealed class scriptGameController : MonoBehaviour
         {
             player.m_buttonFire2Enabled = false;
 
-            if (rS.m_landed && rS.m_landedBaseType == 0)
+            if (rS.m_landed && rS.m_landedBaseType == scriptBase.TYPE_BASE)
             {
                 player.SetInfoBoxData(scriptPlayer.INFO_BOX_GUN, player.GetGun2());
             }
@@ -683,7 +683,7 @@ public sealed class scriptGameController : MonoBehaviour
         {
             player.m_buttonFire1Enabled = false;
 
-            if (rS.m_landed && rS.m_landedBaseType == 0)
+            if (rS.m_landed && rS.m_landedBaseType == scriptBase.TYPE_BASE)
             {
                 player.SetInfoBoxData(scriptPlayer.INFO_BOX_GUN, player.GetGun1());
             }
@@ -2073,7 +2073,7 @@ public sealed class scriptGameController : MonoBehaviour
             return;
         }
         
-        if (rS.m_landed && rS.m_landedBaseType == 0)
+        if (rS.m_landed && rS.m_landedBaseType == scriptBase.TYPE_BASE)
         {
             player.m_playerButtons.UpdateInfoBox(true);
         }
@@ -2091,7 +2091,7 @@ public sealed class scriptGameController : MonoBehaviour
         
         if (rS.m_landed != player.m_landedOld)
         {
-            if (rS.m_landed && rS.m_landedBaseType == 0)
+            if (rS.m_landed && rS.m_landedBaseType == scriptBase.TYPE_BASE)
             {
                 player.SetInfoBoxData(scriptPlayer.INFO_BOX_SHIP, rS.m_type);
             }
@@ -2194,7 +2194,7 @@ public sealed class scriptGameController : MonoBehaviour
             gunOverheatEnabled = true;
         }
         
-        if (gunType1 == GUN_FLAMER && rS.m_insideLand == 6)
+        if (gunType1 == GUN_FLAMER && rS.m_insideLand == scriptLand.TYPE_WATER)
         {
             gunOverheatEnabled = false;
         }
@@ -2297,7 +2297,7 @@ public sealed class scriptGameController : MonoBehaviour
             gunOverheatEnabled = true;
         }
         
-        if (gunType2 == GUN_FLAMER && rS.m_insideLand == 6)
+        if (gunType2 == GUN_FLAMER && rS.m_insideLand == scriptLand.TYPE_WATER)
         {
             gunOverheatEnabled = false;
         }
@@ -2425,7 +2425,7 @@ public sealed class scriptGameController : MonoBehaviour
                 }
             }
 
-            player.m_playerButtons.UpdatePlayerLanded(rS.m_landed && rS.m_landedBaseType == 0, player.m_rocketShip.position, player.m_camera.GetComponent<Camera>());
+            player.m_playerButtons.UpdatePlayerLanded(rS.m_landed && rS.m_landedBaseType == scriptBase.TYPE_BASE, player.m_rocketShip.position, player.m_camera.GetComponent<Camera>());
             NNUKE_UpdateBackgroundCamera(player);
         }
     }
@@ -2944,7 +2944,7 @@ public sealed class scriptGameController : MonoBehaviour
             {
                 scriptSFXManager.PlayMachineGunHit(radius * damageMultiplier, new Vector3(pX, pY, 0f), 1f, 1f);
             }
-            else if (bulletType == GUN_IMPULSE || bulletType == 19)
+            else if (bulletType == GUN_IMPULSE || bulletType == scriptBullet.TYPE_GAS_TANK)
             {
                 scriptSFXManager.PlayImpulseExplosion(radius, new Vector3(pX, pY, 0f), 1f, 1f);
             }
@@ -2954,7 +2954,7 @@ public sealed class scriptGameController : MonoBehaviour
             }
         }
         
-        if (bulletType == GUN_IMPULSE || bulletType == 19)
+        if (bulletType == GUN_IMPULSE || bulletType == scriptBullet.TYPE_GAS_TANK)
         {
             // Update the speed of all compatible objects.
             for (int n=0; n < hits.Length; n++)
@@ -3079,15 +3079,15 @@ public sealed class scriptGameController : MonoBehaviour
     {
         Transform prefab = null;
         
-        if (type == 0)
+        if (type == scriptRocketShip.TYPE_A)
         {
             prefab = sm_this.m_rocketShip1Prefab;
         }
-        else if (type == 1)
+        else if (type == scriptRocketShip.TYPE_B)
         {
             prefab = sm_this.m_rocketShip2Prefab;
         }
-        else if (type == 2)
+        else if (type == scriptRocketShip.TYPE_C)
         {
             prefab = sm_this.m_rocketShip3Prefab;
         }            

@@ -949,7 +949,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
             if (tag == "Bullet")
             {
                 scriptBullet b = gO.GetComponent<scriptBullet>();
-                if (b.m_type == 9)
+                if (b.m_type == scriptBullet.TYPE_IMPULSE)
                 {
                     willBlowUp = false;
                 }

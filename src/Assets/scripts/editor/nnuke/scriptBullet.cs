@@ -303,7 +303,7 @@ public sealed class scriptBullet : MonoBehaviour
 	private void NNUKE_RunOwned(float deltaTime, bool isMine)
 	{
 		float expectedTopSpeed = m_maxSpeed;
-		if (m_insideLand == 6)
+		if (m_insideLand == scriptLand.TYPE_WATER)
 		{
 			expectedTopSpeed *= 0.65f;
 		}
@@ -337,9 +337,9 @@ public sealed class scriptBullet : MonoBehaviour
 			if (other.tag == "Land")
 			{
 				scriptLand script = other.GetComponent<scriptLand>();
-				if (script.m_type == 6)
+				if (script.m_type == scriptLand.TYPE_WATER)
 				{
-					m_insideLand = 6;
+					m_insideLand = scriptLand.TYPE_WATER;
 					if (m_type == TYPE_FIREBALL || m_type == TYPE_FLAMER)
 					{
 						m_die = true;
@@ -565,12 +565,12 @@ public sealed class scriptBullet : MonoBehaviour
 		else if (otherTag == "Land")
 		{
 			scriptLand script = other.GetComponent<scriptLand>();
-			if (script.m_type == 6)
+			if (script.m_type == scriptLand.TYPE_WATER)
 			{
-				m_insideLand = 6;
+				m_insideLand = scriptLand.TYPE_WATER;
 				return;
 			}
-			else if (script.m_type == 5)
+			else if (script.m_type == scriptLand.TYPE_REFLECTOR)
 			{
 				m_reflect = true;
 				return;
