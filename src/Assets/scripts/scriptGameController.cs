@@ -968,7 +968,7 @@ public sealed class scriptGameController : MonoBehaviour
         }
         
         float baseScoreMin = 0f;
-        Transform rB = null;
+        Transform targetBase = null;
         
         for (int i=0; i<baseCount; i++)
         {
@@ -976,14 +976,14 @@ public sealed class scriptGameController : MonoBehaviour
             
             float baseScore = NNUKE_CalculateBaseScore(baseT, rocketShipT, true);
             
-            if (rB == null || baseScore < baseScoreMin)
+            if (targetBase == null || baseScore < baseScoreMin)
             {
                 baseScoreMin = baseScore;
-                rB = baseT;
+                targetBase = baseT;
             }
         }
         
-        return rB;      
+        return targetBase;      
     }
     
     float NNUKE_CalculateBaseScore(Transform baseT, Transform rocketShipT, bool addSelfToScore)

@@ -20,10 +20,10 @@ public sealed class scriptDisableColliders : MonoBehaviour
 
     public static void ReInitialize()
     {
-        scriptDisableColliders[]    disabler = (scriptDisableColliders[])Resources.FindObjectsOfTypeAll(typeof(scriptDisableColliders));
-        foreach (scriptDisableColliders d in disabler)
+        scriptDisableColliders[]    disablers = (scriptDisableColliders[])Resources.FindObjectsOfTypeAll(typeof(scriptDisableColliders));
+        foreach (scriptDisableColliders disabler in disablers)
         {
-            d.m_reInitialize = true;
+            disabler.m_reInitialize = true;
         }
     }
 
@@ -74,13 +74,13 @@ public sealed class scriptDisableColliders : MonoBehaviour
         m_reInitialize = false;
     }
 
-    private void SetCollisionState(bool flag)
+    private void SetCollisionState(bool collidersEnabled)
     {
         foreach (Collider collider in m_colliders)
         {
             if (collider != null)
             {
-                collider.enabled = flag;
+                collider.enabled = collidersEnabled;
             }
         }
     }
