@@ -679,7 +679,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
                         totalVelocity = dirToRocket * speed;
                     }
 
-                    scriptGameController.SendCreateObject(2, 93, firePos, 1.0f, Quaternion.identity, totalVelocity, 0, true, Network.player.ToString(), -100);
+                    scriptGameController.SendCreateObject(2, scriptGameController.GUN_TURRET_GUN, firePos, 1.0f, Quaternion.identity, totalVelocity, 0, true, Network.player.ToString(), -100);
                 }
             }
         }
@@ -817,11 +817,11 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
 
                     if (m_type == TYPE_TURRET_GUN)
                     {
-                        scriptGameController.SendCreateObject(2, 93, gunPos, 1.0f, weapon.rotation, vel, 0, true, Network.player.ToString(), -100);
+                        scriptGameController.SendCreateObject(2, scriptGameController.GUN_TURRET_GUN, gunPos, 1.0f, weapon.rotation, vel, 0, true, Network.player.ToString(), -100);
                     }
                     else if (m_type == TYPE_TURRET_ROCKET)
                     {
-                        scriptGameController.SendCreateObject(2, 94, gunPos, 1.0f, weapon.rotation, vel, 0, true, Network.player.ToString(), -100);
+                        scriptGameController.SendCreateObject(2, scriptGameController.GUN_TURRET_ROCKET, gunPos, 1.0f, weapon.rotation, vel, 0, true, Network.player.ToString(), -100);
                     }
                 }
             }
