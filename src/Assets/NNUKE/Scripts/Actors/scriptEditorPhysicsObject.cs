@@ -349,14 +349,14 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
             Transform trans = (Transform)Instantiate(m_explosionPrefab, transform.position, Quaternion.identity);
             Destroy(trans.gameObject, 5.0f);
 
-            int weaponType = 18;
+            int weaponType = scriptBullet.TYPE_EXPLODING_BARREL;
             if (m_type == TYPE_GAS_TANK)
             {
-                weaponType = 19;
+                weaponType = scriptBullet.TYPE_GAS_TANK;
             }
             else if (m_type == TYPE_MINE)
             {
-                weaponType = 7;
+                weaponType = scriptBullet.TYPE_MINE;
             }
 
             scriptGameController.NNUKE_HandleExplosion(
