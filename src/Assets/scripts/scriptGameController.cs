@@ -1529,7 +1529,7 @@ public sealed class scriptGameController : MonoBehaviour
         {
             scriptRocketShip targetRS = NNUKE_GetTargetRocketShip(rS);
 
-            if (targetRS != null && aStarState != 1)
+            if (targetRS != null && aStarState != scriptAStar.STATE_SEARCHING)
             {
                 player.m_aiTargetRocketShip = targetRS;
                 Vector3 targetPos = targetRS.transform.position;                
@@ -1542,12 +1542,12 @@ public sealed class scriptGameController : MonoBehaviour
             // Get path.
         case scriptPlayer.AI_ATTACK_1:
         {
-            if (aStarState == 2)
+            if (aStarState == scriptAStar.STATE_FOUND)
             {
                 NNUKE_CopyAStarPath(player);
                 player.m_aiState = scriptPlayer.AI_ATTACK_2;
             }
-            else if (aStarState == 3)
+            else if (aStarState == scriptAStar.STATE_FAILED)
             {
                 player.m_aiTargetRocketShip = null;
                 player.m_aiState = scriptPlayer.AI_IDLE;
@@ -1559,7 +1559,7 @@ public sealed class scriptGameController : MonoBehaviour
         case scriptPlayer.AI_ATTACK_2:
         {
             NNUKE_NavigateToTarget(pos, rocketShipT, player, rS, player.m_aiTargetRocketShip.transform, 
-                                   Vector3.zero, aStarState, deltaTime, 4,
+                                   Vector3.zero, aStarState, deltaTime, scriptPlayer.AI_ATTACK_3,
                                    1690000f, ref turnOverride, ref thrust);        
         }
             break;
@@ -1612,7 +1612,7 @@ public sealed class scriptGameController : MonoBehaviour
         {
             Transform baseT = NNUKE_GetTargetBase(rocketShipT);
            
-            if (baseT != null && aStarState != 1)
+            if (baseT != null && aStarState != scriptAStar.STATE_SEARCHING)
             {
                 player.m_aiTargetBase = baseT;
                 
@@ -1627,12 +1627,12 @@ public sealed class scriptGameController : MonoBehaviour
             // Get path.
         case scriptPlayer.AI_RETREAT_2:
         {
-            if (aStarState == 2)
+            if (aStarState == scriptAStar.STATE_FOUND)
             {
                 NNUKE_CopyAStarPath(player);
                 player.m_aiState = scriptPlayer.AI_RETREAT_3;
             }
-            else if (aStarState == 3)
+            else if (aStarState == scriptAStar.STATE_FAILED)
             {
                 player.m_aiTargetBase = null;
                 player.m_aiState = scriptPlayer.AI_RETREAT_1;
@@ -1644,7 +1644,7 @@ public sealed class scriptGameController : MonoBehaviour
         case scriptPlayer.AI_RETREAT_3:
         {
             NNUKE_NavigateToTarget(pos, rocketShipT, player, rS, player.m_aiTargetBase.transform, 
-                                   m_targetBaseOffset, aStarState, deltaTime, 8,
+                                   m_targetBaseOffset, aStarState, deltaTime, scriptPlayer.AI_RETREAT_4,
                                    250000f, ref turnOverride, ref thrust);
 
             if (player.m_aiState == scriptPlayer.AI_RETREAT_4)
@@ -1886,7 +1886,7 @@ public sealed class scriptGameController : MonoBehaviour
 
     [Obfuscate]    
     void NNUKE_NavigateToTarget(Vector3 posS, Transform tra, scriptPlayer player, scriptRocketShip rS,
-                                Transform targetT, Vector3 targetOffset, int aSS, float deltaTime, 
+                                Transform targetT, Vector3 targetOffset, int aStarState, float deltaTime, 
                                 int targetReachedMode, float targetDistance2, 
                                 ref int turnOverride, ref bool thrust)
     {        
@@ -1897,7 +1897,7 @@ public sealed class scriptGameController : MonoBehaviour
             return;
         }
         
-        if (aSS == 2)
+        if (aStarState == scriptAStar.STATE_FOUND)
         {
             NNUKE_CopyAStarPath(player);
         }
@@ -1905,7 +1905,7 @@ public sealed class scriptGameController : MonoBehaviour
         player.m_aiPathTimer += deltaTime;
 
         if (player.m_aiPathTimer >= 0f 
-            && aSS != 1)
+            && aStarState != 1)
         {
             player.m_aiPathTimer = 0f;
             Vector3 targetPosition = targetT.position + targetOffset;

@@ -229,7 +229,7 @@ public sealed class scriptPlayer : UnityEngine.MonoBehaviour
 		}
 		this.m_pathLength = pathLength;
 		this.m_pathTargetNode = -1;
-		aStar.m_state = 0;
+		aStar.m_state = scriptAStar.STATE_IDLE;
 	}
 
 	[Obfuscar.Obfuscate]
