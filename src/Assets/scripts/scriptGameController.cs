@@ -458,16 +458,16 @@ public sealed class scriptGameController : MonoBehaviour
         {        
             if (scriptPlayTypeSelectionManager.sm_mode == scriptPlayTypeSelectionManager.MODE_INTERNET)
             {
-                spawnPointT = scriptSpawnPoint.GetSpawnPoint(scriptWaitScreenManager.sm_spawnPointID, 0);
+                spawnPointT = scriptSpawnPoint.GetSpawnPoint(scriptWaitScreenManager.sm_spawnPointID, scriptSpawnPoint.TYPE_PLAYER);
             }
             else
             {
-                spawnPointT = scriptSpawnPoint.GetRandomSpawnPointPlayer(0);
+                spawnPointT = scriptSpawnPoint.GetRandomSpawnPointPlayer(scriptSpawnPoint.TYPE_PLAYER);
             }
         }
         else
         {
-            spawnPointT = scriptSpawnPoint.GetRandomSpawnPointPlayer(0);
+            spawnPointT = scriptSpawnPoint.GetRandomSpawnPointPlayer(scriptSpawnPoint.TYPE_PLAYER);
         }
         
         // Create a new rocketShip for me.

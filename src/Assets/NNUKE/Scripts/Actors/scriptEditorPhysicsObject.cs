@@ -378,7 +378,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
 
         if (Network.isServer && m_type == TYPE_UFO)
         {
-            Transform spawnPoint = scriptSpawnPoint.GetRandomSpawnPointNonPlayer(1);
+            Transform spawnPoint = scriptSpawnPoint.GetRandomSpawnPointNonPlayer(scriptSpawnPoint.TYPE_UFO);
             if (spawnPoint != null)
             {
                 int type = TYPE_UFO;
