@@ -141,7 +141,7 @@ public sealed class scriptBullet : MonoBehaviour
 					Vector3 position = new Vector3(pos.x+Random.Range(-10.0f, 10.0f), pos.y+Random.Range(-10.0f, 10.0f), pos.z);
 					float rotationZ = Random.Range(-1.0f, 1.0f) * 15.0f;
 					Vector3 direction = (Quaternion.Euler(0.0f, 0.0f, rotationZ) * initialDirection) * Random.Range(0.7f, 1.3f);
-					scriptGameController.SendCreateObject(2, 91, position, 1.0f, Quaternion.identity, direction, 0, true, playerIDToSend, localIDToSend);
+					scriptGameController.SendCreateObject(2, scriptGameController.GUN_CLUSTER_BOMB_FRAGMENT, position, 1.0f, Quaternion.identity, direction, 0, true, playerIDToSend, localIDToSend);
 				}
 			}
 		}
@@ -303,7 +303,7 @@ public sealed class scriptBullet : MonoBehaviour
 	private void NNUKE_RunOwned(float deltaTime, bool isMine)
 	{
 		float expectedTopSpeed = m_maxSpeed;
-		if (m_insideLand == 6)
+		if (m_insideLand == scriptLand.TYPE_WATER)
 		{
 			expectedTopSpeed *= 0.65f;
 		}
@@ -337,9 +337,9 @@ public sealed class scriptBullet : MonoBehaviour
 			if (other.tag == "Land")
 			{
 				scriptLand script = other.GetComponent<scriptLand>();
-				if (script.m_type == 6)
+				if (script.m_type == scriptLand.TYPE_WATER)
 				{
-					m_insideLand = 6;
+					m_insideLand = scriptLand.TYPE_WATER;
 					if (m_type == TYPE_FIREBALL || m_type == TYPE_FLAMER)
 					{
 						m_die = true;
@@ -565,12 +565,12 @@ public sealed class scriptBullet : MonoBehaviour
 		else if (otherTag == "Land")
 		{
 			scriptLand script = other.GetComponent<scriptLand>();
-			if (script.m_type == 6)
+			if (script.m_type == scriptLand.TYPE_WATER)
 			{
-				m_insideLand = 6;
+				m_insideLand = scriptLand.TYPE_WATER;
 				return;
 			}
-			else if (script.m_type == 5)
+			else if (script.m_type == scriptLand.TYPE_REFLECTOR)
 			{
 				m_reflect = true;
 				return;
