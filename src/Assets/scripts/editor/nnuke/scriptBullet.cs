@@ -380,7 +380,7 @@ public sealed class scriptBullet : MonoBehaviour
 	[Obfuscar.Obfuscate]
 	private void NNUKE_RunSeekerMissile(float deltaTime)
 	{
-		float angle = m_transform.rotation.eulerAngles.z / 180.0f * 3.1415927f;
+		float angle = m_transform.rotation.eulerAngles.z / 180.0f * Mathf.PI;
 		Vector3 missileDirection = new Vector3(-Mathf.Sin(angle), Mathf.Cos(angle), 0.0f);
 		Vector2 missileDirection2D = new Vector2(missileDirection.x, missileDirection.y);
 		Transform enemyToChase = null;
