@@ -528,10 +528,10 @@ public sealed class scriptRocketShip : MonoBehaviour
         vizObject.GetComponent<Renderer>().material = vizObject.GetComponent<Renderer>().materials[0];
         
         //let's turn off the rotation around the y axis
-        Transform temp = vizObject.transform;
-        Vector3 rotation = temp.localRotation.eulerAngles;
+        Transform vizT = vizObject.transform;
+        Vector3 rotation = vizT.localRotation.eulerAngles;
         rotation.y = 0;
-        temp.localRotation = Quaternion.Euler(rotation);
+        vizT.localRotation = Quaternion.Euler(rotation);
 
         NNUKE_UpdateMyColor();
     }
@@ -1392,8 +1392,8 @@ public sealed class scriptRocketShip : MonoBehaviour
                 GameObject gORayCast = raycastHit.transform.gameObject;
                 if (gORayCast.tag == "Land")
                 {
-                    scriptLand scriptLand = gORayCast.GetComponent<scriptLand>();
-                    if (scriptLand.m_type == scriptLand.TYPE_WATER)
+                    scriptLand land = gORayCast.GetComponent<scriptLand>();
+                    if (land.m_type == scriptLand.TYPE_WATER)
                     {
                         continue;
                     }
@@ -1573,26 +1573,26 @@ public sealed class scriptRocketShip : MonoBehaviour
         ////////////////////////////////////////////////////////////
         if (tag == "Land")
         {
-            scriptLand scriptLand = gO.GetComponent<scriptLand>();
+            scriptLand land = gO.GetComponent<scriptLand>();
 
-            if (scriptLand.m_type == scriptLand.TYPE_WATER)
+            if (land.m_type == scriptLand.TYPE_WATER)
             {
                 m_insideLand = scriptLand.TYPE_WATER;
                 return;
             }
 
-            int temp = scriptLand.m_type;
+            int landType = land.m_type;
 
-            float damage = speed - scriptLand.COLLISION_SPEED_DAMAGE_THRESHOLD[temp];
+            float damage = speed - scriptLand.COLLISION_SPEED_DAMAGE_THRESHOLD[landType];
 
-            if (damage > 0 || scriptLand.COLLISION_DAMAGE_ALWAYS[temp])
+            if (damage > 0 || scriptLand.COLLISION_DAMAGE_ALWAYS[landType])
             {
-                float totalDamage = damage * force * scriptLand.COLLISION_DAMAGE_MULTIPLIERS[temp] * 0.5f;
+                float totalDamage = damage * force * scriptLand.COLLISION_DAMAGE_MULTIPLIERS[landType] * 0.5f;
                 m_health -= totalDamage;
             }
 
             m_playSFXCollision = true;
-            m_playSFXCollisionType = scriptLand.m_type;
+            m_playSFXCollisionType = land.m_type;
         }
         else if (tag == "Base")
         {
