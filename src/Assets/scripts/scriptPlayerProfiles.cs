@@ -464,10 +464,10 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
 
         for (int i = 0; i < builtInLevelsCount; i++)
         {
-            scriptLevel scriptLevel = new scriptLevel();
-            scriptLevel.m_iD = i + 1;
-            scriptLevel.m_name = scriptLevelData.BUILT_IN_LEVEL_NAMES[i];
-            categoryLevels.Add(scriptLevel);
+            scriptLevel level = new scriptLevel();
+            level.m_iD = i + 1;
+            level.m_name = scriptLevelData.BUILT_IN_LEVEL_NAMES[i];
+            categoryLevels.Add(level);
         }
         levels.Add(categoryLevels);
 
@@ -478,10 +478,10 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
         {
             if (sm_levels[i] == string.Empty || sm_levelNames[i] == string.Empty)
                 continue;
-            scriptLevel scriptLevel = new scriptLevel();
-            scriptLevel.m_iD = -i - 1;
-            scriptLevel.m_name = sm_levelNames[i];
-            categoryLevels.Add(scriptLevel);
+            scriptLevel level = new scriptLevel();
+            level.m_iD = -i - 1;
+            level.m_name = sm_levelNames[i];
+            categoryLevels.Add(level);
         }
 
         if (categoryLevels.Count > 0)
@@ -496,10 +496,10 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
 
         for (int i = 0; i < scriptLevelData.GENERATOR_LEVEL_NAMES.Length; i++)
         {
-            scriptLevel scriptLevel = new scriptLevel();
-            scriptLevel.m_iD = -100 - i;
-            scriptLevel.m_name = scriptLevelData.GENERATOR_LEVEL_NAMES[i];
-            categoryLevels.Add(scriptLevel);
+            scriptLevel level = new scriptLevel();
+            level.m_iD = -100 - i;
+            level.m_name = scriptLevelData.GENERATOR_LEVEL_NAMES[i];
+            categoryLevels.Add(level);
         }
         levels.Add(categoryLevels);
 
@@ -509,10 +509,10 @@ public sealed class scriptPlayerProfiles : MonoBehaviour
 
         for (int i = 0; i < 1; i++)
         {
-            scriptLevel scriptLevel = new scriptLevel();
-            scriptLevel.m_iD = 100 + i;
-            scriptLevel.m_name = scriptLevelData.BONUS_LEVEL_NAMES[i];
-            categoryLevels.Add(scriptLevel);
+            scriptLevel level = new scriptLevel();
+            level.m_iD = 100 + i;
+            level.m_name = scriptLevelData.BONUS_LEVEL_NAMES[i];
+            categoryLevels.Add(level);
         }
         levels.Add(categoryLevels);
     }
