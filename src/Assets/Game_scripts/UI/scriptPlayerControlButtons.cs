@@ -264,10 +264,10 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		{
 			m_ouyaButtonImages.Add(ouyaButton);
 		}
-		GameObject shipLabelText = scriptMisc.FindChildRecursive(PrefabShipLabel, "label", true);
-		if (shipLabelText != null)
+		GameObject labelChild = scriptMisc.FindChildRecursive(PrefabShipLabel, "label", true);
+		if (labelChild != null)
 		{
-			m_labelLocalOffsetY = shipLabelText.transform.localPosition.y;
+			m_labelLocalOffsetY = labelChild.transform.localPosition.y;
 		}
 	}
 
@@ -593,8 +593,8 @@ public sealed class scriptPlayerControlButtons : MonoBehaviour
 		{
 			Camera camera = m_player.m_camera.gameObject.GetComponent<Camera>();
 			GameObject body = MakeLabel(m_cameraObject.transform, PrefabDistanceLabel, true);
-			UILabel newText = body.GetComponentInChildren<UILabel>();
-			newText.pivot = UIWidget.Pivot.Center;
+			UILabel newLabel = body.GetComponentInChildren<UILabel>();
+			newLabel.pivot = UIWidget.Pivot.Center;
 			m_distanceLabels.Add(remotePlayer, body);
 		}
 		GameObject distanceLabel = m_distanceLabels[remotePlayer];
