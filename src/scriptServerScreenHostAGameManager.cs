@@ -785,8 +785,8 @@ public sealed class scriptServerScreenHostAGameManager : MonoBehaviour
 		}
 
 		if (sm_mode == MODE_MATCH_MAKING_SERVER) {
-						string serverName = NNUKE_GetUserMatchMakingServer(vals);
-						scriptSaveGameManager.NNUKE_UpdateMatchMakingServerPersonal (index, serverName);
+						string serverIP = NNUKE_GetUserMatchMakingServer(vals);
+						scriptSaveGameManager.NNUKE_UpdateMatchMakingServerPersonal (index, serverIP);
 						scriptNetworkManager.NNUKE_ReInitNetwork (index, scriptNetworkManager.ServerMode.Personal);
 
 
