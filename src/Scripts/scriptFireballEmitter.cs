@@ -36,6 +36,6 @@ public sealed class scriptFireballEmitter : MonoBehaviour
 
 		var speed = force * transform.localScale.z * 0.1f;
 
-		scriptGameController.SendCreateObject(2, scriptGameController.GUN_FIREBALL, transform.position, 1.0f, Quaternion.Euler(0.0f, 0.0f, ang * Mathf.Rad2Deg), speed, 0, true, Network.player.ToString(), -100);
+		scriptGameController.SendCreateObject(scriptNetworkID.TYPE_BULLET, scriptGameController.GUN_FIREBALL, transform.position, 1.0f, Quaternion.Euler(0.0f, 0.0f, ang * Mathf.Rad2Deg), speed, 0, true, Network.player.ToString(), -100);
 	}
 }

@@ -501,7 +501,7 @@ public sealed class scriptGameController : MonoBehaviour
             player.UpdateIcons();
         }
         
-        Transform rocketShipT = SendCreateObject(1, player.GetRocketShipType(), pos, 1.0f, 
+        Transform rocketShipT = SendCreateObject(scriptNetworkID.TYPE_ROCKETSHIP, player.GetRocketShipType(), pos, 1.0f, 
                                                  Quaternion.identity, Vector3.zero, 0, true, 
                                                  Network.player.ToString(), player.m_localPlayerIndex);
 
@@ -1905,7 +1905,7 @@ public sealed class scriptGameController : MonoBehaviour
         player.m_aiPathTimer += deltaTime;
 
         if (player.m_aiPathTimer >= 0f 
-            && aStarState != 1)
+            && aStarState != scriptAStar.STATE_SEARCHING)
         {
             player.m_aiPathTimer = 0f;
             Vector3 targetPosition = targetT.position + targetOffset;
@@ -2509,36 +2509,36 @@ public sealed class scriptGameController : MonoBehaviour
         switch (gunType)
         {      
         case GUN_MACHINE_GUN:
-            bullet = SendCreateObject(2, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);            
+            bullet = SendCreateObject(scriptNetworkID.TYPE_BULLET, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);            
             break;
             
         case GUN_BIG_ROCKET:
-            bullet = SendCreateObject(2, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);                        
+            bullet = SendCreateObject(scriptNetworkID.TYPE_BULLET, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);                        
             break;
             
         case GUN_RUBBER_BALL:
-            bullet = SendCreateObject(2, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);
+            bullet = SendCreateObject(scriptNetworkID.TYPE_BULLET, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);
             break;
             
         case GUN_FLAMER:
-            bullet = SendCreateObject(2, gunType, posBullet, 1f,
+            bullet = SendCreateObject(scriptNetworkID.TYPE_BULLET, gunType, posBullet, 1f,
                                       Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0f, 360f)), baseVelocity, 0, true, myNetworkID, localPlayerIndex);           
             break;
             
         case GUN_MINI_ROCKETS:
-            bullet = SendCreateObject(2, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);        
+            bullet = SendCreateObject(scriptNetworkID.TYPE_BULLET, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);        
             break;
             
         case GUN_CLUSTER_BOMB:
-            bullet = SendCreateObject(2, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);
+            bullet = SendCreateObject(scriptNetworkID.TYPE_BULLET, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);
             break;
             
         case GUN_SEEKER_MISSILE:
-            bullet = SendCreateObject(2, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);
+            bullet = SendCreateObject(scriptNetworkID.TYPE_BULLET, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);
             break;
             
         case GUN_MINES:
-            bullet = SendCreateObject(2, gunType, rocketShipPos - rocketShipFw * bulletPlacementDistMul, 1f,
+            bullet = SendCreateObject(scriptNetworkID.TYPE_BULLET, gunType, rocketShipPos - rocketShipFw * bulletPlacementDistMul, 1f,
                                        Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0f, 360f)), 
                                        Vector3.zero, 0, true, myNetworkID, localPlayerIndex);
             break;
@@ -2548,7 +2548,7 @@ public sealed class scriptGameController : MonoBehaviour
             break;
             
         case GUN_IMPULSE:
-            bullet = SendCreateObject(2, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);
+            bullet = SendCreateObject(scriptNetworkID.TYPE_BULLET, gunType, posBullet, 1f, rot, baseVelocity, 0, true, myNetworkID, localPlayerIndex);
             break;
             
         default: // Specials.
@@ -2628,15 +2628,15 @@ public sealed class scriptGameController : MonoBehaviour
             
             if (randomN < 0.333f)
             {
-                scriptSFXManager.Play(3, masterT, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_ELECTRIFIER_1, masterT, false, 1f, 1f);
             }
             else if (randomN < 0.666f)
             {
-                scriptSFXManager.Play(4, masterT, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_ELECTRIFIER_2, masterT, false, 1f, 1f);
             }
             else
             {
-                scriptSFXManager.Play(5, masterT, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_ELECTRIFIER_3, masterT, false, 1f, 1f);
             }
         }            
             break;
@@ -2645,18 +2645,18 @@ public sealed class scriptGameController : MonoBehaviour
             masterT.gameObject.layer = 9;
             master.NNUKE_TurnOnWarp(locallyActivated);
             NNUKE_VisibilityInOtherPlayersCameras(player, false);
-            scriptSFXManager.Play(26, masterT, false, 1f, 1f);
+            scriptSFXManager.Play(scriptSFXManager.SFX_WARP_START, masterT, false, 1f, 1f);
             break;
             
         case GUN_MEGATHRUST:
-            scriptSFXManager.Play(9, masterT, false, 1f, 1f);     
+            scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_MEGATHRUST, masterT, false, 1f, 1f);     
             Transform newTMegathrust = (Transform) Instantiate(m_prefabEffectMegathrust, masterT.position, Quaternion.identity);
             master.NNUKE_SetSpecialWeaponVisualization(newTMegathrust, gunID, zOffset);            
             break;
             
         case GUN_CAMOUFLAGE:
             master.NNUKE_TurnOnCamouflage(locallyActivated);
-            scriptSFXManager.Play(28, masterT, false, 1f, 1f);     
+            scriptSFXManager.Play(scriptSFXManager.SFX_CAMOUFLAGE_START, masterT, false, 1f, 1f);     
             break;
             
         case GUN_HEAL:            
@@ -2725,7 +2725,7 @@ public sealed class scriptGameController : MonoBehaviour
         case GUN_WARP:
             master.NNUKE_TurnOffWarp();
             NNUKE_VisibilityInOtherPlayersCameras(player, true);
-            scriptSFXManager.Play(27, masterT, false, 1f, 1f); 
+            scriptSFXManager.Play(scriptSFXManager.SFX_WARP_END, masterT, false, 1f, 1f); 
             masterT.gameObject.layer = 8;
             master.m_dieIfCollisionTimer = 0.25f; // In case if warp occurs really close to wall.
             break;
@@ -2736,7 +2736,7 @@ public sealed class scriptGameController : MonoBehaviour
             
         case GUN_CAMOUFLAGE:
             master.NNUKE_TurnOffCamouflage();
-            scriptSFXManager.Play(29, masterT, false, 1f, 1f); 
+            scriptSFXManager.Play(scriptSFXManager.SFX_CAMOUFLAGE_END, masterT, false, 1f, 1f); 
             break;
             
         case GUN_HEAL:
@@ -2808,7 +2808,7 @@ public sealed class scriptGameController : MonoBehaviour
         }
         else // No targets.
         {
-            scriptSFXManager.Play(5, player.m_rocketShip, false, 1f, 1f);
+            scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_ELECTRIFIER_3, player.m_rocketShip, false, 1f, 1f);
         }
     }
     
@@ -3107,11 +3107,11 @@ public sealed class scriptGameController : MonoBehaviour
         
         switch (type)
         {
-        case 1: // Rocket ship.
+        case scriptNetworkID.TYPE_ROCKETSHIP: // Rocket ship.
             rObj = (Transform) Instantiate(NNUKE_GetRocketShipPrefab(subType), position, rotation);
             break;
             
-        case 2: // Bullet.
+        case scriptNetworkID.TYPE_BULLET: // Bullet.
             switch (subType)
             {
             case GUN_MACHINE_GUN:
@@ -3119,22 +3119,22 @@ public sealed class scriptGameController : MonoBehaviour
                 break;
             case GUN_BIG_ROCKET:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletBigRocket, position, rotation);
-                scriptSFXManager.Play(1, rObj, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_BIG_ROCKET, rObj, false, 1f, 1f);
                 break;
             case GUN_RUBBER_BALL:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletRubberBall, position, rotation);
-                scriptSFXManager.Play(34, rObj, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_RUBBER_BALL, rObj, false, 1f, 1f);
                 break;
             case GUN_FLAMER:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletFlamer, position, rotation);
                 break;                
             case GUN_MINI_ROCKETS:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletMiniRocket, position, rotation);
-                scriptSFXManager.Play(10, rObj, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_MINI_ROCKET, rObj, false, 1f, 1f);
                 break;                
             case GUN_CLUSTER_BOMB:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletClusterBomb, position, rotation);
-                scriptSFXManager.Play(2, rObj, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_CLUSTER_BOMB, rObj, false, 1f, 1f);
                 break;            
             case GUN_CLUSTER_BOMB_FRAGMENT:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletClusterBombFragment, position, rotation);
@@ -3144,24 +3144,24 @@ public sealed class scriptGameController : MonoBehaviour
                 break;
             case GUN_TURRET_GUN:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletTurretGun, position, rotation);
-                scriptSFXManager.Play(53, rObj, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_TURRET_GUN, rObj, false, 1f, 1f);
                 break;
             case GUN_TURRET_ROCKET:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletTurretRocket, position, rotation);
-                scriptSFXManager.Play(10, rObj, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_MINI_ROCKET, rObj, false, 1f, 1f);
                 break;
             case GUN_SEEKER_MISSILE:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletSeekerMissile, position, rotation);
-                scriptSFXManager.Play(25, rObj, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_SEEKER_MISSILE, rObj, false, 1f, 1f);
                 break;
             case GUN_MINES:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletMine, position, rotation);                
-                scriptSFXManager.Play(33, rObj, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_MINE, rObj, false, 1f, 1f);
                 break;
             case GUN_IMPULSE:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletImpulseGun, position, rotation);
                 
-                scriptSFXManager.Play(7, rObj, false, 1f, 1f);
+                scriptSFXManager.Play(scriptSFXManager.SFX_FIRE_IMPULSE_GUN, rObj, false, 1f, 1f);
                 break;
             case GUN_MEGATHRUST:
                 rObj = (Transform) Instantiate(sm_this.m_prefabBulletMegathrust, position, rotation);
@@ -3182,7 +3182,7 @@ public sealed class scriptGameController : MonoBehaviour
 
             break;
             
-        case 0: // Physics object.
+        case scriptNetworkID.TYPE_PHYSICS_OBJECT: // Physics object.
             rObj = NNUKE_CreatePhysicsObject(subType, position, scale, rotation, miscBits, prefabsT);
             
             scriptEditorPhysicsObject physicsScript = rObj.GetComponent<scriptEditorPhysicsObject>();

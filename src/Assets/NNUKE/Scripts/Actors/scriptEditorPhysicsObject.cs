@@ -382,7 +382,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
             if (spawnPoint != null)
             {
                 int type = TYPE_UFO;
-                scriptGameController.SendCreateObject(0, type, spawnPoint.position, scriptEditorPhysicsObject.SCALE_MAX[type], Quaternion.identity, Vector3.zero, 0, scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[type], Network.player.ToString(), -100);
+                scriptGameController.SendCreateObject(scriptNetworkID.TYPE_PHYSICS_OBJECT, type, spawnPoint.position, scriptEditorPhysicsObject.SCALE_MAX[type], Quaternion.identity, Vector3.zero, 0, scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[type], Network.player.ToString(), -100);
             }
         }
     }
@@ -533,15 +533,15 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
 
                     float rotZ = UnityEngine.Random.Range(0.0f, 359.0f);
                     Vector3 newPos = pos + new Vector3(-s, h, 0.0f);
-                    scriptGameController.SendCreateObject(0, m_type, newPos, goalScale, Quaternion.Euler(0.0f, 0.0f, rotZ), oVel, GetMiscBits(), scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[m_type], Network.player.ToString(), -100);
+                    scriptGameController.SendCreateObject(scriptNetworkID.TYPE_PHYSICS_OBJECT, m_type, newPos, goalScale, Quaternion.Euler(0.0f, 0.0f, rotZ), oVel, GetMiscBits(), scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[m_type], Network.player.ToString(), -100);
 
                     rotZ = UnityEngine.Random.Range(0.0f, 359.0f);
                     newPos = pos + new Vector3(s, h, 0.0f);
-                    scriptGameController.SendCreateObject(0, m_type, newPos, goalScale, Quaternion.Euler(0.0f, 0.0f, rotZ), oVel, GetMiscBits(), scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[m_type], Network.player.ToString(), -100);
+                    scriptGameController.SendCreateObject(scriptNetworkID.TYPE_PHYSICS_OBJECT, m_type, newPos, goalScale, Quaternion.Euler(0.0f, 0.0f, rotZ), oVel, GetMiscBits(), scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[m_type], Network.player.ToString(), -100);
 
                     rotZ = UnityEngine.Random.Range(0.0f, 359.0f);
                     newPos = pos + new Vector3(0.0f, -h * 2.0f, 0.0f);
-                    scriptGameController.SendCreateObject(0, m_type, newPos, goalScale, Quaternion.Euler(0.0f, 0.0f, rotZ), oVel, GetMiscBits(), scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[m_type], Network.player.ToString(), -100);
+                    scriptGameController.SendCreateObject(scriptNetworkID.TYPE_PHYSICS_OBJECT, m_type, newPos, goalScale, Quaternion.Euler(0.0f, 0.0f, rotZ), oVel, GetMiscBits(), scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[m_type], Network.player.ToString(), -100);
                 }
             }
         }
@@ -679,7 +679,7 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
                         totalVelocity = dirToRocket * speed;
                     }
 
-                    scriptGameController.SendCreateObject(2, scriptGameController.GUN_TURRET_GUN, firePos, 1.0f, Quaternion.identity, totalVelocity, 0, true, Network.player.ToString(), -100);
+                    scriptGameController.SendCreateObject(scriptNetworkID.TYPE_BULLET, scriptGameController.GUN_TURRET_GUN, firePos, 1.0f, Quaternion.identity, totalVelocity, 0, true, Network.player.ToString(), -100);
                 }
             }
         }
@@ -817,11 +817,11 @@ public sealed class scriptEditorPhysicsObject : MonoBehaviour
 
                     if (m_type == TYPE_TURRET_GUN)
                     {
-                        scriptGameController.SendCreateObject(2, scriptGameController.GUN_TURRET_GUN, gunPos, 1.0f, weapon.rotation, vel, 0, true, Network.player.ToString(), -100);
+                        scriptGameController.SendCreateObject(scriptNetworkID.TYPE_BULLET, scriptGameController.GUN_TURRET_GUN, gunPos, 1.0f, weapon.rotation, vel, 0, true, Network.player.ToString(), -100);
                     }
                     else if (m_type == TYPE_TURRET_ROCKET)
                     {
-                        scriptGameController.SendCreateObject(2, scriptGameController.GUN_TURRET_ROCKET, gunPos, 1.0f, weapon.rotation, vel, 0, true, Network.player.ToString(), -100);
+                        scriptGameController.SendCreateObject(scriptNetworkID.TYPE_BULLET, scriptGameController.GUN_TURRET_ROCKET, gunPos, 1.0f, weapon.rotation, vel, 0, true, Network.player.ToString(), -100);
                     }
                 }
             }

@@ -141,7 +141,7 @@ public sealed class scriptBullet : MonoBehaviour
 					Vector3 position = new Vector3(pos.x+Random.Range(-10.0f, 10.0f), pos.y+Random.Range(-10.0f, 10.0f), pos.z);
 					float rotationZ = Random.Range(-1.0f, 1.0f) * 15.0f;
 					Vector3 direction = (Quaternion.Euler(0.0f, 0.0f, rotationZ) * initialDirection) * Random.Range(0.7f, 1.3f);
-					scriptGameController.SendCreateObject(2, scriptGameController.GUN_CLUSTER_BOMB_FRAGMENT, position, 1.0f, Quaternion.identity, direction, 0, true, playerIDToSend, localIDToSend);
+					scriptGameController.SendCreateObject(scriptNetworkID.TYPE_BULLET, scriptGameController.GUN_CLUSTER_BOMB_FRAGMENT, position, 1.0f, Quaternion.identity, direction, 0, true, playerIDToSend, localIDToSend);
 				}
 			}
 		}
