@@ -1384,7 +1384,7 @@ public sealed class scriptEditorController : MonoBehaviour
 		{
 			case ADD_BASE:
 				
-				if (subType == 0)
+				if (subType == scriptBase.TYPE_BASE)
 				{
 					newT = (Transform)Instantiate(levelItemPrefabs.m_baseBasePrefab, position, Quaternion.identity);
 				}
@@ -1398,7 +1398,7 @@ public sealed class scriptEditorController : MonoBehaviour
 				
 				position.y += 50f;
 				Transform building = null;
-				if (subType == 0)
+				if (subType == scriptBase.TYPE_BASE)
 				{
 					building = (Transform)Instantiate(levelItemPrefabs.m_baseBaseBuildingPrefab, position, Quaternion.identity);
 				}
@@ -1426,7 +1426,7 @@ public sealed class scriptEditorController : MonoBehaviour
 				int miscBits = scriptEditorPhysicsObject.GetMiscBits(useGravity, isStatic);
 				if (Network.isServer)
 				{
-					scriptGameController.SendCreateObject(0, subType, position, scale, q, 
+					scriptGameController.SendCreateObject(scriptNetworkID.TYPE_PHYSICS_OBJECT, subType, position, scale, q, 
 					                                            Vector3.zero, miscBits, 
 					                                            scriptEditorPhysicsObject.ALLOCATE_VIEW_ID[subType],
 					                                            Network.player.ToString(), CLIENTS_IMMEDIATE_RELEASE_VIEW_ALLOCATED_OBJECT_AFTER_DESTROY ? 0 : -100);

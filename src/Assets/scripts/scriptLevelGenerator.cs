@@ -119,7 +119,7 @@ public class scriptLevelGenerator
 		m_levelDataType = new int[dX * dY];
 		m_levelDataForm = new int[dX * dY];
 		m_levelMask = new int[dX * dY];
-		int brickType = 2;
+		int brickType = scriptLand.TYPE_BORDER_STONE;
 		for(int i = 0; i < dX * dY; i++) 
 		{
 			m_levelData[i] = 1;
@@ -343,7 +343,7 @@ public class scriptLevelGenerator
 		// 3 forms
 		int[] dataType = m_levelDataType;
 		int[] dataForm = m_levelDataForm;
-		int brickTypeSurface = 2;
+		int brickTypeSurface = scriptLand.TYPE_BORDER_STONE;
 		for(int y = 2; y < (dY - 2); y++)
 		for(int x = 2; x < (dX - 2); x++)
 		{
@@ -371,7 +371,7 @@ public class scriptLevelGenerator
 		// theme-dependent
 		if (theme == scriptGeneratorSettings.THEME_DARK_CAVE) // volcano surface
 		{
-			brickTypeSurface = 9;
+			brickTypeSurface = scriptLand.TYPE_LAVA;
 			for(int y = dY - 1; y > (dY - 5); y--)
 			for(int x = 0; x < dX; x++)
 			{
@@ -438,12 +438,12 @@ public class scriptLevelGenerator
 		int dY = m_dY;
 		int halfX = dX >> 1;
 		int halfY = dY >> 1;
-		int wallType = 2;
+		int wallType = scriptLand.TYPE_BORDER_STONE;
 		
 		if (m_theme == scriptGeneratorSettings.THEME_TOY_LAND)
 		{
 			int dXY = dX * dY;
-			int brickTypeTunnels = 7;
+			int brickTypeTunnels = scriptLand.TYPE_RUBBER;
 			for(int i = 0; i < dXY; i++)
 			{
 				if (dataType[i] == wallType)	

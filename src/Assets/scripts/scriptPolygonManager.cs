@@ -176,7 +176,7 @@ public sealed class scriptPolygonManager : MonoBehaviour
 		land.RecalculateAABB();
 		
 		// Needed for script editor 2D/3D camera switch
-		if(type == 2)
+		if(type == scriptLand.TYPE_BORDER_STONE)
 		{
 			gO.layer = 10;
 		}

@@ -29,7 +29,7 @@ public sealed class scriptEditorPolygon : MonoBehaviour
 
 	public float m_depth = 5.0f;
 
-	public int m_type = 2; // Border stone
+	public int m_type = scriptLand.TYPE_BORDER_STONE;
 
 	[Obfuscar.Obfuscate]
 	public string GetTypeString()
