@@ -139,7 +139,7 @@ public sealed class scriptPolygonManager : MonoBehaviour
 		meshCollider.sharedMesh = mesh;
 		meshCollider.material = m_physicMaterials[type];
 
-		if(type == 6)
+		if(type == scriptLand.TYPE_WATER)
 		{
 			meshCollider.convex = true;
 			meshCollider.isTrigger = true;
@@ -147,7 +147,7 @@ public sealed class scriptPolygonManager : MonoBehaviour
 			pos.z = -111.0f;
 			gO.transform.position = pos;
 		}
-		else if(type == 10 && Application.loadedLevelName != "sceneEditor")
+		else if(type == scriptLand.TYPE_BACKGROUND_MASK && Application.loadedLevelName != "sceneEditor")
 		{ // Fog collider is not needed anywhere except in SceneEditor
 			GameObject.Destroy(meshCollider);
 		}
